@@ -1,0 +1,3574 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Threading;
+
+using gs = global::System;
+
+
+internal partial class Module1
+{
+	[FixedAddressValueType]
+	internal static int Uninitialized;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State InitializedVtables;
+
+	[FixedAddressValueType]
+	internal static bool IsDefaultDomain;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State InitializedNative;
+
+	[FixedAddressValueType]
+	internal static int Initialized;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State InitializedPerProcess;
+
+	[FixedAddressValueType]
+	internal static b.Progress.State InitializedPerAppDomain;
+
+	[FixedAddressValueType]
+	internal static uint __exit_list_size_app_domain;
+
+	[FixedAddressValueType]
+	internal static b.hr DomainHandle;
+
+	[FixedAddressValueType]
+	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+
+	[FixedAddressValueType]
+	internal unsafe static delegate*<void>* __onexitend_app_domain;
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public static extern uint _WinMainCRTStartup();
+
+	[DllImport("msvcp100.dll", EntryPoint = "??H?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBE?AV01@V?$basic_string_span@$$CBD@stdext@@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.aj* StringConcat(std.aj* p0, sbyte* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??H?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBE?AV01@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.aj* StringConcat(std.aj* p0, std.aj* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "?c_str@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void StringCStr(std.aj* p0);
+
+	[DllImport("msvcp100.dll", EntryPoint = "?data@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern sbyte* StringData(std.aj* p0);
+
+	[DllImport("msvcr100.dll", EntryPoint = "??4?$basic_ios@DU?$char_traits@D@std@@@std@@IAEAAV01@AAV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.bu* BasicIosAssign(std.bu* p0, std.bu* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??4?$basic_stringbuf@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV01@AAV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.ci* StringBufAssign(std.ci* p0, std.ci* p1);
+
+	[DllImport("msvcr100.dll", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void* @new(uint p0);
+
+	[DllImport("msvcrt.dll", EntryPoint = "__CxxQueryExceptionSize", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern int __CxxQueryExceptionSize();
+
+	[DllImport("msvcrt.dll", EntryPoint = "__CxxDetectRethrow", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern int __CxxDetectRethrow(void* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern boost.ay* NumericCastMessage(boost.ay* p0, std.aj* p1, std.aj* p2, std.aj* p3);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BLOBRESULT.CBlobResultException* ConstructBlobResultException(BELLAVIA.BLOBRESULT.CBlobResultException* p0, BELLAVIA.BLOBRESULT.EBlobResultError p1, std.aj* p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.Guid* ConstructGuid(BELLAVIA.BFL.GENERIC.Guid* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern void DestroyGuid(BELLAVIA.BFL.GENERIC.Guid* p0);
+
+	[DllImport("ProteinAnalysis.dll", EntryPoint = "_CxxThrowException", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+	[DllImport("msvcrt.dll", EntryPoint = "__CxxUnregisterExceptionObject", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+	[DllImport("msvcr100.dll", EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void delete(void* p0);
+
+	[DllImport("msvcrt.dll", EntryPoint = "__CxxExceptionFilter", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+	[DllImport("msvcp100.dll", EntryPoint = "?_Tidy@?$list@PAVIBlobResult@BLOBRESULT@BELLAVIA@@V?$allocator@PAVIBlobResult@BLOBRESULT@BELLAVIA@@@std@@@std@@IAEXW4_Uninitialized@3@@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void ListTidy(void* p0);
+
+	[DllImport("msvcr100.dll", EntryPoint = "_invalid_parameter_noinfo", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void _invalid_parameter_noinfo();
+
+	[DllImport("msvcrt.dll", EntryPoint = "__CxxRegisterExceptionObject", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??0exception@std@@IAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.exception* ConstructException(std.exception* p0, std.exception* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??0exception@std@@QAE@ABQBD@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.exception* ConstructException(std.exception* p0, sbyte** p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??0exception@std@@QAE@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.exception* ConstructException(std.exception* p0);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void DestroyException(std.exception* p0);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??0bad_cast@std@@AAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.bad_cast* ConstructBadCast(std.bad_cast* p0, std.bad_cast* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??0bad_cast@std@@QAE@PBD@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.bad_cast* ConstructBadCast(std.bad_cast* p0, sbyte* p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??1bad_cast@std@@UAE@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void DestroyBadCast(std.bad_cast* p0);
+
+	[DllImport("msvcrt.dll", EntryPoint = "memmove_s", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern int memmove_s(void* p0, uint p1, void* p2, uint p3);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BellaVia.BlobResult.CResultDescriptionImpl* ConstructResultDescription(BellaVia.BlobResult.CResultDescriptionImpl* p0, BELLAVIA.BFL.GENERIC.Guid* p1, BELLAVIA.BFL.GENERIC.Guid* p2, std.ax* p3);
+
+	[DllImport("msvcp100.dll", EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern std.aj* StringCopy(std.aj* p0);
+
+	[DllImport("msvcp100.dll", EntryPoint = "?empty@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBE_NXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe static extern bool StringEmpty(std.aj* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.Guid* ConstructGuidFrom(BELLAVIA.BFL.GENERIC.Guid* p0, a.gf* p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern void CopyGuidTo(BELLAVIA.BFL.GENERIC.Guid* p0, a.ge* p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.OBinaryBase* ConstructOBinaryBase(BELLAVIA.BFL.GENERIC.OBinaryBase* p0, BELLAVIA.BFL.GENERIC.BinaryBase.StateType p1, int p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.OBinaryBase* ConstructOBinaryBase(BELLAVIA.BFL.GENERIC.OBinaryBase* p0, int p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern void DestroyOBinaryBase(BELLAVIA.BFL.GENERIC.OBinaryBase* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.IBinaryBase* ConstructIBinaryBase(BELLAVIA.BFL.GENERIC.IBinaryBase* p0, BELLAVIA.BFL.GENERIC.BinaryBase.StateType p1, int p2);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.IBinaryBase* ConstructIBinaryBase(BELLAVIA.BFL.GENERIC.IBinaryBase* p0, int p1);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern void DestroyIBinaryBase(BELLAVIA.BFL.GENERIC.IBinaryBase* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern BELLAVIA.BFL.GENERIC.BinaryBase* ConstructBinaryBase(BELLAVIA.BFL.GENERIC.BinaryBase* p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public unsafe static extern void* _getFiberPtrId();
+
+	[DllImport("msvcr100.dll", EntryPoint = "_amsg_exit", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void _amsg_exit(int p0);
+
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	public static extern void __security_init_cookie();
+
+	[DllImport("kernel32.dll", EntryPoint = "Sleep", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void Sleep(uint p0);
+
+	[DllImport("msvcr100.dll", EntryPoint = "__uncaught_exception", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void ThrowModuleLoadException(string p0, gs.Exception p1);
+
+	[DllImport("msvcp100.dll", EntryPoint = "?_Lockit_ctor@_Lockit@std@@QAE_N_J@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void ThrowModuleLoadException(string p0);
+
+	[DllImport("msvcp100.dll", EntryPoint = "?_Lockit_dtor@_Lockit@std@@QAEXXZ", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void ThrowModuleLoadFailure();
+
+	[DllImport("msvcr100.dll", EntryPoint = "set_terminate", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void ThrowNestedModuleLoadException(gs.Exception p0, gs.Exception p1);
+
+	[DllImport("msvcr100.dll", EntryPoint = "set_unexpected", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void RegisterModuleUninitializer(gs.EventHandler p0);
+
+	[DllImport("msvcr100.dll", EntryPoint = "_cexit", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void _cexit();
+
+	[DllImport("msvcrt.dll", EntryPoint = "__FrameUnwindFilter", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+
+	[DllImport("msvcrt.dll", EntryPoint = "terminate", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public static extern void terminate();
+
+	[DllImport("msvcrt.dll", EntryPoint = "_encode_pointer", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void* _encode_pointer(void* p0);
+
+	[DllImport("msvcrt.dll", EntryPoint = "_decode_pointer", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void* _decode_pointer(void* p0);
+
+	[DllImport("msvcrt.dll", EntryPoint = "_encoded_null", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	public unsafe static extern void* _encoded_null();
+
+	/// <summary>
+	/// Clears the first word, the link to the owning container, so the iterator starts detached.
+	/// </summary>
+	internal unsafe static std._Iterator_base* InitIteratorBase(std._Iterator_base* e)
+	{
+		*(int*)e = 0;
+		return e;
+	}
+
+	internal unsafe static void* @new(uint __unnamed000, void* _Where)
+	{
+		return _Where;
+	}
+
+	internal unsafe static void delete(void* e, void* p)
+	{
+	}
+
+	internal unsafe static boost.detail.shared_count* InitSharedCount(boost.detail.shared_count* e)
+	{
+		*(int*)e = 0;
+		return e;
+	}
+
+	/// <summary>
+	/// Swaps the count pointers only; reference counts are not touched.
+	/// </summary>
+	internal unsafe static void SwapSharedCount(boost.detail.shared_count* e, boost.detail.shared_count* r)
+	{
+		boost.detail.sp_counted_base* p = (boost.detail.sp_counted_base*)*(int*)r;
+		*(int*)r = *(int*)e;
+		*(int*)e = (int)p;
+	}
+
+	internal unsafe static void DestroyBadWeakPtr(boost.bad_weak_ptr* e)
+	{
+		DestroyException((std.exception*)e);
+	}
+
+	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* e)
+	{
+		return StringData((std.aj*)((nint)e + 12));
+	}
+
+	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* e)
+	{
+		return StringData((std.aj*)((nint)e + 12));
+	}
+
+	internal unsafe static void DestroyNegativeOverflow(boost.numeric.negative_overflow* e)
+	{
+		DestroyBadCast((std.bad_cast*)e);
+	}
+
+	internal unsafe static void DestroyPositiveOverflow(boost.numeric.positive_overflow* e)
+	{
+		DestroyBadCast((std.bad_cast*)e);
+	}
+
+	internal unsafe static void DestroyBadNumericCast(boost.numeric.bad_numeric_cast* e)
+	{
+		DestroyBadCast((std.bad_cast*)e);
+	}
+
+	internal unsafe static BellaVia.Storage.ObjectResourceType GetResourceType(BellaVia.BlobResult.ResTypeHandler* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ObjectResourceType)r.Target;
+	}
+
+	/// <summary>
+	/// Frees the GCHandle and zeroes the slot, so a zero slot afterwards marks a freed handle.
+	/// Freeing it a second time is not supported.
+	/// </summary>
+	internal unsafe static void FreeResourceTypeHandle(BellaVia.BlobResult.ResTypeHandler* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	/// <summary>
+	/// Standard vector layout used throughout: first at offset 4, last at 8, end of storage at 12.
+	/// Size is last minus first, and 0 when no buffer was ever allocated.
+	/// </summary>
+	internal unsafe static uint ByteVectorSize(std.bq* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 8) - (int)p;
+		}
+		return (uint)r;
+	}
+
+	/// <summary>
+	/// The GCHandle is stored as a 32-bit int, so this layout assumes a 32-bit process.
+	/// </summary>
+	internal unsafe static msclr.br* InitLogRoot(msclr.br* e, global::Common.Logging.ILog _ptr)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	internal unsafe static global::Common.Logging.ILog GetLog(msclr.br* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (global::Common.Logging.ILog)r.Target;
+	}
+
+	internal unsafe static BellaVia.BlobResult.CProjectAdapter* GetProjectAdapter(boost.av* e)
+	{
+		return (BellaVia.BlobResult.CProjectAdapter*)*(int*)e;
+	}
+
+	internal unsafe static msclr.bs* InitSandboxRoot(msclr.bs* e, BellaVia.Storage.ISandbox _ptr)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	internal unsafe static BellaVia.Storage.ISandbox GetSandbox(msclr.bs* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ISandbox)r.Target;
+	}
+
+	internal unsafe static BellaVia.Storage.ISandbox SandboxTarget(msclr.bs* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ISandbox)r.Target;
+	}
+
+	internal unsafe static string SandboxRootAsBool(msclr.bs* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		string t;
+		if ((byte)s != 0)
+		{
+			t = msclr._detail_class._safe_true;
+		}
+		else
+		{
+			t = msclr._detail_class._safe_false;
+		}
+		return t;
+	}
+
+	internal unsafe static std.ax* InitResultVector(std.ax* e)
+	{
+		*(int*)((nint)e + 4) = 0;
+		*(int*)((nint)e + 8) = 0;
+		*(int*)((nint)e + 12) = 0;
+		return e;
+	}
+
+	internal unsafe static void DestroyResultVector(std.ax* e)
+	{
+		ResultVectorTidy(e);
+	}
+
+	/// <summary>
+	/// Allocates a handle for null so the slot is valid before a target is set; SetResourceType
+	/// later retargets the same handle.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static bt* InitResourceTypeHandle(bt* e)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)null);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeResourceTypeRoot(bt* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static bt* SetResourceType(bt* e, BellaVia.Storage.ObjectResourceType t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static BellaVia.Storage.ObjectResourceType ResourceTypeTarget(bt* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ObjectResourceType)r.Target;
+	}
+
+	internal unsafe static boost.aw* InitSharedPtr(boost.aw* e)
+	{
+		*(int*)e = 0;
+		*(int*)((nint)e + 4) = 0;
+		return e;
+	}
+
+	/// <summary>
+	/// Zeroes all three pointers first, so an empty vector is valid even when no allocation
+	/// follows. Capacity 0 allocates nothing and returns false. Otherwise first and last both point
+	/// at the new block and end points capacity bytes past it.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ByteVectorBuy(std.bq* e, uint _Capacity)
+	{
+		*(int*)((nint)e + 4) = 0;
+		*(int*)((nint)e + 8) = 0;
+		*(int*)((nint)e + 12) = 0;
+		bool result;
+		if (_Capacity == 0u)
+		{
+			result = false;
+		}
+		else
+		{
+			if (uint.MaxValue < _Capacity)
+			{
+				aan();
+			}
+			byte* p = aaq((std.cc*)e, _Capacity);
+			*(int*)((nint)e + 4) = (int)p;
+			*(int*)((nint)e + 8) = (int)p;
+			*(int*)((nint)e + 12) = (int)((nint)p + (int)_Capacity);
+			result = true;
+		}
+		return result;
+	}
+
+	internal unsafe static void ByteVectorDestroyRange(std.bq* e, byte* _First, byte* _Last)
+	{
+	}
+
+	internal unsafe static void ByteAllocatorDeallocate(std.cc* e, byte* _Ptr, uint __unnamed001)
+	{
+		delete((void*)_Ptr);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool HasLog(msclr.br* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		return (byte)s != 0;
+	}
+
+	internal unsafe static ce* InitLogHandle(ce* e, global::Common.Logging.ILog t)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeLogHandle(ce* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	internal unsafe static global::Common.Logging.ILog LogHandleTarget(ce* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (global::Common.Logging.ILog)r.Target;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool HasSandbox(msclr.bs* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		return (byte)s != 0;
+	}
+
+	internal unsafe static cf* InitSandboxHandle(cf* e, BellaVia.Storage.ISandbox t)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeSandboxHandle(cf* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	internal unsafe static BellaVia.Storage.ISandbox SandboxHandleTarget(cf* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ISandbox)r.Target;
+	}
+
+	/// <summary>
+	/// Elements here are 8 bytes wide, so byte spans are shifted right by 3. A 48-byte span holds 6
+	/// elements.
+	/// </summary>
+	internal unsafe static uint ResultVectorCapacity(std.ax* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 12) - (int)p >> 3;
+		}
+		return (uint)r;
+	}
+
+	/// <summary>
+	/// Iterators are two words: the owning container, then the element pointer. The owner is
+	/// cleared first and filled in only after the check that first is not past last.
+	/// </summary>
+	internal unsafe static std.ac* ResultVectorBegin(std.ax* e, std.ac* p)
+	{
+		boost.ay* r = (boost.ay*)*(int*)((nint)e + 4);
+		*(int*)p = 0;
+		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static std.ac* ResultVectorEnd(std.ax* e, std.ac* p)
+	{
+		boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
+		*(int*)p = 0;
+		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static uint ResultVectorSize(std.ax* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 8) - (int)p >> 3;
+		}
+		return (uint)r;
+	}
+
+	/// <summary>
+	/// 536870911 is 0xFFFFFFFF / 8, the largest count of 8-byte elements a 32-bit size can address.
+	/// </summary>
+	internal unsafe static uint ResultVectorMaxSize(std.ax* e)
+	{
+		return 536870911u;
+	}
+
+	/// <summary>
+	/// Same as ByteVectorBuy, but the end pointer moves capacity times 8 bytes. A request above the
+	/// maximum element count goes to aae before any allocation.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ResultVectorBuy(std.ax* e, uint _Capacity)
+	{
+		*(int*)((nint)e + 4) = 0;
+		*(int*)((nint)e + 8) = 0;
+		*(int*)((nint)e + 12) = 0;
+		bool result;
+		if (_Capacity == 0u)
+		{
+			result = false;
+		}
+		else
+		{
+			if (536870911u < _Capacity)
+			{
+				aae();
+			}
+			boost.ay* p = aai((std.bw*)e, _Capacity);
+			*(int*)((nint)e + 4) = (int)p;
+			*(int*)((nint)e + 8) = (int)p;
+			*(int*)((nint)e + 12) = (int)((int)_Capacity * 8 + (nint)p);
+			result = true;
+		}
+		return result;
+	}
+
+	internal unsafe static void ResultVectorDestroyRange(std.ax* e, boost.ay* _First, boost.ay* _Last)
+	{
+		boost.ay* p = _First;
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				yn(p);
+				p = (boost.ay*)((nint)p + 8);
+			}
+			while ((nint)p != (nint)_Last);
+		}
+	}
+
+	/// <summary>
+	/// Destroys every live element from first up to last, not up to end, then frees the block and
+	/// zeroes the pointers. Calling it on an empty vector only zeroes.
+	/// </summary>
+	internal unsafe static void ResultVectorTidy(std.ax* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		if (p != 0u)
+		{
+			boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
+			boost.ay* s = (boost.ay*)p;
+			if ((nint)s != (nint)r)
+			{
+				do
+				{
+					yn(s);
+					s = (boost.ay*)((nint)s + 8);
+				}
+				while ((nint)s != (nint)r);
+			}
+			delete((void*)*(int*)((nint)e + 4));
+		}
+		*(int*)((nint)e + 4) = 0;
+		*(int*)((nint)e + 8) = 0;
+		*(int*)((nint)e + 12) = 0;
+	}
+
+	internal unsafe static std.cg* InitResultTempBuffer(std.cg* e, std.bw* _Al)
+	{
+		return e;
+	}
+
+	internal unsafe static std.bw* ResultAllocator(std.bw* e)
+	{
+		return e;
+	}
+
+	[SpecialName]
+	internal unsafe static std.bw* ResultAllocator(std.bw* e, std.bw* p)
+	{
+		return e;
+	}
+
+	internal unsafe static void ResultAllocatorDeallocate(std.bw* e, boost.ay* _Ptr, uint __unnamed001)
+	{
+		delete((void*)_Ptr);
+	}
+
+	internal unsafe static std.ae* ByteVectorBegin(std.bq* e, std.ae* p)
+	{
+		byte* r = (byte*)*(int*)((nint)e + 4);
+		*(int*)p = 0;
+		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static std.ae* ByteVectorEnd(std.bq* e, std.ae* p)
+	{
+		byte* r = (byte*)*(int*)((nint)e + 8);
+		*(int*)p = 0;
+		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static uint ByteVectorMaxSize(std.bq* e)
+	{
+		return uint.MaxValue;
+	}
+
+	/// <summary>
+	/// Bytes need no per-element destruction, so only the block is freed before the pointers are
+	/// reset.
+	/// </summary>
+	internal unsafe static void ByteVectorTidy(std.bq* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		if (p != 0u)
+		{
+			delete((void*)p);
+		}
+		*(int*)((nint)e + 4) = 0;
+		*(int*)((nint)e + 8) = 0;
+		*(int*)((nint)e + 12) = 0;
+	}
+
+	internal unsafe static std.cl* InitByteAllocatorWrapper(std.cl* e, std.cc* _Al)
+	{
+		return e;
+	}
+
+	[SpecialName]
+	internal unsafe static std.cc* ByteAllocatorAssign(std.cc* e, std.cc* p)
+	{
+		return e;
+	}
+
+	internal unsafe static uint ResultAllocatorMaxSize(std.bw* e)
+	{
+		return 536870911u;
+	}
+
+	/// <summary>
+	/// The pointer must lie between the container's first and last inclusive, so an end iterator is
+	/// valid. A null container or an out-of-range pointer goes to _invalid_parameter_noinfo.
+	/// </summary>
+	internal unsafe static std.ac* InitResultIterator(std.ac* e, boost.ay* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	/// <summary>
+	/// Both iterators must belong to the same non-null container before their distance is taken.
+	/// The result counts 8-byte elements, so a gap of 24 bytes gives 3.
+	/// </summary>
+	internal unsafe static int ResultIteratorDifference(std.ac* e, std.cm* _Right)
+	{
+		uint p = (uint)(*(int*)e);
+		if (p == 0u || (int)p != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return *(int*)((nint)e + 4) - *(int*)((nint)_Right + 4) >> 3;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ResultIteratorNotEqual(std.cm* e, std.cm* _Right)
+	{
+		uint p = (uint)(*(int*)e);
+		if (p == 0u || (int)p != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte)((byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) == 0 ? 1 : 0) != 0;
+	}
+
+	internal unsafe static uint ByteAllocatorMaxSize(std.cc* e)
+	{
+		return uint.MaxValue;
+	}
+
+	internal unsafe static std.cm* InitResultConstIterator(std.cm* e, boost.ay* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	internal unsafe static int ResultConstIteratorDifference(std.cm* e, std.cm* _Right)
+	{
+		uint p = (uint)(*(int*)e);
+		if (p == 0u || (int)p != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return *(int*)((nint)e + 4) - *(int*)((nint)_Right + 4) >> 3;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ResultConstIteratorEqual(std.cm* e, std.cm* _Right)
+	{
+		uint p = (uint)(*(int*)e);
+		if (p == 0u || (int)p != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) != 0;
+	}
+
+	internal unsafe static std.ae* InitByteIterator(std.ae* e, byte* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	internal unsafe static std.cn* ClearIteratorProxy(std.cn* e)
+	{
+		*(int*)e = 0;
+		return e;
+	}
+
+	internal unsafe static std.co* ClearContainerBase(std.co* e)
+	{
+		*(int*)e = 0;
+		return e;
+	}
+
+	internal unsafe static void DestroyByteRange(byte* _First, byte* _Last, std.cc* _Al)
+	{
+	}
+
+	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.bw* _Al)
+	{
+		boost.ay* p = _First;
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				yn(p);
+				p = (boost.ay*)((nint)p + 8);
+			}
+			while ((nint)p != (nint)_Last);
+		}
+	}
+
+	internal unsafe static void FillResultRange(boost.ay* _First, boost.ay* _Last, boost.ay* _Val)
+	{
+		act(_First, _Last, _Val);
+	}
+
+	/// <summary>
+	/// Swaps both words of the shared pointer, the object pointer and the count block, so ownership
+	/// moves intact. Swapping only one word would pair an object with another object's count.
+	/// </summary>
+	internal unsafe static void SwapSharedPtr(boost.aw* e, boost.aw* other)
+	{
+		boost.detail.sp_counted_base* p;
+		BELLAVIA.BLOBRESULT.IBlobResult* r = (BELLAVIA.BLOBRESULT.IBlobResult*)*(int*)e;
+		*(int*)e = *(int*)other;
+		*(int*)other = (int)r;
+		p = (boost.detail.sp_counted_base*)*(int*)((nint)other + 4);
+		*(int*)((nint)other + 4) = *(int*)((nint)e + 4);
+		*(int*)((nint)e + 4) = (int)p;
+	}
+
+	/// <summary>
+	/// Truncates without checking; run CheckIntRange first when the value might not fit.
+	/// </summary>
+	internal static int NarrowToInt(long s)
+	{
+		return (int)s;
+	}
+
+	/// <summary>
+	/// Classifies a 64-bit value against the int range, checking the lower bound first: -2147483649
+	/// gives cNegOverflow, 2147483648 gives cPosOverflow, and 5 is in range.
+	/// </summary>
+	internal static boost.numeric.range_check_result CheckIntRange(long s)
+	{
+		boost.numeric.range_check_result result;
+		boost.numeric.range_check_result result2;
+		if (s < -2147483648L)
+		{
+			result2 = boost.numeric.range_check_result.cNegOverflow;
+		}
+		else
+		{
+			result2 = boost.numeric.range_check_result.cInRange;
+		}
+		result = result2;
+		if (result2 == boost.numeric.range_check_result.cInRange)
+		{
+			boost.numeric.range_check_result result3;
+			if (s > 2147483647L)
+			{
+				result3 = boost.numeric.range_check_result.cPosOverflow;
+			}
+			else
+			{
+				result3 = boost.numeric.range_check_result.cInRange;
+			}
+			result = result3;
+		}
+		return result;
+	}
+
+	internal static boost.numeric.range_check_result CheckLongToIntRange(long s)
+	{
+		boost.numeric.range_check_result result;
+		boost.numeric.range_check_result result2;
+		if (s < -2147483648L)
+		{
+			result2 = boost.numeric.range_check_result.cNegOverflow;
+		}
+		else
+		{
+			result2 = boost.numeric.range_check_result.cInRange;
+		}
+		result = result2;
+		if (result2 == boost.numeric.range_check_result.cInRange)
+		{
+			boost.numeric.range_check_result result3;
+			if (s > 2147483647L)
+			{
+				result3 = boost.numeric.range_check_result.cPosOverflow;
+			}
+			else
+			{
+				result3 = boost.numeric.range_check_result.cInRange;
+			}
+			result = result3;
+		}
+		return result;
+	}
+
+	internal static boost.numeric.range_check_result CheckIntLowerBound(long s)
+	{
+		boost.numeric.range_check_result result;
+		if (s < -2147483648L)
+		{
+			result = boost.numeric.range_check_result.cNegOverflow;
+		}
+		else
+		{
+			result = boost.numeric.range_check_result.cInRange;
+		}
+		return result;
+	}
+
+	internal static boost.numeric.range_check_result CheckIntUpperBound(long s)
+	{
+		boost.numeric.range_check_result result;
+		if (s > 2147483647L)
+		{
+			result = boost.numeric.range_check_result.cPosOverflow;
+		}
+		else
+		{
+			result = boost.numeric.range_check_result.cInRange;
+		}
+		return result;
+	}
+
+	internal static int IntLowest()
+	{
+		return int.MinValue;
+	}
+
+	internal static int IntHighest()
+	{
+		return int.MaxValue;
+	}
+
+	internal unsafe static std._Scalar_ptr_iterator_tag ByteIteratorCategory(byte** e, byte** p)
+	{
+		std._Scalar_ptr_iterator_tag result = default(std._Scalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal unsafe static void DestroyByteRange(byte* _First, byte* _Last, std.cc* _Al, std._Scalar_ptr_iterator_tag __unnamed003)
+	{
+	}
+
+	internal unsafe static boost.ay* UncheckedResultIterator(boost.ay** _It)
+	{
+		return (boost.ay*)*(int*)_It;
+	}
+
+	internal unsafe static std.random_access_iterator_tag* ResultIteratorTag(std.random_access_iterator_tag* e, boost.ay** p, boost.ay** r)
+	{
+		return e;
+	}
+
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultPointerCategory(boost.ay** e, boost.ay** p)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.bw* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	{
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				yn(_First);
+				_First = (boost.ay*)((nint)_First + 8);
+			}
+			while ((nint)_First != (nint)_Last);
+		}
+	}
+
+	internal unsafe static std._Undefined_move_tag ResultMoveCategory(boost.ay** e)
+	{
+		std._Undefined_move_tag result = default(std._Undefined_move_tag);
+		return result;
+	}
+
+	internal unsafe static void SwapBlobResult(BELLAVIA.BLOBRESULT.IBlobResult** _Left, BELLAVIA.BLOBRESULT.IBlobResult** _Right)
+	{
+		BELLAVIA.BLOBRESULT.IBlobResult* e = (BELLAVIA.BLOBRESULT.IBlobResult*)*(int*)_Left;
+		*(int*)_Left = *(int*)_Right;
+		*(int*)_Right = (int)e;
+	}
+
+	internal unsafe static void AllocatorDestroyResult(std.bw* e, boost.ay* _Ptr)
+	{
+		yn(_Ptr);
+	}
+
+	/// <summary>
+	/// Always null: no deleter of the requested type is exposed.
+	/// </summary>
+	internal unsafe static void* GetDeleter(boost.detail.cw* e, type_info* p)
+	{
+		return null;
+	}
+
+	/// <summary>
+	/// The held adapter pointer sits at offset 12 of the count block. A null adapter is skipped, so
+	/// an empty holder can be disposed.
+	/// </summary>
+	internal unsafe static void DisposeProjectAdapterHolder(boost.detail.cx* e)
+	{
+		BellaVia.BlobResult.CProjectAdapter* p = (BellaVia.BlobResult.CProjectAdapter*)*(int*)((nint)e + 12);
+		if (p != null)
+		{
+			aet(p);
+			delete((void*)p);
+		}
+	}
+
+	internal unsafe static void* GetDeleter(boost.detail.cx* e, type_info* p)
+	{
+		return null;
+	}
+
+	internal unsafe static void DeleteProjectAdapter(BellaVia.BlobResult.CProjectAdapter* x)
+	{
+		if (x != null)
+		{
+			aet(x);
+			delete((void*)x);
+		}
+	}
+
+	internal unsafe static boost.ay* ResultIteratorPointer(std.ac* _It)
+	{
+		return (boost.ay*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static byte* ByteIteratorPointer(std.ae* _It)
+	{
+		return (byte*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static std._Scalar_ptr_iterator_tag ByteIteratorCategory(std.ae* e, byte** p)
+	{
+		std._Scalar_ptr_iterator_tag result = default(std._Scalar_ptr_iterator_tag);
+		return result;
+	}
+
+	/// <summary>
+	/// Returns dest plus the byte count, so it can be chained. A count of 0 skips memmove_s, which
+	/// also makes overlapping ranges acceptable.
+	/// </summary>
+	internal unsafe static byte* CopyBytes(byte* _First, byte* _Last, byte* _Dest, std.cc* __unnamed003, std._Scalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+	{
+		uint num = (uint)(int)((nint)_Last - (nint)_First);
+		nint result = (int)num + (nint)_Dest;
+		if (num > 0u)
+		{
+			memmove_s((void*)_Dest, num, (void*)_First, num);
+		}
+		return (byte*)result;
+	}
+
+	internal unsafe static boost.ay* UncheckedResultIterator(boost.ay** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (boost.ay*)*(int*)_It;
+	}
+
+	internal unsafe static void DestroyResultAt(boost.ay* _Ptr)
+	{
+		yn(_Ptr);
+	}
+
+	/// <summary>
+	/// Always runs the destructor. The memory is freed only when bit 0 of the flag is set, so
+	/// placement-constructed objects survive.
+	/// </summary>
+	internal unsafe static void* DeleteProjectAdapterScalar(BellaVia.BlobResult.CProjectAdapter* e, uint p)
+	{
+		aet(e);
+		if ((p & 1u) != 0u)
+		{
+			delete((void*)e);
+		}
+		return (void*)e;
+	}
+
+	internal unsafe static void* DeleteResultScalar(boost.ay* e, uint p)
+	{
+		yn(e);
+		if ((p & 1u) != 0u)
+		{
+			delete((void*)e);
+		}
+		return (void*)e;
+	}
+
+	internal unsafe static void* GetDeleter(boost.detail.cy* e, type_info* p)
+	{
+		return null;
+	}
+
+	internal unsafe static boost.ay* ResultIteratorPointer(std.ac* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (boost.ay*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static byte* ByteIteratorPointer(std.ae* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (byte*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static boost.ay* ResultIteratorValue(std.ac* e)
+	{
+		return (boost.ay*)*(int*)((nint)e + 4);
+	}
+
+	internal unsafe static byte* ByteIteratorValue(std.ae* e)
+	{
+		return (byte*)*(int*)((nint)e + 4);
+	}
+
+	/// <summary>
+	/// The first byte of the adapter is the read-only flag; any non-zero value means read-only.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IsReadOnly(BellaVia.BlobResult.CProjectAdapter* e)
+	{
+		return *(byte*)e != 0;
+	}
+
+	/// <summary>
+	/// Creates a new sandbox under the project. The adapter's first byte is the read-only flag, the
+	/// project GCHandle is at offset 4 and the logger GCHandle at offset 16. When the flag is set,
+	/// nothing is created and the call throws.
+	/// </summary>
+	internal unsafe static BellaVia.Storage.ISandbox CreateSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.ax* metaDataEntries)
+	{
+		BellaVia.Storage.ISandbox result = null;
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		int num;
+		if (gCHandle.Target == null)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		string text;
+		// The project Guid is only used for logging. Without a project, the empty Guid is logged
+		// instead.
+		if ((byte)num != 0)
+		{
+			text = msclr._detail_class._safe_true;
+		}
+		else
+		{
+			text = msclr._detail_class._safe_false;
+		}
+		gs.Guid guid;
+		if (text != null)
+		{
+			nint p2 = new IntPtr(*(int*)((nint)e + 4));
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			guid = ((BellaVia.Storage.ISProject)gCHandle2.Target).ProjectGuid;
+		}
+		else
+		{
+			guid = default(gs.Guid);
+		}
+		nint p3 = new IntPtr(*(int*)((nint)e + 16));
+		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+		((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Create new blob result for project ", guid.ToString()));
+		// Creation goes through aez with false here; the variant with references passes true.
+		// Otherwise the two methods are the same.
+		if (*(byte*)e == 0)
+		{
+			result = aez(e, parentGuid, metaDataEntries, false);
+			// The sandbox Guid is read from the returned object, so it is assigned by the store,
+			// not by the caller.
+			gs.Guid sandboxGuid = result.SandboxGuid;
+			nint p4 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+			((global::Common.Logging.ILog)gCHandle4.Target).Debug((object)string.Concat("New blob result object created with guid ", sandboxGuid.ToString()));
+		}
+		else
+		{
+			nint p6 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)p6;
+			((global::Common.Logging.ILog)gCHandle5.Target).Info((object)"No new blob result create, location is read-only");
+			if (*(byte*)e != 0)
+			{
+				// A read-only adapter is reported with ERR_STORAGE_NO_CHANGES_TO_COMMIT, the same
+				// code and text every write path here uses.
+				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Same flow as CreateSandbox except that aez is called with true; keep the two in step when
+	/// changing either.
+	/// </summary>
+	internal unsafe static BellaVia.Storage.ISandbox CreateSandboxWithReferences(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.ax* metaDataEntries)
+	{
+		BellaVia.Storage.ISandbox result = null;
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		int num;
+		if (gCHandle.Target == null)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		string text;
+		if ((byte)num != 0)
+		{
+			text = msclr._detail_class._safe_true;
+		}
+		else
+		{
+			text = msclr._detail_class._safe_false;
+		}
+		gs.Guid guid;
+		if (text != null)
+		{
+			nint p2 = new IntPtr(*(int*)((nint)e + 4));
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			guid = ((BellaVia.Storage.ISProject)gCHandle2.Target).ProjectGuid;
+		}
+		else
+		{
+			guid = default(gs.Guid);
+		}
+		nint p3 = new IntPtr(*(int*)((nint)e + 16));
+		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+		((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Create new blob result with references for project ", guid.ToString()));
+		if (*(byte*)e == 0)
+		{
+			result = aez(e, parentGuid, metaDataEntries, true);
+			gs.Guid sandboxGuid = result.SandboxGuid;
+			nint p4 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+			((global::Common.Logging.ILog)gCHandle4.Target).Debug((object)string.Concat("New blob result object with references created with guid ", sandboxGuid.ToString()));
+		}
+		else
+		{
+			nint p6 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)p6;
+			((global::Common.Logging.ILog)gCHandle5.Target).Info((object)"No new blob result create, location is read-only");
+			if (*(byte*)e != 0)
+			{
+				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Without a project, this only logs and returns null instead of throwing, so callers must
+	/// check for null.
+	/// </summary>
+	internal unsafe static BellaVia.Storage.ISandbox OpenSandboxReadOnly(BellaVia.BlobResult.CProjectAdapter* e, BELLAVIA.BFL.GENERIC.Guid* guid)
+	{
+		BellaVia.Storage.ISandbox result = null;
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		int num;
+		if (gCHandle.Target == null)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
+		{
+			nint p2 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			((global::Common.Logging.ILog)gCHandle2.Target).Info((object)"Cannot open result, project is invalid");
+		}
+		else
+		{
+			// The native Guid is converted by alc before the store is asked to open the sandbox.
+			gs.Guid sandboxGuid = alc(guid);
+			nint p3 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Open (read only) of blob result ", sandboxGuid.ToString()));
+			nint p4 = new IntPtr(*(int*)((nint)e + 4));
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+			result = ((BellaVia.Storage.ISProject)gCHandle4.Target).OpenSandbox(sandboxGuid, BellaVia.Storage.SandboxModeValue.ReadOnly);
+			// A sandbox with no checkpoint is rejected as a corrupted root-folder header. The
+			// opened sandbox is then dropped without being disposed here.
+			if (!result.HasCheckpoint)
+			{
+				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_ROOTFOLDER_HEADER_CORRUPTED, "result not checkpointed");
+			}
+			nint p6 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)p6;
+			((global::Common.Logging.ILog)gCHandle6.Target).Debug((object)string.Concat("Opened (read only) blob result ", sandboxGuid.ToString()));
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Deleting needs a project and a writable adapter. A missing project only logs; a read-only
+	/// adapter logs and then throws.
+	/// </summary>
+	internal unsafe static void DeleteSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid)
+	{
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		int num;
+		if (gCHandle.Target == null)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
+		{
+			nint p2 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			((global::Common.Logging.ILog)gCHandle2.Target).Info((object)"Cannot delete sandbox, project is invalid");
+		}
+		else
+		{
+			gs.Guid guid = *sandboxGuid;
+			nint p3 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Delete complete blob result with guid ", guid.ToString()));
+			// The read-only flag is checked only after the project check, so a read-only adapter
+			// with no project logs and returns without throwing.
+			if (*(byte*)e == 0)
+			{
+				nint p7 = new IntPtr(*(int*)((nint)e + 4));
+				gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)p7;
+				((BellaVia.Storage.ISProject)gCHandle5.Target).DeleteSandbox(*sandboxGuid);
+				nint p4 = new IntPtr(*(int*)((nint)e + 16));
+				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+				((global::Common.Logging.ILog)gCHandle4.Target).Debug((object)string.Concat("Deleted complete blob result with guid ", guid.ToString()));
+			}
+			else
+			{
+				nint p8 = new IntPtr(*(int*)((nint)e + 16));
+				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)p8;
+				((global::Common.Logging.ILog)gCHandle6.Target).Info((object)"Blob result not deleted, location is read-only");
+				if (*(byte*)e != 0)
+				{
+					throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Like DeleteSandbox, but records who deleted the sandbox and why through IDeleteSandboxInfo
+	/// before the store deletes it.
+	/// </summary>
+	internal unsafe static void DeleteSandboxWithCheckpoint(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid, std.aj* sUser, std.aj* sReason)
+	{
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		int num;
+		if (gCHandle.Target == null)
+		{
+			num = 0;
+		}
+		else
+		{
+			num = 1;
+		}
+		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
+		{
+			nint p2 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			((global::Common.Logging.ILog)gCHandle2.Target).Info((object)"Cannot delete checkpointed sandbox, project is invalid");
+		}
+		else
+		{
+			gs.Guid guid = *sandboxGuid;
+			nint p3 = new IntPtr(*(int*)((nint)e + 16));
+			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Delete checkpointed blob result with guid ", guid.ToString()));
+			if (*(byte*)e == 0)
+			{
+				BellaVia.Storage.IDeleteSandboxInfo deleteSandboxInfo = ((BellaVia.Storage.IDeleteSandboxInfoFactory)new BellaVia.Storage.DeleteSandboxInfoFactory()).Create();
+				// Empty native strings become "" rather than null; see ToManagedString.
+				deleteSandboxInfo.User = ToManagedString(sUser);
+				deleteSandboxInfo.Reason = ToManagedString(sReason);
+				nint p4 = new IntPtr(*(int*)((nint)e + 4));
+				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+				((BellaVia.Storage.ISProject)gCHandle4.Target).DeleteSandboxWithCheckpoint(*sandboxGuid, deleteSandboxInfo);
+				nint p5 = new IntPtr(*(int*)((nint)e + 16));
+				gs.Runtime.InteropServices.GCHandle gCHandle7 = (gs.Runtime.InteropServices.GCHandle)p5;
+				((global::Common.Logging.ILog)gCHandle7.Target).Debug((object)string.Concat("Deleted checkpointed blob result with guid ", guid.ToString()));
+			}
+			else
+			{
+				nint p7 = new IntPtr(*(int*)((nint)e + 16));
+				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)p7;
+				((global::Common.Logging.ILog)gCHandle6.Target).Info((object)"Checkpointed blob result not deleted, location is read-only");
+				if (*(byte*)e != 0)
+				{
+					throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
+				}
+			}
+		}
+	}
+
+	internal unsafe static gs.Collections.Generic.Dictionary<long, global::System.Collections.Generic.KeyValuePair<string, string>> GetAllMetadataStrings(BellaVia.BlobResult.CProjectAdapter* e)
+	{
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		return ((BellaVia.Storage.ISProject)gCHandle.Target).GetAllMetadataStrings();
+	}
+
+	/// <summary>
+	/// Throws for a read-only adapter and does nothing otherwise. Call it before any write to the
+	/// store.
+	/// </summary>
+	internal unsafe static void EnsureWritable(BellaVia.BlobResult.CProjectAdapter* e)
+	{
+		if (*(byte*)e != 0)
+		{
+			throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
+		}
+	}
+
+	internal unsafe static msclr.fh* InitProjectHandle(msclr.fh* e, BellaVia.Storage.ISProject _ptr)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	internal unsafe static BellaVia.Storage.ISProject GetProject(msclr.fh* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ISProject)r.Target;
+	}
+
+	internal unsafe static string ProjectHandleAsBool(msclr.fh* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		string t;
+		if ((byte)s != 0)
+		{
+			t = msclr._detail_class._safe_true;
+		}
+		else
+		{
+			t = msclr._detail_class._safe_false;
+		}
+		return t;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ProjectHandleIsNull(msclr.fh* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		return (byte)((byte)((s == 0) ? 1 : 0)) != 0;
+	}
+
+	/// <summary>
+	/// Replacing the held project disposes the previous one first, then retargets the same
+	/// GCHandle. Passing the object already held does nothing, so it is not disposed.
+	/// </summary>
+	internal unsafe static void ResetProject(msclr.fh* e, BellaVia.Storage.ISProject _new_ptr)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		if (gCHandle.Target != (object)_new_ptr)
+		{
+			nint p2 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			int num;
+			if (gCHandle2.Target == null)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			if ((byte)num != 0)
+			{
+				nint p3 = new IntPtr(*(int*)e);
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.IDisposable disposable = (gs.IDisposable)gCHandle3.Target;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+			nint p5 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
+			gCHandle4.Target = (object)_new_ptr;
+		}
+	}
+
+	internal unsafe static msclr.fi* InitMetadataFactoryHandle(msclr.fi* e, BellaVia.Data.IMetadataFactory _ptr)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	internal unsafe static BellaVia.Data.IMetadataFactory GetMetadataFactory(msclr.fi* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Data.IMetadataFactory)r.Target;
+	}
+
+	internal unsafe static void ResetMetadataFactory(msclr.fi* e, BellaVia.Data.IMetadataFactory _new_ptr)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		if (gCHandle.Target != (object)_new_ptr)
+		{
+			nint p2 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			int num;
+			if (gCHandle2.Target == null)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			if ((byte)num != 0)
+			{
+				nint p3 = new IntPtr(*(int*)e);
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+			nint p5 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
+			gCHandle4.Target = (object)_new_ptr;
+		}
+	}
+
+	internal unsafe static msclr.fj* InitDataSourceFactoryHandle(msclr.fj* e, BellaVia.Storage.IDataSourceFactory _ptr)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	internal unsafe static BellaVia.Storage.IDataSourceFactory GetDataSourceFactory(msclr.fj* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.IDataSourceFactory)r.Target;
+	}
+
+	internal unsafe static void ResetDataSourceFactory(msclr.fj* e, BellaVia.Storage.IDataSourceFactory _new_ptr)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		if (gCHandle.Target != (object)_new_ptr)
+		{
+			nint p2 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			int num;
+			if (gCHandle2.Target == null)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			if ((byte)num != 0)
+			{
+				nint p3 = new IntPtr(*(int*)e);
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+			nint p5 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
+			gCHandle4.Target = (object)_new_ptr;
+		}
+	}
+
+	/// <summary>
+	/// Assignment is a reset, so the previously held logger may be disposed.
+	/// </summary>
+	internal unsafe static msclr.br* AssignLog(msclr.br* e, global::Common.Logging.ILog _right)
+	{
+		ResetLog(e, _right);
+		return e;
+	}
+
+	internal unsafe static std.cm* ResultVectorBegin(std.ax* e, std.cm* p)
+	{
+		boost.ay* r = (boost.ay*)*(int*)((nint)e + 4);
+		*(int*)p = 0;
+		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static std.cm* ResultVectorEnd(std.ax* e, std.cm* p)
+	{
+		boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
+		*(int*)p = 0;
+		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static uint MetaDataVectorSize(std.fa* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 8) - (int)p >> 3;
+		}
+		return (uint)r;
+	}
+
+	internal unsafe static BELLAVIA.BLOBRESULT.IMetaDataEntry* GetMetaDataEntry(boost.ay* e)
+	{
+		return (BELLAVIA.BLOBRESULT.IMetaDataEntry*)*(int*)e;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool HasProject(msclr.fh* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		return (byte)s != 0;
+	}
+
+	internal unsafe static fk* InitProjectRoot(fk* e, BellaVia.Storage.ISProject t)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeProjectRoot(fk* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static fk* SetProjectRoot(fk* e, BellaVia.Storage.ISProject t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static BellaVia.Storage.ISProject ProjectRootTarget(fk* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.ISProject)r.Target;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool HasMetadataFactory(msclr.fi* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		return (byte)s != 0;
+	}
+
+	internal unsafe static fl* InitMetadataFactoryRoot(fl* e, BellaVia.Data.IMetadataFactory t)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeMetadataFactoryRoot(fl* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static fl* SetMetadataFactoryRoot(fl* e, BellaVia.Data.IMetadataFactory t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static BellaVia.Data.IMetadataFactory MetadataFactoryRootTarget(fl* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Data.IMetadataFactory)r.Target;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool HasDataSourceFactory(msclr.fj* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		int s;
+		if (r.Target == null)
+		{
+			s = 0;
+		}
+		else
+		{
+			s = 1;
+		}
+		return (byte)s != 0;
+	}
+
+	internal unsafe static fm* InitDataSourceFactoryRoot(fm* e, BellaVia.Storage.IDataSourceFactory t)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeDataSourceFactoryRoot(fm* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static fm* SetDataSourceFactoryRoot(fm* e, BellaVia.Storage.IDataSourceFactory t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static BellaVia.Storage.IDataSourceFactory DataSourceFactoryRootTarget(fm* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (BellaVia.Storage.IDataSourceFactory)r.Target;
+	}
+
+	internal unsafe static msclr.br* AssignLogHandle(msclr.br* e, global::Common.Logging.ILog _right)
+	{
+		ResetLog(e, _right);
+		return e;
+	}
+
+	internal unsafe static uint CloneVectorCapacity(std.fa* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 12) - (int)p >> 3;
+		}
+		return (uint)r;
+	}
+
+	internal unsafe static std.fe* CloneVectorBegin(std.fa* e, std.fe* p)
+	{
+		boost.fg* r = (boost.fg*)*(int*)((nint)e + 4);
+		*(int*)p = 0;
+		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static std.fe* CloneVectorEnd(std.fa* e, std.fe* p)
+	{
+		boost.fg* r = (boost.fg*)*(int*)((nint)e + 8);
+		*(int*)p = 0;
+		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	/// <summary>
+	/// Guid elements are 16 bytes, so spans are shifted right by 4.
+	/// </summary>
+	internal unsafe static uint GuidVectorCapacity(std.fb* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 12) - (int)p >> 4;
+		}
+		return (uint)r;
+	}
+
+	internal unsafe static std.ff* GuidVectorBegin(std.fb* e, std.ff* p)
+	{
+		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 4);
+		*(int*)p = 0;
+		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static std.ff* GuidVectorEnd(std.fb* e, std.ff* p)
+	{
+		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 8);
+		*(int*)p = 0;
+		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static uint GuidVectorSize(std.fb* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 8) - (int)p >> 4;
+		}
+		return (uint)r;
+	}
+
+	/// <summary>
+	/// Disposes the old logger when it implements IDisposable, then points the same handle at the
+	/// new one. No new GCHandle is allocated, so the handle value stored natively stays valid.
+	/// </summary>
+	internal unsafe static void ResetLog(msclr.br* e, global::Common.Logging.ILog _new_ptr)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		if (gCHandle.Target != (object)_new_ptr)
+		{
+			nint p2 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			int num;
+			if (gCHandle2.Target == null)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			if ((byte)num != 0)
+			{
+				nint p3 = new IntPtr(*(int*)e);
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+			nint p5 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
+			gCHandle4.Target = (object)_new_ptr;
+		}
+	}
+
+	/// <summary>
+	/// Destroys each 8-byte element in [first, last) with aew; an empty range does nothing.
+	/// </summary>
+	internal unsafe static void CloneVectorDestroyRange(std.fa* e, boost.fg* _First, boost.fg* _Last)
+	{
+		boost.fg* p = _First;
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				aew(p);
+				p = (boost.fg*)((nint)p + 8);
+			}
+			while ((nint)p != (nint)_Last);
+		}
+	}
+
+	/// <summary>
+	/// Runs DestroyGuid on each 16-byte element; an empty range does nothing.
+	/// </summary>
+	internal unsafe static void GuidVectorDestroyRange(std.fb* e, BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last)
+	{
+		BELLAVIA.BFL.GENERIC.Guid* p = _First;
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				DestroyGuid(p);
+				p = (BELLAVIA.BFL.GENERIC.Guid*)((nint)p + 16);
+			}
+			while ((nint)p != (nint)_Last);
+		}
+	}
+
+	internal unsafe static std.fe* InitCloneIterator(std.fe* e, boost.fg* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	internal unsafe static int CloneIteratorDifference(std.fe* e, std.fn* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return *(int*)((nint)e + 4) - *(int*)((nint)_Right + 4) >> 3;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool CloneIteratorNotEqual(std.fn* e, std.fn* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte)(((*(int*)((nint)e + 4) != *(int*)((nint)_Right + 4))) ? 1 : 0) != 0;
+	}
+
+	internal unsafe static std.ff* InitGuidIterator(std.ff* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	/// <summary>
+	/// The Guid variant divides by 16 instead; a 32-byte gap gives 2.
+	/// </summary>
+	internal unsafe static int GuidIteratorDifference(std.ff* e, std.fo* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return *(int*)((nint)e + 4) - *(int*)((nint)_Right + 4) >> 4;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool GuidIteratorNotEqual(std.fo* e, std.fo* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte)(((*(int*)((nint)e + 4) != *(int*)((nint)_Right + 4))) ? 1 : 0) != 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static ce* SetLogHandle(ce* e, global::Common.Logging.ILog t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static uint CloneVectorMaxSize(std.fa* e)
+	{
+		return 536870911u;
+	}
+
+	internal unsafe static void CloneAllocatorDeallocate(std.fp* e, boost.fg* _Ptr, uint __unnamed001)
+	{
+		delete((void*)_Ptr);
+	}
+
+	/// <summary>
+	/// 268435455 is 0xFFFFFFFF / 16, for the 16-byte Guid elements.
+	/// </summary>
+	internal unsafe static uint GuidVectorMaxSize(std.fb* e)
+	{
+		return 268435455u;
+	}
+
+	internal unsafe static void GuidAllocatorDeallocate(std.fr* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, uint __unnamed001)
+	{
+		delete((void*)_Ptr);
+	}
+
+	internal unsafe static std.fn* InitCloneConstIterator(std.fn* e, boost.fg* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	internal unsafe static int CloneConstIteratorDifference(std.fn* e, std.fn* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return *(int*)((nint)e + 4) - *(int*)((nint)_Right + 4) >> 3;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool CloneConstIteratorEqual(std.fn* e, std.fn* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) != 0;
+	}
+
+	internal unsafe static std.fo* InitGuidConstIterator(std.fo* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, std._Container_base* _Pvector)
+	{
+		*(int*)e = 0;
+		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)e = (int)_Pvector;
+		*(int*)((nint)e + 4) = (int)_Ptr;
+		return e;
+	}
+
+	internal unsafe static int GuidConstIteratorDifference(std.fo* e, std.fo* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return *(int*)((nint)e + 4) - *(int*)((nint)_Right + 4) >> 4;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool GuidConstIteratorEqual(std.fo* e, std.fo* _Right)
+	{
+		uint num = (uint)(*(int*)e);
+		if (num == 0u || (int)num != *(int*)_Right)
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) != 0;
+	}
+
+	internal unsafe static std.ft* ClearCloneIteratorProxy(std.ft* e)
+	{
+		*(int*)e = 0;
+		return e;
+	}
+
+	internal unsafe static std.fu* ClearGuidIteratorProxy(std.fu* e)
+	{
+		*(int*)e = 0;
+		return e;
+	}
+
+	internal unsafe static uint CloneAllocatorMaxSize(std.fp* e)
+	{
+		return 536870911u;
+	}
+
+	internal unsafe static uint GuidAllocatorMaxSize(std.fr* e)
+	{
+		return 268435455u;
+	}
+
+	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.fp* _Al)
+	{
+		boost.fg* p = _First;
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				aew(p);
+				p = (boost.fg*)((nint)p + 8);
+			}
+			while ((nint)p != (nint)_Last);
+		}
+	}
+
+	internal unsafe static void FillCloneRange(boost.fg* _First, boost.fg* _Last, boost.fg* _Val)
+	{
+		ajs(_First, _Last, _Val);
+	}
+
+	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.fr* _Al)
+	{
+		BELLAVIA.BFL.GENERIC.Guid* p = _First;
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				DestroyGuid(p);
+				p = (BELLAVIA.BFL.GENERIC.Guid*)((nint)p + 16);
+			}
+			while ((nint)p != (nint)_Last);
+		}
+	}
+
+	internal unsafe static boost.fg* UncheckedCloneIterator(boost.fg** _It)
+	{
+		return (boost.fg*)*(int*)_It;
+	}
+
+	internal unsafe static std.random_access_iterator_tag* CloneIteratorTag(std.random_access_iterator_tag* e, boost.fg** p, boost.fg** r)
+	{
+		return e;
+	}
+
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ClonePointerCategory(boost.fg** e, boost.fg** p)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* UncheckedGuidIterator(BELLAVIA.BFL.GENERIC.Guid** _It)
+	{
+		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)_It;
+	}
+
+	internal unsafe static std.random_access_iterator_tag* GuidIteratorTag(std.random_access_iterator_tag* e, BELLAVIA.BFL.GENERIC.Guid** p, BELLAVIA.BFL.GENERIC.Guid** r)
+	{
+		return e;
+	}
+
+	internal unsafe static std._Nonscalar_ptr_iterator_tag GuidPointerCategory(BELLAVIA.BFL.GENERIC.Guid** e, BELLAVIA.BFL.GENERIC.Guid** p)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.fp* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	{
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				aew(_First);
+				_First = (boost.fg*)((nint)_First + 8);
+			}
+			while ((nint)_First != (nint)_Last);
+		}
+	}
+
+	internal unsafe static std._Undefined_move_tag CloneMoveCategory(boost.fg** e)
+	{
+		std._Undefined_move_tag result = default(std._Undefined_move_tag);
+		return result;
+	}
+
+	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.fr* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	{
+		if ((nint)_First != (nint)_Last)
+		{
+			do
+			{
+				DestroyGuid(_First);
+				_First = (BELLAVIA.BFL.GENERIC.Guid*)((nint)_First + 16);
+			}
+			while ((nint)_First != (nint)_Last);
+		}
+	}
+
+	internal unsafe static std._Undefined_move_tag GuidMoveCategory(BELLAVIA.BFL.GENERIC.Guid** e)
+	{
+		std._Undefined_move_tag result = default(std._Undefined_move_tag);
+		return result;
+	}
+
+	internal unsafe static void AllocatorDestroyClone(std.fp* e, boost.fg* _Ptr)
+	{
+		aew(_Ptr);
+	}
+
+	internal unsafe static void AllocatorDestroyGuid(std.fr* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr)
+	{
+		DestroyGuid(_Ptr);
+	}
+
+	internal unsafe static void* GetDeleter(boost.detail.fv* e, type_info* p)
+	{
+		return null;
+	}
+
+	internal unsafe static boost.fg* UncheckedCloneIterator(boost.fg** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (boost.fg*)*(int*)_It;
+	}
+
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* UncheckedGuidIterator(BELLAVIA.BFL.GENERIC.Guid** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)_It;
+	}
+
+	internal unsafe static void DestroyCloneAt(boost.fg* _Ptr)
+	{
+		aew(_Ptr);
+	}
+
+	internal unsafe static void DestroyGuidAt(BELLAVIA.BFL.GENERIC.Guid* _Ptr)
+	{
+		DestroyGuid(_Ptr);
+	}
+
+	internal unsafe static void* DeleteCloneScalar(boost.fg* e, uint p)
+	{
+		aew(e);
+		if ((p & 1u) != 0u)
+		{
+			delete((void*)e);
+		}
+		return (void*)e;
+	}
+
+	internal unsafe static void* DeleteGuidScalar(BELLAVIA.BFL.GENERIC.Guid* e, uint p)
+	{
+		DestroyGuid(e);
+		if ((p & 1u) != 0u)
+		{
+			delete((void*)e);
+		}
+		return (void*)e;
+	}
+
+	/// <summary>
+	/// An empty std::string maps to "" without touching its buffer. Otherwise the bytes are read as
+	/// a null-terminated ANSI string in the system code page.
+	/// </summary>
+	internal unsafe static string ToManagedString(std.aj* str)
+	{
+		string result;
+		if (StringEmpty(str))
+		{
+			result = "";
+		}
+		else
+		{
+			result = Marshal.PtrToStringAnsi((gs.IntPtr)(void*)StringData(str));
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Size of the byte vector held at offset 8; 0 when nothing was allocated.
+	/// </summary>
+	internal unsafe static uint HeapBinarySize(BELLAVIA.BFL.GENERIC.OHeapBinary* e)
+	{
+		uint p = (uint)(*(int*)((nint)e + 8 + 4));
+		int r;
+		if (p == 0u)
+		{
+			r = 0;
+		}
+		else
+		{
+			r = *(int*)((nint)e + 8 + 8) - (int)p;
+		}
+		return (uint)r;
+	}
+
+	/// <summary>
+	/// Same reset rule as for the project: the old sandbox is disposed before the handle is
+	/// retargeted, and passing the current one is ignored.
+	/// </summary>
+	internal unsafe static void ResetSandbox(msclr.bs* e, BellaVia.Storage.ISandbox _new_ptr)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		if (gCHandle.Target != (object)_new_ptr)
+		{
+			nint p2 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			int num;
+			if (gCHandle2.Target == null)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			if ((byte)num != 0)
+			{
+				nint p3 = new IntPtr(*(int*)e);
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.IDisposable disposable = (gs.IDisposable)gCHandle3.Target;
+				if (disposable != null)
+				{
+					disposable.Dispose();
+				}
+			}
+			nint p5 = new IntPtr(*(int*)e);
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
+			gCHandle4.Target = (object)_new_ptr;
+		}
+	}
+
+	internal unsafe static std.fo* GuidVectorBegin(std.fb* e, std.fo* p)
+	{
+		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 4);
+		*(int*)p = 0;
+		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	internal unsafe static std.fo* GuidVectorEnd(std.fb* e, std.fo* p)
+	{
+		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 8);
+		*(int*)p = 0;
+		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
+		{
+			_invalid_parameter_noinfo();
+		}
+		*(int*)p = (int)e;
+		*(int*)((nint)p + 4) = (int)r;
+		return p;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static cf* SetSandboxHandle(cf* e, BellaVia.Storage.ISandbox t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static boost.ay* ResultConstIteratorPointer(std.cm* _It)
+	{
+		return (boost.ay*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultConstIteratorCategory(std.cm* e, boost.ay** p)
+	{
+		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
+		return result;
+	}
+
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.ff* _It)
+	{
+		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static boost.ay* ResultConstIteratorPointer(std.cm* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (boost.ay*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.ff* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	{
+		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
+	}
+
+	internal unsafe static boost.ay* ResultConstIteratorValue(std.cm* e)
+	{
+		return (boost.ay*)*(int*)((nint)e + 4);
+	}
+
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorValue(std.ff* e)
+	{
+		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 4);
+	}
+
+	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyBlobResultExceptionManaged* InitDummyBlobResultException(BellaVia.BlobResult.StaticLinkage.DummyBlobResultExceptionManaged* e)
+	{
+		return e;
+	}
+
+	internal unsafe static void DestroyBinaryBase(BELLAVIA.BFL.GENERIC.BinaryBase* e)
+	{
+	}
+
+	internal unsafe static void DestroyIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	{
+		anv(e);
+	}
+
+	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectReaderImpl* InitDummyObjectReader(BellaVia.BlobResult.StaticLinkage.DummyObjectReaderImpl* e)
+	{
+		return e;
+	}
+
+	internal unsafe static void DestroyOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	{
+		anj(e);
+	}
+
+	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectWriterImpl* InitDummyObjectWriter(BellaVia.BlobResult.StaticLinkage.DummyObjectWriterImpl* e)
+	{
+		return e;
+	}
+
+	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectReaderHeapBinary* InitDummyObjectReaderHeapBinary(BellaVia.BlobResult.StaticLinkage.DummyObjectReaderHeapBinary* e)
+	{
+		return e;
+	}
+
+	/// <summary>
+	/// The byte vector sits at offset 8 of the heap binary. An empty or never-allocated buffer
+	/// yields null rather than a pointer to zero bytes.
+	/// </summary>
+	internal unsafe static byte* HeapBinaryData(BELLAVIA.BFL.GENERIC.OHeapBinary* e)
+	{
+		std.bq* ptr = (std.bq*)((nint)e + 8);
+		uint num = (uint)(*(int*)((nint)ptr + 4));
+		int result;
+		if (num == 0u || *(int*)((nint)ptr + 8) - (int)num == 0)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		byte* result2;
+		if ((byte)result != 0)
+		{
+			result2 = null;
+		}
+		else
+		{
+			uint num2 = (uint)(*(int*)((nint)ptr + 4));
+			if (num2 == 0u || !(0u < (uint)(*(int*)((nint)ptr + 8) - (int)num2)))
+			{
+				_invalid_parameter_noinfo();
+			}
+			result2 = (byte*)*(int*)((nint)ptr + 4);
+		}
+		return result2;
+	}
+
+	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectWriterHeapBinary* InitDummyObjectWriterHeapBinary(BellaVia.BlobResult.StaticLinkage.DummyObjectWriterHeapBinary* e)
+	{
+		return e;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool ByteVectorEmpty(std.bq* e)
+	{
+		int num;
+		uint r = (uint)(*(int*)((nint)e + 4));
+		if (r == 0u || *(int*)((nint)e + 8) - (int)r == 0)
+		{
+			num = 1;
+		}
+		else
+		{
+			num = 0;
+		}
+		return (byte)num != 0;
+	}
+
+	/// <summary>
+	/// _Pos must be below the current size; index 0 on an empty vector is rejected.
+	/// </summary>
+	internal unsafe static byte* ByteVectorAt(std.bq* e, uint _Pos)
+	{
+		uint num = (uint)(*(int*)((nint)e + 4));
+		if (num == 0u || !(_Pos < (uint)(*(int*)((nint)e + 8) - (int)num)))
+		{
+			_invalid_parameter_noinfo();
+		}
+		return (byte*)((int)_Pos + *(int*)((nint)e + 4));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool OStreamCanSeek(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	{
+		bool result = false;
+		// Any managed exception from the stream is passed to ans together with the adapter rather
+		// than propagated directly. If ans returns, the default value false is returned.
+		try
+		{
+			result = StreamTarget((ha*)((nint)e + 8)).CanSeek;
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Returns 0 if the stream throws and ans returns normally.
+	/// </summary>
+	internal unsafe static long OStreamLength(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	{
+		long result = 0L;
+		try
+		{
+			result = StreamTarget((ha*)((nint)e + 8)).Length;
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+		return result;
+	}
+
+	internal unsafe static long OStreamPosition(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	{
+		long result = 0L;
+		try
+		{
+			result = StreamTarget((ha*)((nint)e + 8)).Position;
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+		return result;
+	}
+
+	internal unsafe static void OStreamSetLength(BellaVia.BlobResult.CManagedOStreamAdapter* e, long* length)
+	{
+		try
+		{
+			StreamTarget((ha*)((nint)e + 8)).SetLength(*length);
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+	}
+
+	internal unsafe static void OStreamFlush(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	{
+		try
+		{
+			StreamTarget((ha*)((nint)e + 8)).Flush();
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+	}
+
+	internal unsafe static void OStreamSeek(BellaVia.BlobResult.CManagedOStreamAdapter* e, long* position, SeekOrigin origin)
+	{
+		try
+		{
+			StreamTarget((ha*)((nint)e + 8)).Seek(*position, origin);
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+	}
+
+	/// <summary>
+	/// Writes one byte at a time through WriteByte; the BufferedStream does the batching. A length
+	/// of 0 writes nothing. The source must hold at least length bytes.
+	/// </summary>
+	internal unsafe static void OStreamWrite(BellaVia.BlobResult.CManagedOStreamAdapter* e, byte* src, uint length)
+	{
+		try
+		{
+			// The stream handle sits at offset 8 in both adapter types. Every stream member here
+			// reads it from there.
+			gs.IO.Stream stream = GetStream((ha*)((nint)e + 8));
+			uint num = 0u;
+			while (true)
+			{
+				if (num == length)
+				{
+					break;
+				}
+				stream.WriteByte(*src);
+				src++;
+				num += 1u;
+			}
+		}
+		catch (gs.Exception e2)
+		{
+			ans(e, e2);
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IStreamCanSeek(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	{
+		// The input adapter routes stream exceptions to aof, the counterpart of ans on the output
+		// side.
+		bool result = false;
+		try
+		{
+			result = StreamTarget((ha*)((nint)e + 8)).CanSeek;
+		}
+		catch (gs.Exception e2)
+		{
+			aof(e, e2);
+		}
+		return result;
+	}
+
+	internal unsafe static long IStreamLength(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	{
+		long result = 0L;
+		try
+		{
+			result = StreamTarget((ha*)((nint)e + 8)).Length;
+		}
+		catch (gs.Exception e2)
+		{
+			aof(e, e2);
+		}
+		return result;
+	}
+
+	internal unsafe static long IStreamPosition(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	{
+		long result = 0L;
+		try
+		{
+			// The underlying stream is always one byte ahead because of the look-ahead at offset
+			// 12, so the logical position is the stream position minus one. Stream position 10 is
+			// reported as 9.
+			result = StreamTarget((ha*)((nint)e + 8)).Position - 1L;
+		}
+		catch (gs.Exception e2)
+		{
+			aof(e, e2);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// After seeking, one byte is read straight away so the look-ahead matches the new position.
+	/// Seeking to the end leaves -1 there, so IStreamAtEnd turns true.
+	/// </summary>
+	internal unsafe static void IStreamSeek(BellaVia.BlobResult.CManagedIStreamAdapter* e, long* position, SeekOrigin origin)
+	{
+		try
+		{
+			ha* e2 = (ha*)((nint)e + 8);
+			StreamTarget(e2).Seek(*position, origin);
+			*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
+		}
+		catch (gs.Exception e3)
+		{
+			aof(e, e3);
+		}
+	}
+
+	/// <summary>
+	/// The adapter keeps one byte of look-ahead in the int at offset 12, and -1 there means the
+	/// stream is exhausted. A read copies that pending byte first, fills the rest from the stream,
+	/// then reads one more byte to refill the look-ahead. For example, length 4 on a stream holding
+	/// "ABCDE" with 'A' pending returns 4 ("ABCD") and leaves 'E' pending.
+	/// </summary>
+	internal unsafe static uint IStreamRead(BellaVia.BlobResult.CManagedIStreamAdapter* e, byte* dst, uint length)
+	{
+		uint num = 0u;
+		// When the look-ahead is already -1, nothing is copied and 0 is returned. Callers should
+		// treat 0 as end of data.
+		bool flag = -1 == *(int*)((nint)e + 12);
+		uint result;
+		if (flag)
+		{
+			result = 0u;
+		}
+		else
+		{
+			// The count starts at 1 because the pending byte is written to dst before the loop. A
+			// length of 0 still writes that one byte and reports 1.
+			num = 1u;
+			try
+			{
+				*(sbyte*)dst = (sbyte)(*(int*)((nint)e + 12));
+				while (num < length)
+				{
+					// A -1 from ReadByte stops the copy early. The partial count is still
+					// returned, and the refill below then stores -1 as the look-ahead.
+					int num2 = StreamTarget((ha*)((nint)e + 8)).ReadByte();
+					if (-1 == num2)
+					{
+						break;
+					}
+					*(sbyte*)((int)num + (nint)dst) = (sbyte)num2;
+					num += 1u;
+				}
+				*(int*)((nint)e + 12) = StreamTarget((ha*)((nint)e + 8)).ReadByte();
+			}
+			catch (gs.Exception e2)
+			{
+				// On a stream exception, the bytes copied so far are still counted in the result
+				// after aof has run.
+				aof(e, e2);
+			}
+			result = num;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Skips bytes relative to the logical position. The pending look-ahead byte counts as the
+	/// first skipped byte, so only length-1 bytes are consumed from the stream before the
+	/// look-ahead is refilled. Skipping 5 consumes 4 stream bytes plus one refill read.
+	/// </summary>
+	internal unsafe static void IStreamSkip(BellaVia.BlobResult.CManagedIStreamAdapter* e, uint length)
+	{
+		// A length of 0 leaves both the stream and the look-ahead untouched.
+		if (length > 0u)
+		{
+			try
+			{
+				ha* e2 = (ha*)((nint)e + 8);
+				// Seekable streams jump forward with a relative seek. Other streams are read and
+				// the bytes discarded, stopping early if they run out.
+				if (StreamTarget(e2).CanSeek)
+				{
+					StreamTarget(e2).Seek((long)(length - 1u), SeekOrigin.Current);
+				}
+				else
+				{
+					uint num = 1u;
+					while (num < length && -1 != StreamTarget(e2).ReadByte())
+					{
+						num += 1u;
+					}
+				}
+				*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
+			}
+			catch (gs.Exception e3)
+			{
+				aof(e, e3);
+			}
+		}
+	}
+
+	/// <summary>
+	/// End is reported purely from the cached look-ahead; the stream itself is not queried.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe static bool IStreamAtEnd(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	{
+		return (byte)((-1 == *(int*)((nint)e + 12)) ? 1 : 0) != 0;
+	}
+
+	internal unsafe static ha* InitStreamHandle(ha* e, gs.IO.BufferedStream t)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeStreamHandle(ha* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	internal unsafe static gs.IO.BufferedStream GetStream(ha* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (gs.IO.BufferedStream)r.Target;
+	}
+
+	internal unsafe static gs.IO.BufferedStream StreamTarget(ha* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (gs.IO.BufferedStream)r.Target;
+	}
+
+	/// <summary>
+	/// uint.MaxValue in __native_dllmain_reason means no DllMain call is in progress.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInDllMain()
+	{
+		int p;
+		if (__native_dllmain_reason == uint.MaxValue)
+		{
+			p = 0;
+		}
+		else
+		{
+			p = 1;
+		}
+		return (byte)p != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInProcessAttach()
+	{
+		return (byte)((__native_dllmain_reason == 1u) ? 1 : 0) != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInProcessDetach()
+	{
+		return (byte)((__native_dllmain_reason == 0u) ? 1 : 0) != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsInVcclrit()
+	{
+		int p;
+		if (__native_vcclrit_reason == uint.MaxValue)
+		{
+			p = 0;
+		}
+		else
+		{
+			p = 1;
+		}
+		return (byte)p != 0;
+	}
+
+	/// <summary>
+	/// Managed code may run when no DllMain call is in progress or when the runtime host is
+	/// initialising. During a DllMain call it may run only when the reason is neither process
+	/// attach (1) nor process detach (0).
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsSafeForManagedCode()
+	{
+		int p;
+		if (__native_dllmain_reason == uint.MaxValue)
+		{
+			p = 0;
+		}
+		else
+		{
+			p = 1;
+		}
+		bool result;
+		if ((byte)p == 0)
+		{
+			result = true;
+		}
+		else
+		{
+			int r;
+			if (__native_vcclrit_reason == uint.MaxValue)
+			{
+				r = 0;
+			}
+			else
+			{
+				r = 1;
+			}
+			if ((byte)r != 0)
+			{
+				result = true;
+			}
+			else
+			{
+				int q;
+				if (__native_dllmain_reason != 1u)
+				{
+					int r2;
+					if (__native_dllmain_reason != 0u)
+					{
+						r2 = 1;
+					}
+					else
+					{
+						r2 = 0;
+					}
+					q = r2;
+				}
+				else
+				{
+					q = 0;
+				}
+				result = (byte)q != 0;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Only keeps a boxed value alive and returns 0. It is the callback signature used for
+	/// default-domain work.
+	/// </summary>
+	internal unsafe static int DefaultDomainCallback(void* cookie)
+	{
+		gs.GC.KeepAlive((object)2147483647);
+		return 0;
+	}
+
+	/// <summary>
+	/// Initialisation is needed when aoq holds and ut is not yet set, or when aor holds, uv is not
+	/// set and native startup has not begun.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool NeedsInitialization()
+	{
+		int q;
+		if ((aoq() && !ut) || (aor() && !uv && __native_startup_state == __enative_startup_state.__uninitialized))
+		{
+			q = 1;
+		}
+		else
+		{
+			q = 0;
+		}
+		return (byte)q != 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsNativeInitialized()
+	{
+		return uu;
+	}
+
+	internal static void ResetInitialized()
+	{
+		Initialized = 0;
+	}
+
+	internal static void ResetUninitialized()
+	{
+		Uninitialized = 0;
+	}
+
+	internal static void ResetIsDefaultDomain()
+	{
+		IsDefaultDomain = false;
+	}
+
+	internal static void ResetInitializedPerProcess()
+	{
+		InitializedPerProcess = b.Progress.State.Uninitialized;
+	}
+
+	internal static void ResetInitializedNative()
+	{
+		InitializedNative = b.Progress.State.Uninitialized;
+	}
+
+	internal static void ResetInitializedPerAppDomain()
+	{
+		InitializedPerAppDomain = b.Progress.State.Uninitialized;
+	}
+
+	internal static void ResetInitializedVtables()
+	{
+		InitializedVtables = b.Progress.State.Uninitialized;
+	}
+
+	/// <summary>
+	/// The stage message is set before aou runs, so a failure there is reported against
+	/// default-domain start-up.
+	/// </summary>
+	internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* e)
+	{
+		SetMessage((hn*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		aou();
+	}
+
+	/// <summary>
+	/// DomainUnload is registered as the handler for domain unload.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static void InitializeUninitializer(b.LanguageSupport* e)
+	{
+		SetMessage((hn*)e, "The C++ module failed to load during registration for the unload events.\n");
+		RegisterModuleUninitializer(new gs.EventHandler(DomainUnload));
+	}
+
+	internal static void CleanupAppDomain()
+	{
+		_app_exit_callback();
+	}
+
+	/// <summary>
+	/// Process exit runs the process-wide callbacks, and the C runtime is shut down only if ve
+	/// shows it was started from here. Native startup state is then marked uninitialised so that a
+	/// later load can start it again.
+	/// </summary>
+	internal unsafe static int ProcessExitCallback(void* cookie)
+	{
+		_exit_callback();
+		ut = false;
+		if (ve)
+		{
+			_cexit();
+			__native_startup_state = __enative_startup_state.__uninitialized;
+			ve = false;
+		}
+		uv = false;
+		return 0;
+	}
+
+	/// <summary>
+	/// Runs once per domain. The exchange on Uninitialized prevents a second run, and the domain
+	/// whose decrement of uw reaches zero also runs apl after the per-domain exit callbacks.
+	/// </summary>
+	[PrePrepareMethod]
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	internal static void DomainUnload(object source, gs.EventArgs arguments)
+	{
+		if (Initialized != 0 && gs.Threading.Interlocked.Exchange(ref Uninitialized, 1) == 0)
+		{
+			// The count is decremented before the domain callbacks run, but apl runs only
+			// afterwards, so per-domain teardown always comes first.
+			bool p = gs.Threading.Interlocked.Decrement(ref uw) == 0;
+			_app_exit_callback();
+			if ((byte)((p ? 1 : 0)) != 0)
+			{
+				apl();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Undoes a partial Initialize: decrements uw, runs the domain exit callbacks and, when this
+	/// was the last domain, apl. An exception here is wrapped together with the original error.
+	/// </summary>
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[DebuggerStepThrough]
+	internal unsafe static void Cleanup(b.LanguageSupport* e, gs.Exception innerException)
+	{
+		try
+		{
+			bool r = gs.Threading.Interlocked.Decrement(ref uw) == 0;
+			CleanupAppDomain();
+			if (r)
+			{
+				apl();
+			}
+		}
+		catch (gs.Exception e2)
+		{
+			ThrowNestedModuleLoadException(innerException, e2);
+		}
+		catch
+		{
+			ThrowNestedModuleLoadException(innerException, null);
+		}
+	}
+
+	/// <summary>
+	/// Module initialisation. The message handle holds the text for whichever step is running, so a
+	/// failure is reported with the right stage.
+	/// </summary>
+	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+	[DebuggerStepThrough]
+	internal unsafe static void Initialize(b.LanguageSupport* e)
+	{
+		bool p = false;
+		RuntimeHelpers.PrepareConstrainedRegions();
+		try
+		{
+			SetMessage((hn*)e, "The C++ module failed to load.\n");
+			// The increment of uw sits in a finally of a constrained region, so it cannot be cut
+			// off by a thread abort. Flag p records that it happened, and Cleanup only undoes it
+			// in that case, which keeps the count balanced.
+			RuntimeHelpers.PrepareConstrainedRegions();
+			try
+			{
+			}
+			finally
+			{
+				gs.Threading.Interlocked.Increment(ref uw);
+				p = true;
+			}
+			api(e);
+		}
+		catch (gs.Exception e2)
+		{
+			if (p)
+			{
+				Cleanup(e, e2);
+			}
+			// Every failure is rethrown as a module load exception that carries the last stage
+			// message and the original exception.
+			ThrowModuleLoadException(GetMessage((hn*)e), e2);
+		}
+		catch
+		{
+			if (p)
+			{
+				Cleanup(e, null);
+			}
+			ThrowModuleLoadException(GetMessage((hn*)e), null);
+		}
+	}
+
+	/// <summary>
+	/// The language support object holds one GCHandle used for the stage message; it is allocated
+	/// here and freed in DestroyLanguageSupport.
+	/// </summary>
+	internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* e)
+	{
+		InitMessageHandle((hn*)e);
+		return e;
+	}
+
+	internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* e)
+	{
+		FreeMessageHandle((hn*)e);
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static hn* InitMessageHandle(hn* e)
+	{
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)null);
+		*(int*)e = (int)p.ToPointer();
+		return e;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void FreeMessageHandle(hn* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Free();
+		*(int*)e = 0;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static hn* SetMessage(hn* e, string t)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		r.Target = (object)t;
+		return e;
+	}
+
+	internal unsafe static string GetMessage(hn* e)
+	{
+		nint p = new IntPtr(*(int*)e);
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		return (string)r.Target;
+	}
+
+	internal unsafe static void RegisterAppDomainExit()
+	{
+		_atexit_m_appdomain((delegate*<void>)(&aqb));
+	}
+
+	/// <summary>
+	/// Runs apw only if apx is false at first, and then reports apx again, so the result reflects
+	/// the state after that attempt.
+	/// </summary>
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool IsAtExitReady()
+	{
+		bool result;
+		if (!apx())
+		{
+			apw();
+		}
+		result = apx();
+		return result;
+	}
+
+	/// <summary>
+	/// Allocates 128 bytes, that is 32 four-byte function-pointer slots, for the exit list. Begin
+	/// and end start equal, so the list is empty. The base pointer is stored encoded and must be
+	/// decoded before use.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_m()
+	{
+		bool flag = true;
+		int result = 0;
+		if (IsAtExitReady() == flag)
+		{
+			gs.IntPtr p = Marshal.AllocHGlobal(128);
+			vl = (delegate*<void>*)_encode_pointer(p.ToPointer());
+			vm = vl;
+			vk = 32u;
+			result = 1;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Per-domain counterpart of _initatexit_m with the same 32-slot layout. It reports 1 even when
+	/// IsAtExitReady stays false and nothing is allocated.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static int _initatexit_app_domain()
+	{
+		bool flag = true;
+		int result;
+		if (IsAtExitReady() == flag)
+		{
+			gs.IntPtr p = Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(p.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32u;
+			result = 1;
+		}
+		else
+		{
+			result = 1;
+		}
+		return result;
+	}
+
+	[DebuggerStepThrough]
+	internal unsafe static void InitValueHandle(b.hr* e, object value)
+	{
+		*(int*)e = 0;
+		aqj(e, value);
+	}
+
+	/// <summary>
+	/// A zero slot means no value was ever stored, and null is returned.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static gs.ValueType GetValueHandle(b.hr* e)
+	{
+		uint p = (uint)(*(int*)e);
+		object result;
+		if (p != 0u)
+		{
+			nint p2 = new IntPtr(p);
+			result = (gs.ValueType)gs.Runtime.InteropServices.GCHandle.FromIntPtr(p2);
+		}
+		else
+		{
+			result = null;
+		}
+		return (gs.ValueType)result;
+	}
+
+	[DebuggerStepThrough]
+	internal static gs.ModuleHandle GetThisModuleHandle()
+	{
+		return typeof(b.ThisModule).Module.ModuleHandle;
+	}
+
+	/// <summary>
+	/// methodToken carries a metadata token, not a real address. It is resolved against this module
+	/// to get a callable function pointer.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+	{
+		gs.ModuleHandle r = GetThisModuleHandle();
+		gs.RuntimeMethodHandle p = r.ResolveMethodHandle((int)methodToken);
+		gs.IntPtr e = p.GetFunctionPointer();
+		return (delegate*<void*>)e.ToPointer();
+	}
+}
