@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using BellaVia.Data;
-using BellaVia.Storage.Core;
-using BellaVia.Storage.Enumerations;
-using BellaVia.Storage.Interfaces;
-using BellaVia.Storage.InternalInterfaces;
 using BellaVia.Storage.Utilities;
 using Common.Logging;
 
@@ -112,7 +108,7 @@ namespace BellaVia.Storage
                     {
                         var streamID = m_ContainerStreamRW.StreamID;
                         m_ContainerStreamRW.Dispose();
-                        if (StreamState.ReadWrite == m_ImplConfig.StreamMgr.GetStreamState(streamID))
+                        if (StreamState.IsLocked == m_ImplConfig.StreamMgr.GetStreamState(streamID))
                         { m_ImplConfig.StreamMgr.UnlockStream(streamID); }
                     }
                     // The read/write stream is also in this dictionary, so it is disposed a second
@@ -222,7 +218,7 @@ namespace BellaVia.Storage
             foreach(var streamStatePair in streamStateDictionary)
             {
                 // No shrink of the sandbox is allowed at the moment if one of the streams is currently used
-                if (StreamState.ReadWrite == streamStatePair.Value)
+                if (StreamState.IsLocked == streamStatePair.Value)
                 { throw new InvalidOperationException(string.Format(Container.Properties.Resources.ResContainer_InvalidStreamState, streamStatePair.Key)); }
 
                 m_Log.Info(string.Format(Container.Properties.Resources.ResContainer_Shrink, streamStatePair.Key));

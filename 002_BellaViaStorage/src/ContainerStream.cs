@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using BellaVia.Data;
-using BellaVia.Storage.InternalInterfaces;
 using BellaVia.Storage.Utilities;
 using Common.Logging;
 

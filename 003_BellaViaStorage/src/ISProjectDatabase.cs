@@ -142,6 +142,11 @@ namespace BellaVia.Storage
         List<Guid> GetSandboxes();
 
         /// <summary>
+        /// Returns the sandboxes whose string metadata of the given permanent name has the given value.
+        /// </summary>
+        List<Guid> GetSandboxes(string metaInfoName, string metaInfoValue);
+
+        /// <summary>
         /// Performs the following query:
         ///
         /// select Guid1, Guid2, Guid3 from SandboxParent where Guid1 == guidvalue or Guid2 == guidvalue;

@@ -112,7 +112,7 @@ namespace BellaVia.Storage
 
       // Any state other than UnassignedDont is treated as having a file on disk;
       // FileShare.ReadWrite lets a writer keep the file open while it is read.
-      if (StreamState.UnassignedDont != state)
+      if (StreamState.DoesNotExist != state)
       {
         s = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         m_Log.Info(string.Format(Resources.ResIntF_OpenStreamRead, filename));
@@ -147,12 +147,12 @@ namespace BellaVia.Storage
       //
       foreach (KeyValuePair<uint, StreamState> kvpStreamIDAndState in m_srStreamMgr.Ref.GetStreamStatesForSandbox(sandboxGuid))
       {
-        if (StreamState.UnassignedWritable == kvpStreamIDAndState.Value)
+        if (StreamState.IsNotLocked == kvpStreamIDAndState.Value)
         {
           string filename = GetFilenameForStream(kvpStreamIDAndState.Key);
           // A stream whose file cannot be opened, for example because another writer holds it, is
           // skipped and the next UnassignedWritable stream is tried.
-          if (UnmanagedFileLoader.GetFileStreamNoThrow(ref fstreamReadWrite, filename, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+          if (UnmanagedFileLoader.GetFileStreamNoThrow(out fstreamReadWrite, filename, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
           {
             streamID = kvpStreamIDAndState.Key;
             // Locks the stream in the database only after the file was opened, so a failed open

@@ -6,9 +6,7 @@ using Common.Logging;
 using System.Collections.Generic;
 using BellaVia.Data;
 using BellaVia.Storage;
-using BellaVia.Storage.InternalInterfaces;
 using System.Diagnostics;
-using BellaVia.Storage.Helper;
 using BellaVia.Storage.Utilities;
 
 namespace BellaVia.Storage
@@ -336,6 +334,11 @@ namespace BellaVia.Storage
     public IList<Guid> GetSandboxes()
     {
       return m_ProjectDb.GetSandboxes();
+    }
+
+    public IList<Guid> GetSandboxes(string metaInfoName, string metaInfoValue)
+    {
+      return m_ProjectDb.GetSandboxes(metaInfoName, metaInfoValue);
     }
 
     public SandboxTypeValue GetSandboxType(Guid sandboxGuid)
@@ -996,7 +999,7 @@ namespace BellaVia.Storage
       foreach (KeyValuePair<uint, StreamState> streamState in streamsOfSandbox)
       {
         // Any stream that is not Unlocked, in any state, blocks deletion.
-        if (((byte)StreamState.Unlocked) != (byte)streamState.Value)
+        if (((byte)StreamState.IsNotLocked) != (byte)streamState.Value)
         {
           streamsAreUnlocked = false;
           break;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Text.RegularExpressions;
 using System.Data.Common;
 using System.Diagnostics;
 using BellaVia.Data;
-using BellaVia.Storage.Interfaces;
 using BellaVia.Storage.Properties;
 using BellaVia.Storage.Utilities;
 using Common.Logging;
@@ -181,10 +181,27 @@ namespace BellaVia.Storage
     {
       foreach (KeyValuePair<string, object> item in arguments)
       {
-        DbParameter param = cmd.CreateParameter();
-        param.Value = item.Value;
-        param.ParameterName = item.Key;
-        cmd.Parameters.Add(param);
+        // The provider matches names case-sensitively, so the value is bound under each spelling
+        // that the statement uses for this name.
+        var spellings = new List<string>();
+        foreach (Match m in Regex.Matches(cmd.CommandText ?? string.Empty, Regex.Escape(item.Key) + @"\b", RegexOptions.IgnoreCase))
+        {
+          if (!spellings.Contains(m.Value))
+          {
+            spellings.Add(m.Value);
+          }
+        }
+        if (spellings.Count == 0)
+        {
+          spellings.Add(item.Key);
+        }
+        foreach (string name in spellings)
+        {
+          DbParameter param = cmd.CreateParameter();
+          param.Value = item.Value;
+          param.ParameterName = name;
+          cmd.Parameters.Add(param);
+        }
       }
     }
 

@@ -348,6 +348,18 @@ namespace BellaVia.Storage
         }
 
         /// <summary>
+        /// Returns the sandboxes whose string metadata of the given permanent name has the given value
+        /// </summary>
+        /// <returns>A list of guids</returns>
+        public List<Guid> GetSandboxes(string metaInfoName, string metaInfoValue)
+        {
+            m_ObjectList.Clear();
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNamePermanentName, metaInfoName));
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameValue, metaInfoValue));
+            return m_srDatabaseCommon.Ref.ListGuids(SProjectDatabaseStrings.SelectSandboxesForMetadataStringStatement, m_ObjectList, m_LogPerf, "SandboxesForMetadataString");
+        }
+
+        /// <summary>
         /// Returns the List with all sandboxes
         /// </summary>
         /// <returns>List of guids</returns>

@@ -165,6 +165,13 @@ namespace BellaVia.Storage
             get { return c_SelectRootSandboxes; }
         }
         /// <summary>
+        /// Gets the SQL select statement for the sandboxes whose string metadata of a permanent name has a value.
+        /// </summary>
+        public static string SelectSandboxesForMetadataStringStatement
+        {
+            get { return c_SelectSandboxesForMetadataString; }
+        }
+        /// <summary>
         /// Gets the SQL select statement for all parents of a sandbox.
         /// </summary>
         public static string SelectParentsForSandboxStatement
@@ -414,6 +421,7 @@ namespace BellaVia.Storage
         /// sandbox with two parents appears in SandboxParents twice, but it is still excluded only
         /// once.
         /// </summary>
+        private static string c_SelectSandboxesForMetadataString = "select si.[sandboxGuidA],si.[sandboxGuidB] from SandboxInfo si, MetaDataString ms, MetadataId mi where ms.[GuidA]=si.[sandboxGuidA] and ms.[GuidB]=si.[sandboxGuidB] and ms.[MetaDataId]=mi.[metadataId] and mi.[permanentName]=@perm and ms.[Value]=@val;";
         private static string c_SelectRootSandboxes = "select [sandboxGuidA],[sandboxGuidB] from SandboxInfo si where NOT EXISTS (select * from SandboxParents sp where si.SandboxGuidA=sp.SandboxGuidA and si.SandboxGuidB=sp.SandboxGuidB);";
         private static string c_SelectParentsForSandbox = "select [parentGuidA],[parentGuidB] from SandboxParents where [sandboxGuidA]=@guidA and [sandboxGuidB]=@guidB;";
         private static string c_SelectSandboxChildren = "select [sandboxGuidA],[sandboxGuidB] from SandboxParents where [parentGuidA]=@guidA and [parentGuidB]=@guidB;";

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using BellaVia.Data;
 using BellaVia.Storage;
-using BellaVia.Storage.Helper;
 using BellaVia.Storage.Properties;
 using BellaVia.Storage.Utilities;
 using Common.Logging;

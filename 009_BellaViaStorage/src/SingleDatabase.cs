@@ -532,7 +532,7 @@ namespace BellaVia.Storage
             m_ObjectList.Clear();
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidA, guidA));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
-            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameBlobResource, blobResType));
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameBlobResource, blobResType.Value));
 
             var found = 1L == m_DatabaseCommon.GetFirstValueFor(ref numFound, DatabaseStrings.CountBlobsForBlobResourceAndObjectGuidStatement, m_ObjectList);
 
@@ -574,7 +574,7 @@ namespace BellaVia.Storage
             m_GuidHelper.GuidToInt(out guidA, out guidB, sandboxGuid);
 
             m_ObjectList.Clear();
-            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameObjectResource, resType));
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameObjectResource, resType.Value));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidA, guidA));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
 
@@ -591,7 +591,7 @@ namespace BellaVia.Storage
             m_GuidHelper.GuidToInt(out guidA, out guidB, sandboxGuid);
 
             m_ObjectList.Clear();
-            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameObjectResource, objResType));
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameObjectResource, objResType.Value));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidA, guidA));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
 
@@ -618,7 +618,7 @@ namespace BellaVia.Storage
             m_ObjectList.Clear();
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidA, guidA));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
-            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameBlobResource, blobResType));
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameBlobResource, blobResType.Value));
 
             long offset;
             long blobSize;

@@ -197,13 +197,13 @@ namespace BellaVia.Storage
                     else
                     {
                         // No result, stream not found.
-                        return StreamState.NonExistant;
+                        return StreamState.DoesNotExist;
                     }
                 }
             }
 
             // Return result.
-            return value ? StreamState.LockedReadOnly : StreamState.UnlockedReadWrite;
+            return value ? StreamState.IsLocked : StreamState.IsNotLocked;
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace BellaVia.Storage
                         // uint.MaxValue would wrap silently.
                         UInt32 streamID = (UInt32)(Int64)reader[0];
                         bool locked = (bool)reader[1];
-                        states.Add(streamID, locked ? StreamState.LockedReadOnly : StreamState.UnlockedReadWrite);
+                        states.Add(streamID, locked ? StreamState.IsLocked : StreamState.IsNotLocked);
                     }
                 }
             }
@@ -312,7 +312,7 @@ namespace BellaVia.Storage
                 // directly in the project directory.
                 streamFileName = Path.Combine(m_ProjectDir, streamFileName);
                 
-                if (!UnmanagedFileLoader.GetFileStreamNoThrow(ref fs, streamFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                if (!UnmanagedFileLoader.GetFileStreamNoThrow(out fs, streamFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     // Stream is already used, cannot be opened.
                     retval++;
@@ -459,7 +459,7 @@ namespace BellaVia.Storage
                 StreamState state = GetStreamState(streamID);
 
                 // If new state is the same as the current state... fail.
-                if (state == (toLock ? StreamState.LockedReadOnly : StreamState.UnlockedReadWrite))
+                if (state == (toLock ? StreamState.IsLocked : StreamState.IsNotLocked))
                 {
                     string err = string.Format(Resources.ResIDb_StreamAlreadyInDesiredState, this.m_ProjectGuid.ToString(), streamID, toLock);
                     m_Log.Error(err);
@@ -467,7 +467,7 @@ namespace BellaVia.Storage
                 }
 
                 // If stream does not exist... fail.
-                if (state == StreamState.NonExistant)
+                if (state == StreamState.DoesNotExist)
                 {
                     string err = string.Format(Resources.ResIDb_StreamDoesNotExist, this.m_ProjectGuid.ToString(), streamID);
                     m_Log.Error(err);
@@ -475,7 +475,7 @@ namespace BellaVia.Storage
                 }
 
                 // Toggle stream state.
-                if (state != StreamState.NonExistant)
+                if (state != StreamState.DoesNotExist)
                 {
                     m_ObjectList.Clear();
                     m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameLock, toLock));
