@@ -590,9 +590,33 @@ namespace BellaVia.Storage
       return m_srProjectLockHandling.Ref.IsReadOnly();
     }
 
+    /// <summary>
+    /// Shrinks the containers of each sandbox that holds blobs no object uses any more; a
+    /// read-only project is left as it is.
+    /// </summary>
     public void Shrink()
     {
-      throw new Exception("The method or operation is not implemented.");
+      if (IsReadOnly())
+      {
+        return;
+      }
+      m_srStreamMgr.Ref.RefreshListOfSingleDbs();
+      IDictionary<uint, ISingleDatabase> allSingleDbs = m_srStreamMgr.Ref.ListOfSingleDbs;
+      foreach (Guid sandboxGuid in GetSandboxes())
+      {
+        bool needed = false;
+        foreach (uint streamID in m_srStreamMgr.Ref.GetStreamStatesForSandbox(sandboxGuid).Keys)
+        {
+          needed |= allSingleDbs.ContainsKey(streamID) && allSingleDbs[streamID].CalculateSizeRemovableBlobs() > 0;
+        }
+        if (needed)
+        {
+          using (ISandbox sb = OpenSandbox(sandboxGuid, SandboxModeValue.Read))
+          {
+            sb.Shrink();
+          }
+        }
+      }
     }
 
 
@@ -1178,7 +1202,7 @@ namespace BellaVia.Storage
       // of querying tables that do not exist.
       if (m_CurrentDatabaseVersion > c_DatabaseVersion1)
       {
-        return m_ProjectDb.GetDeletedSandboxes(new DeleteSandboxInfoFactoryInternal());
+        return m_ProjectDb.GetDeletedSandboxes(new DeleteSandboxInfoFactory());
       }
       return new Dictionary<Guid, IDeleteSandboxInfo>();
     }

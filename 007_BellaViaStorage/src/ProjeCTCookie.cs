@@ -93,10 +93,8 @@ namespace BellaVia.Storage
         /// <param name="projectMetadataFactory">The factory creating the metadata from the cookie's stream.</param>
         /// <param name="projectGuid">The Guid of the project read from the cookie.</param>
 		/// <param name="metadata">Internal project cookie metadata.</param>
-        public static void ReadCookie(string fileName, IProjectMetadataFactory projectMetadataFactory, Guid projectGuid, IProjectMetadata metadata)
+        public static void ReadCookie(string fileName, IProjectMetadataFactory projectMetadataFactory, out Guid projectGuid, out IProjectMetadata metadata)
         {
-            // Both projectGuid and metadata are passed by value, so the values assigned to them
-            // below never reach the caller.
             if(null == projectMetadataFactory)
                 throw new ArgumentNullException("projectMetadataFactory");
 
