@@ -31,6 +31,7 @@ namespace BellaVia.Example
                     Console.WriteLine("project {0}", projectFactory.CreateTextualRepresentation(repository.RepositoryGuid, project.ProjectGuid, Guid.Empty));
                     RunStorage(project);
                 }
+                MethodSetExample.Run(workDir);
             }
             finally
             {

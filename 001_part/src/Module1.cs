@@ -1492,9 +1492,10 @@ internal partial class Module1
 			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
 			result = ((BellaVia.Storage.ISProject)gCHandle4.Target).OpenSandbox(sandboxGuid, BellaVia.Storage.SandboxModeValue.ReadOnly);
 			// A sandbox with no checkpoint is rejected as a corrupted root-folder header. The
-			// opened sandbox is then dropped without being disposed here.
+			// opened sandbox is disposed first.
 			if (!result.HasCheckpoint)
 			{
+				result.Dispose();
 				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_ROOTFOLDER_HEADER_CORRUPTED, "result not checkpointed");
 			}
 			nint p6 = new IntPtr(*(int*)((nint)e + 16));
@@ -2726,7 +2727,7 @@ internal partial class Module1
 	/// The byte vector sits at offset 8 of the heap binary. An empty or never-allocated buffer
 	/// yields null rather than a pointer to zero bytes.
 	/// </summary>
-	internal unsafe static byte* HeapBinaryData(BELLAVIA.BFL.GENERIC.OHeapBinary* e)
+	internal unsafe static byte* GetHeapBinaryData(BELLAVIA.BFL.GENERIC.OHeapBinary* e)
 	{
 		std.bq* ptr = (std.bq*)((nint)e + 8);
 		uint num = (uint)(*(int*)((nint)ptr + 4));

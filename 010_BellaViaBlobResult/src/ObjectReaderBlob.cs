@@ -1,3 +1,4 @@
+using System.IO;
 using BellaVia.Storage;
 
 namespace BellaVia.BlobResult
@@ -16,6 +17,13 @@ namespace BellaVia.BlobResult
         /// </summary>
         public byte[] Blob {
             get { return m_pBuffer; }
+        }
+
+        public virtual void Read(Stream readStream)
+        {
+            // The whole stream is read as one block into a new array.
+            m_pBuffer = new byte[readStream.Length];
+            readStream.Read(m_pBuffer, 0, m_pBuffer.Length);
         }
     }
 }

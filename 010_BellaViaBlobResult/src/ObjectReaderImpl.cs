@@ -1,3 +1,4 @@
+using System.IO;
 using BellaVia.Storage;
 using BELLAVIA.BFL.GENERIC;
 using BELLAVIA.BLOBRESULT;
@@ -15,6 +16,21 @@ namespace BellaVia.BlobResult
         unsafe public ObjectReaderImpl(BELLAVIA.BLOBRESULT.IObjectReader* objectReader)
         {
             m_ObjectReader = objectReader;
+        }
+
+        /// <summary>
+        /// Hands the native reader an input stream adapter around the stream; its Read is the
+        /// reader's second virtual function.
+        /// </summary>
+        public unsafe virtual void Read(Stream readStream)
+        {
+            CManagedIStreamAdapter adapter;
+            Module1.ConstructIStreamAdapter(&adapter, readStream);
+            try {
+                ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IObjectReader*, IBinaryBase*, void>)(*(int*)(*(int*)m_ObjectReader + 4)))(m_ObjectReader, (IBinaryBase*)&adapter);
+            } finally {
+                Module1.DestroyIStreamAdapter(&adapter);
+            }
         }
     }
 }

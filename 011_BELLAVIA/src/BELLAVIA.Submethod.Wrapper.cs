@@ -651,6 +651,9 @@ namespace BELLAVIA {
           this.UpdateMetaData();
           return m_Name;
         }
+        set {
+          this.Rename(value);
+        }
       }
       public System.Collections.ObjectModel.ReadOnlyCollection<System.String> Files {
         get {

@@ -1,0 +1,164 @@
+using System;
+using System.Runtime.InteropServices;
+
+using gs = global::System;
+
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Creates the result sandbox in the adapter's project. Each metadata entry's name is
+	/// registered as a metadata string and its value kept under that id; the metadata factory at
+	/// offset 8 makes the metadata and the data-source factory at offset 12 the data source. With
+	/// references the sandbox is a copy of the parent that refers to the parent's objects; without,
+	/// the parent is only its parent sandbox, and an empty parent Guid gives a root sandbox.
+	/// </summary>
+	internal unsafe static BellaVia.Storage.ISandbox aez(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.ax* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
+	{
+		nint p = new IntPtr(*(int*)((nint)e + 4));
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		BellaVia.Storage.ISProject project = (BellaVia.Storage.ISProject)gCHandle.Target;
+		gs.Collections.Generic.Dictionary<long, int> intEntries = new gs.Collections.Generic.Dictionary<long, int>();
+		gs.Collections.Generic.Dictionary<long, string> stringEntries = new gs.Collections.Generic.Dictionary<long, string>();
+		gs.Collections.Generic.Dictionary<long, double> doubleEntries = new gs.Collections.Generic.Dictionary<long, double>();
+		gs.Collections.Generic.Dictionary<long, byte[]> blobEntries = new gs.Collections.Generic.Dictionary<long, byte[]>();
+		uint num = ResultVectorSize(metaDataEntries);
+		for (uint num2 = 0u; num2 < num; num2++)
+		{
+			// Elements are 8-byte shared pointers from first on; the entry pointer is their first word.
+			BELLAVIA.BLOBRESULT.IMetaDataEntry* ptr = GetMetaDataEntry((boost.ay*)(*(int*)((nint)metaDataEntries + 4) + (int)num2 * 8));
+			int num3 = *(int*)ptr;
+			string text = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.aj*>)(*(int*)(num3 + 4)))(ptr));
+			long key = project.RegisterMetadataStrings(text, text);
+			switch (((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, BELLAVIA.BLOBRESULT.EMetaDataType>)(*(int*)(num3 + 8)))(ptr))
+			{
+			case BELLAVIA.BLOBRESULT.EMetaDataType.META_INT:
+				intEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, int>)(*(int*)(num3 + 12)))(ptr);
+				break;
+			case BELLAVIA.BLOBRESULT.EMetaDataType.META_DOUBLE:
+				doubleEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, double>)(*(int*)(num3 + 16)))(ptr);
+				break;
+			case BELLAVIA.BLOBRESULT.EMetaDataType.META_STRING:
+				stringEntries[key] = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.aj*>)(*(int*)(num3 + 20)))(ptr));
+				break;
+			case BELLAVIA.BLOBRESULT.EMetaDataType.META_BLOB:
+			{
+				std.bq* e2 = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.bq*>)(*(int*)(num3 + 24)))(ptr);
+				byte[] array = new byte[ByteVectorSize(e2)];
+				if (array.Length != 0)
+				{
+					Marshal.Copy(new IntPtr(*(int*)((nint)e2 + 4)), array, 0, array.Length);
+				}
+				blobEntries[key] = array;
+				break;
+			}
+			}
+		}
+		nint p2 = new IntPtr(*(int*)((nint)e + 8));
+		gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+		BellaVia.Data.IMetadata metadata = ((BellaVia.Data.IMetadataFactory)gCHandle2.Target).Create(intEntries, stringEntries, doubleEntries, blobEntries);
+		nint p3 = new IntPtr(*(int*)((nint)e + 12));
+		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+		gs.Reflection.AssemblyName name = typeof(Module1).Assembly.GetName();
+		BellaVia.Storage.IDataSource dataSource = ((BellaVia.Storage.IDataSourceFactory)gCHandle3.Target).Create(name.Name, name.Version.ToString(), gs.Environment.UserName, "", "", "");
+		BellaVia.Storage.ISandbox result;
+		if (withReferences)
+		{
+			result = project.CreateSandboxCopyOf(*parentGuid, metadata, dataSource);
+		}
+		else
+		{
+			gs.Collections.Generic.List<gs.Guid> list = new gs.Collections.Generic.List<gs.Guid>();
+			if (*parentGuid != gs.Guid.Empty)
+			{
+				list.Add(*parentGuid);
+			}
+			result = project.CreateSandbox(metadata, list, dataSource);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// The native Guid holds the 16 bytes of a GUID: Data1, Data2, Data3, then Data4[8].
+	/// </summary>
+	internal unsafe static gs.Guid alc(BELLAVIA.BFL.GENERIC.Guid* guid)
+	{
+		return new gs.Guid(*(int*)guid, *(short*)((nint)guid + 4), *(short*)((nint)guid + 6), *(byte*)((nint)guid + 8), *(byte*)((nint)guid + 9), *(byte*)((nint)guid + 10), *(byte*)((nint)guid + 11), *(byte*)((nint)guid + 12), *(byte*)((nint)guid + 13), *(byte*)((nint)guid + 14), *(byte*)((nint)guid + 15));
+	}
+
+	/// <summary>
+	/// A stream exception is recorded as the Bad state of the binary base at offset 4, where the
+	/// native writer finds it; the call then returns its default.
+	/// </summary>
+	internal unsafe static void ans(BellaVia.BlobResult.CManagedOStreamAdapter* e, gs.Exception ex)
+	{
+		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
+	}
+
+	/// <summary>
+	/// The input side's counterpart of ans: the native reader finds the Bad state and the call
+	/// returns its default or the count read so far.
+	/// </summary>
+	internal unsafe static void aof(BellaVia.BlobResult.CManagedIStreamAdapter* e, gs.Exception ex)
+	{
+		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
+	}
+
+	/// <summary>
+	/// Wraps the stream in a BufferedStream held at offset 8 over a fresh output binary base.
+	/// </summary>
+	internal unsafe static BellaVia.BlobResult.CManagedOStreamAdapter* ConstructOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* e, gs.IO.Stream s)
+	{
+		ConstructOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
+		*(int*)e = BellaVia.BlobResult.CManagedOStreamAdapter.vftable;
+		InitStreamHandle((ha*)((nint)e + 8), new gs.IO.BufferedStream(s));
+		return e;
+	}
+
+	/// <summary>
+	/// Like ConstructOStreamAdapter over an input binary base; the first byte is read at once into
+	/// the look-ahead at offset 12.
+	/// </summary>
+	internal unsafe static BellaVia.BlobResult.CManagedIStreamAdapter* ConstructIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* e, gs.IO.Stream s)
+	{
+		ConstructIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
+		*(int*)e = BellaVia.BlobResult.CManagedIStreamAdapter.vftable;
+		InitStreamHandle((ha*)((nint)e + 8), new gs.IO.BufferedStream(s));
+		*(int*)((nint)e + 12) = StreamTarget((ha*)((nint)e + 8)).ReadByte();
+		return e;
+	}
+
+	/// <summary>
+	/// Flushes what is still buffered to the caller's stream, which stays open, frees the stream
+	/// handle and runs the base destructor.
+	/// </summary>
+	internal unsafe static void anj(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	{
+		OStreamFlush(e);
+		FreeStreamHandle((ha*)((nint)e + 8));
+		DestroyOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e);
+	}
+
+	internal unsafe static void anv(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	{
+		FreeStreamHandle((ha*)((nint)e + 8));
+		DestroyIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e);
+	}
+
+	/// <summary>
+	/// The members are torn down in reverse order: the log, the data-source factory, the metadata
+	/// factory and the project. Each holder disposes what it owns, so the project is disposed here,
+	/// and then frees its handle.
+	/// </summary>
+	internal unsafe static void aet(BellaVia.BlobResult.CProjectAdapter* e)
+	{
+		ResetLog((msclr.br*)((nint)e + 16), null);
+		FreeLogHandle((ce*)((nint)e + 16));
+		ResetDataSourceFactory((msclr.fj*)((nint)e + 12), null);
+		FreeDataSourceFactoryRoot((fm*)((nint)e + 12));
+		ResetMetadataFactory((msclr.fi*)((nint)e + 8), null);
+		FreeMetadataFactoryRoot((fl*)((nint)e + 8));
+		ResetProject((msclr.fh*)((nint)e + 4), null);
+		FreeProjectRoot((fk*)((nint)e + 4));
+	}
+}
