@@ -30,6 +30,8 @@ namespace BellaVia.Example
                 {
                     Console.WriteLine("project {0}", projectFactory.CreateTextualRepresentation(repository.RepositoryGuid, project.ProjectGuid, Guid.Empty));
                     RunStorage(project);
+                    // The bridge's project adapter owns the project and disposes it in its teardown.
+                    BridgeExample.Run(project);
                 }
                 MethodSetExample.Run(workDir);
             }

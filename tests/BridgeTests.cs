@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BellaVia.BlobResult;
+using BellaVia.Data;
+using BellaVia.Storage;
+using Xunit;
+
+namespace BellaVia.Tests
+{
+    /// <summary>
+    /// The bridge as its native host uses it: the host lays out the adapters (read-only flag +0,
+    /// project +4, factories +8 and +12, log +16; stream +8, look-ahead +12) and calls Module1.
+    /// </summary>
+    public unsafe class BridgeTests : IDisposable
+    {
+        readonly string m_Dir = Path.Combine(Path.GetTempPath(), "bv-" + Guid.NewGuid().ToString("N"));
+        readonly SProject m_Project;
+        readonly IntPtr m_NoEntries = (IntPtr)Module1.InitResultVector((std.ax*)Module1.@new(16u));
+
+        public BridgeTests()
+        {
+            m_Project = new SProject(Guid.NewGuid(), m_Dir, Guid.NewGuid(), "p", new ProjectMetadata(), true, new MetadataFactory(), new GuidHelper());
+        }
+
+        public void Dispose()
+        {
+            Module1.delete((void*)m_NoEntries);
+            m_Project.Dispose();
+            try { Directory.Delete(m_Dir, true); } catch (IOException) { }
+        }
+
+        internal static CProjectAdapter* Adapter(ISProject project, bool readOnly)
+        {
+            CProjectAdapter* e = (CProjectAdapter*)Module1.@new(20u);
+            *(byte*)e = readOnly ? (byte)1 : (byte)0;
+            Module1.InitProjectHandle((msclr.fh*)((byte*)e + 4), project);
+            Module1.InitMetadataFactoryHandle((msclr.fi*)((byte*)e + 8), new MetadataFactory());
+            Module1.InitDataSourceFactoryHandle((msclr.fj*)((byte*)e + 12), new DataSourceFactory());
+            Module1.InitLogRoot((msclr.br*)((byte*)e + 16), Common.Logging.LogManager.GetLogger("bridge"));
+            return e;
+        }
+
+        static Stream Adapt(byte* e, Stream stream)
+        {
+            var buffered = new BufferedStream(stream);
+            Module1.InitStreamHandle((ha*)(e + 8), buffered);
+            return buffered;
+        }
+
+        [Fact]
+        public void ResultSandboxIsCreatedOpenedReadOnlyWithReferencesAndDeleted()
+        {
+            long id = m_Project.RegisterMetadataStrings("name", "Name");
+            CProjectAdapter* e = Adapter(m_Project, false);
+            Guid none = Guid.Empty, parent, child;
+            using (ISandbox sandbox = Module1.CreateSandbox(e, &none, (std.ax*)m_NoEntries))
+            {
+                parent = sandbox.SandboxGuid;
+                sandbox.CheckpointSandbox();
+            }
+            using (ISandbox sandbox = Module1.OpenSandboxReadOnly(e, (BELLAVIA.BFL.GENERIC.Guid*)&parent))
+            {
+                Assert.Equal(SandboxModeValue.Read, sandbox.Mode);
+            }
+            using (ISandbox sandbox = Module1.CreateSandboxWithReferences(e, &parent, (std.ax*)m_NoEntries))
+            {
+                child = sandbox.SandboxGuid;
+                Assert.Equal(new[] { parent }, sandbox.GetParentSandboxes());
+            }
+            Module1.DeleteSandbox(e, &child);
+            Assert.Equal(new[] { parent }, m_Project.GetSandboxes());
+            Assert.Equal("Name", Module1.GetAllMetadataStrings(e)[id].Value);
+            Module1.DeleteProjectAdapter(e);
+        }
+
+        [Fact]
+        public void BlobStreamsThroughTheOutputAndInputAdapters()
+        {
+            byte* o = stackalloc byte[12];
+            byte* i = stackalloc byte[16];
+            var target = new MemoryStream();
+            Adapt(o, target);
+            byte[] blob = { 1, 2, 3, 250 };
+            fixed (byte* src = blob) { Module1.OStreamWrite((CManagedOStreamAdapter*)o, src, 4u); }
+            Module1.OStreamFlush((CManagedOStreamAdapter*)o);
+            Module1.FreeStreamHandle((ha*)(o + 8));
+
+            Adapt(i, new MemoryStream(target.ToArray()));
+            long begin = 0;
+            Module1.IStreamSeek((CManagedIStreamAdapter*)i, &begin, SeekOrigin.Begin);
+            byte[] read = new byte[4];
+            fixed (byte* dst = read) { Assert.Equal(4u, Module1.IStreamRead((CManagedIStreamAdapter*)i, dst, 4u)); }
+            Assert.Equal(blob, read);
+            Assert.True(Module1.IStreamAtEnd((CManagedIStreamAdapter*)i));
+            Module1.FreeStreamHandle((ha*)(i + 8));
+        }
+
+        [Fact]
+        public void ByteArrayIsWrittenAndReadBackAsABlob()
+        {
+            var data = new BlobResourceType(ResourceTypeValue.Data);
+            byte[] blob = { 9, 8, 7, 6, 5 };
+            var reader = new ObjectReaderBlob();
+            using (ISandbox sandbox = m_Project.CreateSandbox(null, new Guid[0], new DataSourceFactory().Create("t", "1", "u", "o", "s", "l")))
+            {
+                Guid objectGuid = sandbox.AddObject(new ObjectResourceType((ResourceTypeValue)5),
+                    new[] { new KeyValuePair<BlobResourceType, IObjectWriter>(data, new ObjectWriterBlob(blob)) }, null, new GuidRelation[0]);
+                sandbox.GetBlob(reader, objectGuid, data);
+            }
+            Assert.Equal(blob, reader.Blob);
+        }
+
+        [Fact]
+        public void WithoutProjectNothingIsOpened()
+        {
+            CProjectAdapter* e = Adapter(null, false);
+            Guid guid = Guid.NewGuid();
+            Assert.Null(Module1.OpenSandboxReadOnly(e, (BELLAVIA.BFL.GENERIC.Guid*)&guid));
+            Module1.DeleteProjectAdapter(e);
+        }
+
+        [Fact]
+        public void ReadOnlyAdapterRefusesToCreateAndDelete()
+        {
+            IntPtr e = (IntPtr)Adapter(m_Project, true);
+            IntPtr none = (IntPtr)Module1.@new(16u);
+            *(Guid*)none = Guid.Empty;
+            var error = Assert.Throws<CBlobResultExceptionManaged>(() => { Module1.CreateSandbox((CProjectAdapter*)e, (Guid*)none, (std.ax*)m_NoEntries); });
+            Assert.Equal(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, error.ErrorCode);
+            Assert.Throws<CBlobResultExceptionManaged>(() => Module1.DeleteSandbox((CProjectAdapter*)e, (Guid*)none));
+            Assert.Empty(m_Project.GetSandboxes());
+            Module1.delete((void*)none);
+            Module1.DeleteProjectAdapter((CProjectAdapter*)e);
+        }
+
+        [Fact]
+        public void SandboxWithoutCheckpointIsRefusedOnReadOnlyOpen()
+        {
+            IntPtr e = (IntPtr)Adapter(m_Project, false);
+            IntPtr guid = (IntPtr)Module1.@new(16u);
+            *(Guid*)guid = Guid.Empty;
+            using (ISandbox sandbox = Module1.CreateSandbox((CProjectAdapter*)e, (Guid*)guid, (std.ax*)m_NoEntries)) { *(Guid*)guid = sandbox.SandboxGuid; }
+            var error = Assert.Throws<CBlobResultExceptionManaged>(() => { Module1.OpenSandboxReadOnly((CProjectAdapter*)e, (BELLAVIA.BFL.GENERIC.Guid*)guid); });
+            Assert.Equal(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_ROOTFOLDER_HEADER_CORRUPTED, error.ErrorCode);
+            Module1.delete((void*)guid);
+            Module1.DeleteProjectAdapter((CProjectAdapter*)e);
+        }
+
+        [Fact]
+        public void StreamErrorIsRecordedAsBadStateForTheNativeSide()
+        {
+            byte* o = stackalloc byte[12];
+            *(int*)(o + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good;
+            Adapt(o, new MemoryStream(new byte[4], false));
+            byte b = 1;
+            Module1.OStreamWrite((CManagedOStreamAdapter*)o, &b, 1u);
+            Assert.Equal((int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad, *(int*)(o + 4));
+            Module1.FreeStreamHandle((ha*)(o + 8));
+        }
+
+        [Fact]
+        public void LookAheadEndsAShortReadAndThenReadsNothing()
+        {
+            byte* i = stackalloc byte[16];
+            Adapt(i, new MemoryStream(new byte[] { 4, 5 }));
+            long begin = 0;
+            Module1.IStreamSeek((CManagedIStreamAdapter*)i, &begin, SeekOrigin.Begin);
+            byte* dst = stackalloc byte[8];
+            Assert.Equal(2u, Module1.IStreamRead((CManagedIStreamAdapter*)i, dst, 8u));
+            Assert.True(Module1.IStreamAtEnd((CManagedIStreamAdapter*)i));
+            Assert.Equal(0u, Module1.IStreamRead((CManagedIStreamAdapter*)i, dst, 8u));
+            Module1.FreeStreamHandle((ha*)(i + 8));
+        }
+    }
+}
