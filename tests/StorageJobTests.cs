@@ -5,7 +5,6 @@ using System.Linq;
 using BellaVia.Data;
 using BellaVia.Storage;
 using Xunit;
-using static BellaVia.Tests.StorageRoundTripTests;
 
 namespace BellaVia.Tests
 {
@@ -72,7 +71,9 @@ namespace BellaVia.Tests
                     new ProjectMetadataFactory(), out cookieGuid, out cookieMetadata);
                 Assert.Equal(projectGuid, cookieGuid);
                 Assert.Equal("me", cookieMetadata.StringEntries["owner"].Value);
+                int folders = Directory.GetDirectories(m_Repository.RepositoryDataPath).Length;
                 Assert.Throws<ArgumentException>(() => CreateProject());
+                Assert.Equal(folders, Directory.GetDirectories(m_Repository.RepositoryDataPath).Length);
 
                 Guid sandboxGuid;
                 using (var sandbox = project.CreateSandbox(null, new Guid[0], s_Source))
@@ -340,6 +341,54 @@ namespace BellaVia.Tests
                     Assert.Throws<InvalidDataException>(() => sandbox.Shrink());
                 }
             }
+        }
+
+        [Fact]
+        public void DamagedProjectDatabaseIsReportedAndReleased()
+        {
+            Guid projectGuid;
+            using (var project = CreateProject())
+            {
+                projectGuid = project.ProjectGuid;
+            }
+            string database = Path.Combine(m_Repository.RepositoryDataPath, projectGuid.ToString(), NamingConvention.ProjectFileName + NamingConvention.ExtensionIndex);
+            using (var file = File.OpenWrite(database))
+            {
+                file.Write(new byte[100], 0, 100);
+            }
+            Assert.ThrowsAny<Exception>(() => new SProjectFactory().OpenProject(m_Repository.RepositoryGuid, projectGuid));
+            // A reference left taken would throw from its finalizer and end the process.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        static IMetadata Meta(long id, string value)
+        {
+            return new Metadata(new Dictionary<long, int>(), new Dictionary<long, string> { { id, value } },
+                new Dictionary<long, double>(), new Dictionary<long, byte[]>());
+        }
+
+        static KeyValuePair<BlobResourceType, IObjectWriter> Pair(BlobResourceType type, string text)
+        {
+            return new KeyValuePair<BlobResourceType, IObjectWriter>(type, new TextBlob(text));
+        }
+
+        static string Read(ISandbox sandbox, Guid objectGuid, BlobResourceType type)
+        {
+            var reader = new TextBlob(null);
+            sandbox.GetBlob(reader, objectGuid, type);
+            return reader.Text;
+        }
+
+        /// <summary>
+        /// A blob of UTF-8 text.
+        /// </summary>
+        class TextBlob : IObjectReader, IObjectWriter
+        {
+            public string Text;
+            public TextBlob(string text) { Text = text; }
+            public void Write(Stream s) { var b = System.Text.Encoding.UTF8.GetBytes(Text); s.Write(b, 0, b.Length); }
+            public void Read(Stream s) { Text = new StreamReader(s).ReadToEnd(); }
         }
 
         static int IndexOf(byte[] haystack, byte[] needle)

@@ -13,15 +13,7 @@ public enum ResourceTypeValue : ushort {
     /// <summary>
     /// Object that stands for a sandbox.
     /// </summary>
-    Sandbox = 2,
-    /// <summary>
-    /// Object resource type of the stream header.
-    /// </summary>
-    StreamHeader = 53008,
-    /// <summary>
-    /// Object resource type of the session footer.
-    /// </summary>
-    SessionFooter = 53024
+    Sandbox = 2
 }
 
 /// <summary>

@@ -298,7 +298,7 @@ namespace BellaVia.Storage
       if (!m_ProjectDb.GetDataSourceIdForSandbox(out dataSourceId, sandboxGuid))
       {
         string s = String.Format(Properties.Resources.ResPrj_SandboxDoesNotExist,
-          m_ProjectGuid, sandboxGuid);
+          sandboxGuid, m_ProjectGuid);
         m_Log.Error(s);
         throw new InvalidOperationException(s);
       }
@@ -423,7 +423,7 @@ namespace BellaVia.Storage
       if (!m_ProjectDb.HasMetadataId(out id, permanentName))
       {
         string s = String.Format(Properties.Resources.ResPrj_MetadataNotRegistered,
-          m_ProjectGuid, permanentName);
+          permanentName, m_ProjectGuid);
         m_Log.Error(s);
         throw new ArgumentException(s);
       }
@@ -880,7 +880,7 @@ namespace BellaVia.Storage
         if (!m_ProjectDb.HasDataSource(out datasourceId, datasource))
         {
           string s = String.Format(Properties.Resources.ResPrj_InsertDatasourceFailed,
-            m_ProjectGuid, datasource.ProgramName, datasource.ProgramVersion);
+            datasource.ProgramName, datasource.ProgramVersion, m_ProjectGuid);
           m_Log.Error(s);
           throw new InvalidOperationException(s);
         }
@@ -1110,7 +1110,7 @@ namespace BellaVia.Storage
       if (!m_srSandboxProjectDb.Ref.SandboxHasCheckpoint(sandboxToDelete))
       {
         string s = String.Format(Properties.Resources.Culture, Properties.Resources.ResPrj_SandboxNoCheckPoint,
-          m_ProjectGuid, sandboxToDelete);
+          sandboxToDelete, m_ProjectGuid);
         Exception ex = new InvalidOperationException(s);
         ex.Data.Add(1, "no checkpoint");
         throw ex;
@@ -1215,7 +1215,7 @@ namespace BellaVia.Storage
         string s = String.Format(
           Properties.Resources.Culture, 
           Properties.Resources.ResPrj_SandboxAlreadyDeleted,
-          m_ProjectGuid, sandboxGuid);
+          sandboxGuid, m_ProjectGuid);
         m_Log.Error(s);
         Exception ex = new InvalidOperationException(s);
         ex.Data.Add(1, "already deleted");

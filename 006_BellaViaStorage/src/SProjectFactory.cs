@@ -98,18 +98,10 @@ namespace BellaVia.Storage
     {
       IRepositoryEntry entry = RepositoryManagementFactory.Create().GetRepositoryEntry(repositoryGuid);
       Guid projectGuid = Guid.NewGuid();
-      ISProject project = new SProject(repositoryGuid, entry.RepositoryDataPath, projectGuid,
+      // The cookie refuses a display name that exists; written first, a refusal leaves no project.
+      ProjectCookie.CreateCookie(projectDisplayName, entry.RepositoryUserPath, projectGuid, metadata, hierarchy);
+      return new SProject(repositoryGuid, entry.RepositoryDataPath, projectGuid,
         projectGuid.ToString(), metadata, true, new MetadataFactory(), new GuidHelper());
-      try
-      {
-        ProjectCookie.CreateCookie(projectDisplayName, entry.RepositoryUserPath, projectGuid, metadata, hierarchy);
-      }
-      catch
-      {
-        project.Dispose();
-        throw;
-      }
-      return project;
     }
   }
 

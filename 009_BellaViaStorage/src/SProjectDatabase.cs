@@ -63,9 +63,18 @@ namespace BellaVia.Storage
             // database stays open while this instance is alive.
             m_srDatabaseCommon.AddRef();
             // When opening an existing store, the project guid is read right away, and the
-            // constructor throws unless exactly one project guid row exists. For a new store it
-            // stays Guid.Empty until InsertProjectGuid is called.
-            m_ProjectGuid = bOpenExisting ? GetProjectGuid() : Guid.Empty;
+            // constructor throws unless exactly one project guid row exists, releasing the
+            // reference it took first. For a new store it stays Guid.Empty until InsertProjectGuid
+            // is called.
+            try
+            {
+                m_ProjectGuid = bOpenExisting ? GetProjectGuid() : Guid.Empty;
+            }
+            catch
+            {
+                m_srDatabaseCommon.Release();
+                throw;
+            }
         }
 
         /// <summary>
@@ -788,7 +797,7 @@ namespace BellaVia.Storage
             // is thrown and no tip row is written.
             if (!guids.Contains(sandboxGuid))
             {
-                throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, Resources.ResIDb_NoSandboxForGuid, m_ProjectGuid, sandboxGuid));
+                throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, Resources.ResIDb_NoSandboxForGuid, sandboxGuid, m_ProjectGuid));
             }
             // Whether to update or insert depends on the current tip table contents. Because
             // GetAllTipSandboxes returns empty when the table is missing, that case always takes

@@ -415,13 +415,13 @@ namespace BellaVia.Storage
         private static string c_SelectSandboxesWithParents = "select [sandboxGuidA],[sandboxGuidB],[parentGuidA],[parentGuidB] from SandboxParents;";
         
         private static string c_SelectMetadatIdForPermanentName = "select [metadataId] from MetadataId where [permanentName]=@perm;";
+        private static string c_SelectSandboxesForMetadataString = "select si.[sandboxGuidA],si.[sandboxGuidB] from SandboxInfo si, MetaDataString ms, MetadataId mi where ms.[GuidA]=si.[sandboxGuidA] and ms.[GuidB]=si.[sandboxGuidB] and ms.[MetaDataId]=mi.[metadataId] and mi.[permanentName]=@perm and ms.[Value]=@val;";
         private static string c_SelectSandboxInfo = "select [sandboxType],[hasCheckpoint] from SandboxInfo where [sandboxGuidA]=@guidA and [sandboxGuidB]=@guidB;";
         /// <summary>
         /// Root sandboxes are the SandboxInfo rows that have no entry at all in SandboxParents. A
         /// sandbox with two parents appears in SandboxParents twice, but it is still excluded only
         /// once.
         /// </summary>
-        private static string c_SelectSandboxesForMetadataString = "select si.[sandboxGuidA],si.[sandboxGuidB] from SandboxInfo si, MetaDataString ms, MetadataId mi where ms.[GuidA]=si.[sandboxGuidA] and ms.[GuidB]=si.[sandboxGuidB] and ms.[MetaDataId]=mi.[metadataId] and mi.[permanentName]=@perm and ms.[Value]=@val;";
         private static string c_SelectRootSandboxes = "select [sandboxGuidA],[sandboxGuidB] from SandboxInfo si where NOT EXISTS (select * from SandboxParents sp where si.SandboxGuidA=sp.SandboxGuidA and si.SandboxGuidB=sp.SandboxGuidB);";
         private static string c_SelectParentsForSandbox = "select [parentGuidA],[parentGuidB] from SandboxParents where [sandboxGuidA]=@guidA and [sandboxGuidB]=@guidB;";
         private static string c_SelectSandboxChildren = "select [sandboxGuidA],[sandboxGuidB] from SandboxParents where [parentGuidA]=@guidA and [parentGuidB]=@guidB;";

@@ -220,7 +220,7 @@ namespace BellaVia.Storage
                     else
                     {
                         // No result.
-                        string err = string.Format(Resources.ResIDb_NoSandboxForGuid, this.m_ProjectGuid.ToString(), sandboxGuid.ToString());
+                        string err = string.Format(Resources.ResIDb_NoSandboxForGuid, sandboxGuid.ToString(), this.m_ProjectGuid.ToString());
                         m_Log.Error(err);
                         throw new InvalidOperationException(err);
                     }

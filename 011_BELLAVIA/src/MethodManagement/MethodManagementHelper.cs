@@ -74,7 +74,9 @@ namespace BELLAVIA.MethodManagement {
     public static unsafe IMethodSet OpenMethod(String path, String defaultName, String title, Boolean mustExist, MALDIMethodFilterType type, CWnd* parent) {
       String chosen = NativeMethodDialog.Show(parent, title, path, defaultName, type.ToString(), mustExist, p => {
         foreach (KeyValuePair<MALDIMethodFilterType, SubmethodType[]> filter in m_FilterTypes) {
-          if ((type & filter.Key) == filter.Key && MethodManagementHelper.Holds(p, filter.Value)) return true;
+          if ((type & filter.Key) == filter.Key && MethodManagementHelper.Holds(p, filter.Value)) {
+            return true;
+          }
         }
         return type == MALDIMethodFilterType.None;
       });

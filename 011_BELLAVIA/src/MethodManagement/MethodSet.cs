@@ -76,7 +76,9 @@ namespace BELLAVIA.MethodManagement {
         if (createFiles) {
           foreach (String file in fileNames) {
             try {
-              if (!File.Exists(System.IO.Path.Combine(m_Path, file))) File.WriteAllBytes(System.IO.Path.Combine(m_Path, file), new Byte[0]);
+              if (!File.Exists(System.IO.Path.Combine(m_Path, file))) {
+                File.WriteAllBytes(System.IO.Path.Combine(m_Path, file), new Byte[0]);
+              }
             }
             catch (Exception) {
               MethodManagementHelper.ThrowException(ErrorCode.SMERR_COULD_NOT_WRITE_FILE, m_Path);

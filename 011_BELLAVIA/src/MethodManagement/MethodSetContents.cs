@@ -40,7 +40,9 @@ namespace BELLAVIA.MethodManagement {
         contents.Sop = XmlConvert.ToBoolean(root.GetAttribute("sop"));
         foreach (XmlElement element in root.GetElementsByTagName("submethod")) {
           Entry entry = new Entry { Type = MethodManagementHelper.GetProgramType(element.GetAttribute("programID")), Name = element.GetAttribute("name"), Revision = XmlConvert.ToInt32(element.GetAttribute("revision")) };
-          foreach (XmlElement file in element.GetElementsByTagName("file")) entry.Files.Add(file.InnerText);
+          foreach (XmlElement file in element.GetElementsByTagName("file")) {
+            entry.Files.Add(file.InnerText);
+          }
           contents.Entries.Add(entry);
         }
       }
@@ -80,7 +82,9 @@ namespace BELLAVIA.MethodManagement {
         element.SetAttribute("programID", entry.Type.ToString());
         element.SetAttribute("name", entry.Name);
         element.SetAttribute("revision", XmlConvert.ToString(entry.Revision));
-        foreach (string file in entry.Files) element.AppendChild(document.CreateElement("file")).InnerText = file;
+        foreach (string file in entry.Files) {
+          element.AppendChild(document.CreateElement("file")).InnerText = file;
+        }
         root.AppendChild(element);
       }
       document.AppendChild(root);
