@@ -6,9 +6,9 @@ using BellaVia.Storage;
 
 namespace BellaVia.Example {
   /// <summary>
-  /// The native host's part of the bridge: it lays out the adapters in native memory as the
-  /// 32-bit caller did (project adapter: read-only flag +0, project +4, metadata factory +8,
-  /// data-source factory +12, log +16; stream adapters: state +4, stream +8, look-ahead +12) and
+  /// The native host's part of the bridge: it lays out the project adapter in native memory as
+  /// the 32-bit caller did (read-only flag +0, project +4, metadata factory +8, data-source
+  /// factory +12, log +16), builds the stream adapters through the module's constructors and
   /// calls the module. The adapter owns the project: its teardown disposes it.
   /// </summary>
   internal static unsafe class BridgeExample {
@@ -53,31 +53,27 @@ namespace BellaVia.Example {
         Console.WriteLine("read-only adapter refused: {0} ({1})", e.ErrorCode, e.Message);
       }
 
-      byte* output = stackalloc byte[12];
+      CManagedOStreamAdapter output;
       MemoryStream written = new MemoryStream();
-      Module1.InitStreamHandle((ha*)(output + 8), new BufferedStream(written));
+      Module1.ConstructOStreamAdapter(&output, written);
       byte[] blob = { 0x42, 0x56, 0x01, 0xFF };
       fixed (byte* src = blob) {
-        Module1.OStreamWrite((CManagedOStreamAdapter*)output, src, (uint)blob.Length);
+        Module1.OStreamWrite(&output, src, (uint)blob.Length);
       }
-      Module1.OStreamFlush((CManagedOStreamAdapter*)output);
-      Console.WriteLine("wrote {0} bytes through the output adapter, state {1}", written.Length, *(int*)(output + 4));
+      int state = *(int*)((byte*)&output + 4);
+      Module1.DestroyOStreamAdapter(&output);
+      Console.WriteLine("wrote {0} bytes through the output adapter, state {1}", written.Length, state);
 
-      byte* input = stackalloc byte[16];
-      Module1.InitStreamHandle((ha*)(input + 8), new BufferedStream(new MemoryStream(written.ToArray())));
-      long begin = 0;
-      Module1.IStreamSeek((CManagedIStreamAdapter*)input, &begin, SeekOrigin.Begin);
+      CManagedIStreamAdapter input;
+      Module1.ConstructIStreamAdapter(&input, new MemoryStream(written.ToArray()));
       byte[] read = new byte[blob.Length];
       uint count;
       fixed (byte* dst = read) {
-        count = Module1.IStreamRead((CManagedIStreamAdapter*)input, dst, (uint)read.Length);
+        count = Module1.IStreamRead(&input, dst, (uint)read.Length);
       }
-      Console.WriteLine("read {0} bytes back through the input adapter: {1}, at end {2}", count, BitConverter.ToString(read), Module1.IStreamAtEnd((CManagedIStreamAdapter*)input));
+      Console.WriteLine("read {0} bytes back through the input adapter: {1}, at end {2}", count, BitConverter.ToString(read), Module1.IStreamAtEnd(&input));
+      Module1.DestroyIStreamAdapter(&input);
 
-      // The stream adapters' base destructors are native code that is not here; the host frees
-      // their stream handles.
-      Module1.FreeStreamHandle((ha*)(output + 8));
-      Module1.FreeStreamHandle((ha*)(input + 8));
       Module1.DeleteProjectAdapter(adapter);
       Console.WriteLine("project adapter freed");
     }

@@ -9,8 +9,9 @@ using Xunit;
 namespace BellaVia.Tests
 {
     /// <summary>
-    /// The bridge as its native host uses it: the host lays out the adapters (read-only flag +0,
-    /// project +4, factories +8 and +12, log +16; stream +8, look-ahead +12) and calls Module1.
+    /// The bridge as its native host uses it: the host lays out the project adapter (read-only
+    /// flag +0, project +4, factories +8 and +12, log +16), has Module1 build the stream adapters
+    /// (state +4, look-ahead +12) and calls Module1.
     /// </summary>
     public unsafe class BridgeTests : IDisposable
     {
@@ -39,13 +40,6 @@ namespace BellaVia.Tests
             Module1.InitDataSourceFactoryHandle((msclr.fj*)((byte*)e + 12), new DataSourceFactory());
             Module1.InitLogRoot((msclr.br*)((byte*)e + 16), Common.Logging.LogManager.GetLogger("bridge"));
             return e;
-        }
-
-        static Stream Adapt(byte* e, Stream stream)
-        {
-            var buffered = new BufferedStream(stream);
-            Module1.InitStreamHandle((ha*)(e + 8), buffered);
-            return buffered;
         }
 
         [Fact]
@@ -77,23 +71,20 @@ namespace BellaVia.Tests
         [Fact]
         public void BlobStreamsThroughTheOutputAndInputAdapters()
         {
-            byte* o = stackalloc byte[12];
-            byte* i = stackalloc byte[16];
+            CManagedOStreamAdapter o;
+            CManagedIStreamAdapter i;
             var target = new MemoryStream();
-            Adapt(o, target);
+            Module1.ConstructOStreamAdapter(&o, target);
             byte[] blob = { 1, 2, 3, 250 };
-            fixed (byte* src = blob) { Module1.OStreamWrite((CManagedOStreamAdapter*)o, src, 4u); }
-            Module1.OStreamFlush((CManagedOStreamAdapter*)o);
-            Module1.FreeStreamHandle((ha*)(o + 8));
+            fixed (byte* src = blob) { Module1.OStreamWrite(&o, src, 4u); }
+            Module1.DestroyOStreamAdapter(&o);
 
-            Adapt(i, new MemoryStream(target.ToArray()));
-            long begin = 0;
-            Module1.IStreamSeek((CManagedIStreamAdapter*)i, &begin, SeekOrigin.Begin);
+            Module1.ConstructIStreamAdapter(&i, new MemoryStream(target.ToArray()));
             byte[] read = new byte[4];
-            fixed (byte* dst = read) { Assert.Equal(4u, Module1.IStreamRead((CManagedIStreamAdapter*)i, dst, 4u)); }
+            fixed (byte* dst = read) { Assert.Equal(4u, Module1.IStreamRead(&i, dst, 4u)); }
             Assert.Equal(blob, read);
-            Assert.True(Module1.IStreamAtEnd((CManagedIStreamAdapter*)i));
-            Module1.FreeStreamHandle((ha*)(i + 8));
+            Assert.True(Module1.IStreamAtEnd(&i));
+            Module1.DestroyIStreamAdapter(&i);
         }
 
         [Fact]
@@ -109,6 +100,22 @@ namespace BellaVia.Tests
                 sandbox.GetBlob(reader, objectGuid, data);
             }
             Assert.Equal(blob, reader.Blob);
+        }
+
+        [Fact]
+        public void ByteArrayIsReadWholeFromAStreamOfShortReads()
+        {
+            byte[] blob = new byte[10000];
+            new Random(3).NextBytes(blob);
+            var reader = new ObjectReaderBlob();
+            reader.Read(new ShortReads(blob));
+            Assert.Equal(blob, reader.Blob);
+        }
+
+        sealed class ShortReads : MemoryStream
+        {
+            public ShortReads(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, Math.Min(count, 1000)); }
         }
 
         [Fact]
@@ -150,27 +157,40 @@ namespace BellaVia.Tests
         [Fact]
         public void StreamErrorIsRecordedAsBadStateForTheNativeSide()
         {
-            byte* o = stackalloc byte[12];
-            *(int*)(o + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good;
-            Adapt(o, new MemoryStream(new byte[4], false));
+            CManagedOStreamAdapter o;
+            Module1.ConstructOStreamAdapter(&o, new MemoryStream(new byte[4], false));
+            Assert.Equal((int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, *(int*)((byte*)&o + 4));
             byte b = 1;
-            Module1.OStreamWrite((CManagedOStreamAdapter*)o, &b, 1u);
-            Assert.Equal((int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad, *(int*)(o + 4));
-            Module1.FreeStreamHandle((ha*)(o + 8));
+            Module1.OStreamWrite(&o, &b, 1u);
+            Assert.Equal((int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad, *(int*)((byte*)&o + 4));
+            Module1.DestroyOStreamAdapter(&o);
         }
 
         [Fact]
         public void LookAheadEndsAShortReadAndThenReadsNothing()
         {
-            byte* i = stackalloc byte[16];
-            Adapt(i, new MemoryStream(new byte[] { 4, 5 }));
-            long begin = 0;
-            Module1.IStreamSeek((CManagedIStreamAdapter*)i, &begin, SeekOrigin.Begin);
+            CManagedIStreamAdapter i;
+            Module1.ConstructIStreamAdapter(&i, new MemoryStream(new byte[] { 4, 5 }));
             byte* dst = stackalloc byte[8];
-            Assert.Equal(2u, Module1.IStreamRead((CManagedIStreamAdapter*)i, dst, 8u));
-            Assert.True(Module1.IStreamAtEnd((CManagedIStreamAdapter*)i));
-            Assert.Equal(0u, Module1.IStreamRead((CManagedIStreamAdapter*)i, dst, 8u));
-            Module1.FreeStreamHandle((ha*)(i + 8));
+            Assert.Equal(2u, Module1.IStreamRead(&i, dst, 8u));
+            Assert.True(Module1.IStreamAtEnd(&i));
+            Assert.Equal(0u, Module1.IStreamRead(&i, dst, 8u));
+            Module1.DestroyIStreamAdapter(&i);
+        }
+
+        [Fact]
+        public void EmptyReadCopiesNothingAndPositionAtEndIsTheStreams()
+        {
+            CManagedIStreamAdapter i;
+            Module1.ConstructIStreamAdapter(&i, new MemoryStream(new byte[] { 4, 5, 6 }));
+            byte* dst = stackalloc byte[4];
+            dst[0] = 0;
+            Assert.Equal(0u, Module1.IStreamRead(&i, dst, 0u));
+            Assert.Equal(0, dst[0]);
+            Assert.Equal(0L, Module1.IStreamPosition(&i));
+            Assert.Equal(3u, Module1.IStreamRead(&i, dst, 4u));
+            Assert.Equal(3L, Module1.IStreamPosition(&i));
+            Module1.DestroyIStreamAdapter(&i);
         }
     }
 }

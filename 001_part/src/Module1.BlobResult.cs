@@ -104,6 +104,79 @@ internal partial class Module1
 		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
 	}
 
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void OStreamVoidEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe delegate bool OStreamBoolEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate long OStreamLongEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void OStreamSetLengthEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e, long* length);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void OStreamSeekEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e, long* position, gs.IO.SeekOrigin origin);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void OStreamWriteEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e, byte* src, uint length);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void IStreamVoidEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal unsafe delegate bool IStreamBoolEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate long IStreamLongEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void IStreamSeekEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e, long* position, gs.IO.SeekOrigin origin);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate uint IStreamReadEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e, byte* dst, uint length);
+
+	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
+	internal unsafe delegate void IStreamSkipEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e, uint length);
+
+	/// <summary>
+	/// The output adapter's vtable: its destructor and stream functions in OBinaryBase's slot order.
+	/// </summary>
+	internal unsafe static int OStreamAdapterVtable()
+	{
+		return BuildVtable(new OStreamVoidEntry(DestroyOStreamAdapter), new OStreamBoolEntry(OStreamCanSeek),
+			new OStreamLongEntry(OStreamLength), new OStreamLongEntry(OStreamPosition), new OStreamSetLengthEntry(OStreamSetLength),
+			new OStreamVoidEntry(OStreamFlush), new OStreamSeekEntry(OStreamSeek), new OStreamWriteEntry(OStreamWrite));
+	}
+
+	/// <summary>
+	/// The input adapter's vtable: its destructor and stream functions in IBinaryBase's slot order.
+	/// </summary>
+	internal unsafe static int IStreamAdapterVtable()
+	{
+		return BuildVtable(new IStreamVoidEntry(DestroyIStreamAdapter), new IStreamBoolEntry(IStreamCanSeek),
+			new IStreamLongEntry(IStreamLength), new IStreamLongEntry(IStreamPosition), new IStreamSeekEntry(IStreamSeek),
+			new IStreamReadEntry(IStreamRead), new IStreamSkipEntry(IStreamSkip), new IStreamBoolEntry(IStreamAtEnd));
+	}
+
+	/// <summary>
+	/// Lays the entry points out as 4-byte slots in native memory that stays for the process's
+	/// life; a handle keeps their delegates alive as long.
+	/// </summary>
+	internal unsafe static int BuildVtable(params gs.Delegate[] slots)
+	{
+		GCHandle.Alloc(slots);
+		int* table = (int*)Marshal.AllocHGlobal(slots.Length * 4);
+		for (int i = 0; i < slots.Length; i++)
+		{
+			table[i] = (int)Marshal.GetFunctionPointerForDelegate(slots[i]).ToPointer();
+		}
+		return (int)table;
+	}
+
 	/// <summary>
 	/// Wraps the stream in a BufferedStream held at offset 8 over a fresh output binary base.
 	/// </summary>

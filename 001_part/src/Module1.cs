@@ -210,30 +210,6 @@ internal partial class Module1
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BELLAVIA.BFL.GENERIC.OBinaryBase* ConstructOBinaryBase(BELLAVIA.BFL.GENERIC.OBinaryBase* p0, BELLAVIA.BFL.GENERIC.BinaryBase.StateType p1, int p2);
-
-	[SuppressUnmanagedCodeSecurity]
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BELLAVIA.BFL.GENERIC.OBinaryBase* ConstructOBinaryBase(BELLAVIA.BFL.GENERIC.OBinaryBase* p0, int p1);
-
-	[SuppressUnmanagedCodeSecurity]
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern void DestroyOBinaryBase(BELLAVIA.BFL.GENERIC.OBinaryBase* p0);
-
-	[SuppressUnmanagedCodeSecurity]
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BELLAVIA.BFL.GENERIC.IBinaryBase* ConstructIBinaryBase(BELLAVIA.BFL.GENERIC.IBinaryBase* p0, BELLAVIA.BFL.GENERIC.BinaryBase.StateType p1, int p2);
-
-	[SuppressUnmanagedCodeSecurity]
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BELLAVIA.BFL.GENERIC.IBinaryBase* ConstructIBinaryBase(BELLAVIA.BFL.GENERIC.IBinaryBase* p0, int p1);
-
-	[SuppressUnmanagedCodeSecurity]
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern void DestroyIBinaryBase(BELLAVIA.BFL.GENERIC.IBinaryBase* p0);
-
-	[SuppressUnmanagedCodeSecurity]
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public unsafe static extern BELLAVIA.BFL.GENERIC.BinaryBase* ConstructBinaryBase(BELLAVIA.BFL.GENERIC.BinaryBase* p0);
 
 	[SuppressUnmanagedCodeSecurity]
@@ -2940,10 +2916,10 @@ internal partial class Module1
 		long result = 0L;
 		try
 		{
-			// The underlying stream is always one byte ahead because of the look-ahead at offset
+			// The underlying stream is one byte ahead while a look-ahead byte is pending at offset
 			// 12, so the logical position is the stream position minus one. Stream position 10 is
-			// reported as 9.
-			result = StreamTarget((ha*)((nint)e + 8)).Position - 1L;
+			// reported as 9. At the end (-1 there) the stream position is the logical one.
+			result = StreamTarget((ha*)((nint)e + 8)).Position - ((-1 == *(int*)((nint)e + 12)) ? 0L : 1L);
 		}
 		catch (gs.Exception e2)
 		{
@@ -2979,9 +2955,9 @@ internal partial class Module1
 	internal unsafe static uint IStreamRead(BellaVia.BlobResult.CManagedIStreamAdapter* e, byte* dst, uint length)
 	{
 		uint num = 0u;
-		// When the look-ahead is already -1, nothing is copied and 0 is returned. Callers should
-		// treat 0 as end of data.
-		bool flag = -1 == *(int*)((nint)e + 12);
+		// When the look-ahead is already -1, or the length is 0, nothing is copied and 0 is
+		// returned. Callers should treat 0 as end of data.
+		bool flag = -1 == *(int*)((nint)e + 12) || length == 0u;
 		uint result;
 		if (flag)
 		{
@@ -2989,8 +2965,7 @@ internal partial class Module1
 		}
 		else
 		{
-			// The count starts at 1 because the pending byte is written to dst before the loop. A
-			// length of 0 still writes that one byte and reports 1.
+			// The count starts at 1 because the pending byte is written to dst before the loop.
 			num = 1u;
 			try
 			{

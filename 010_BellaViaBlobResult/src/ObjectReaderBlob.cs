@@ -21,9 +21,13 @@ namespace BellaVia.BlobResult
 
         public virtual void Read(Stream readStream)
         {
-            // The whole stream is read as one block into a new array.
+            // The whole stream is read into a new array, one Read after another until it ends.
             m_pBuffer = new byte[readStream.Length];
-            readStream.Read(m_pBuffer, 0, m_pBuffer.Length);
+            int offset = 0, count;
+            while (offset < m_pBuffer.Length && (count = readStream.Read(m_pBuffer, offset, m_pBuffer.Length - offset)) > 0)
+            {
+                offset += count;
+            }
         }
     }
 }

@@ -79,8 +79,8 @@ namespace BellaVia.BlobResult
 	[NativeCppClass]
 	internal struct CManagedOStreamAdapter
 	{
-		/// <summary>Address of the class's vtable in the native image (0: no native image here).</summary>
-		internal static int vftable;
+		/// <summary>Address of the class's vtable: the module's own table of entry points.</summary>
+		internal static int vftable = Module1.OStreamAdapterVtable();
 	}
 
 	/// <summary>
@@ -91,8 +91,8 @@ namespace BellaVia.BlobResult
 	[NativeCppClass]
 	internal struct CManagedIStreamAdapter
 	{
-		/// <summary>Address of the class's vtable in the native image (0: no native image here).</summary>
-		internal static int vftable;
+		/// <summary>Address of the class's vtable: the module's own table of entry points.</summary>
+		internal static int vftable = Module1.IStreamAdapterVtable();
 	}
 
 	/// <summary>CResultDescriptionImpl: vtable, project and result Guid, metadata entry vector.</summary>
