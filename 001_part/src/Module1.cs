@@ -2918,8 +2918,8 @@ internal partial class Module1
 		{
 			// The underlying stream is one byte ahead while a look-ahead byte is pending at offset
 			// 12, so the logical position is the stream position minus one. Stream position 10 is
-			// reported as 9. At the end (-1 there) the stream position is the logical one.
-			result = StreamTarget((ha*)((nint)e + 8)).Position - ((-1 == *(int*)((nint)e + 12)) ? 0L : 1L);
+			// reported as 9. At the end the stream position is the logical one.
+			result = StreamTarget((ha*)((nint)e + 8)).Position - (IStreamAtEnd(e) ? 0L : 1L);
 		}
 		catch (gs.Exception e2)
 		{
