@@ -155,6 +155,14 @@ namespace BellaVia.Tests
         }
 
         [Fact]
+        public void ValueHandleReadsBackTheStoredValue()
+        {
+            b.hr handle;
+            Module1.InitValueHandle(&handle, 42);
+            Assert.Equal((object)42, Module1.GetValueHandle(&handle));
+        }
+
+        [Fact]
         public void StreamErrorIsRecordedAsBadStateForTheNativeSide()
         {
             CManagedOStreamAdapter o;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using BellaVia.Data;
 using BellaVia.Storage;
 using Xunit;
@@ -239,6 +241,11 @@ namespace BellaVia.Tests
                     sandbox.AddObject(s_Obj, new TextBlob("kept"), null, new GuidRelation[0]);
                     sandbox.CheckpointSandbox();
                 }
+                string plainContainer = Path.Combine(m_Repository.RepositoryDataPath, project.ProjectGuid.ToString(), NamingConvention.GetStreamContainerName(project.ProjectGuid, 1));
+                using (new FileStream(plainContainer, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    Assert.Throws<InvalidOperationException>(() => project.DeleteSandbox(plain));
+                }
                 project.DeleteSandbox(plain);
                 Assert.DoesNotContain(plain, project.GetSandboxes());
 
@@ -291,12 +298,14 @@ namespace BellaVia.Tests
                 {
                     sandboxGuid = sandbox.SandboxGuid;
                     var big = sandbox.AddObject(s_Obj, new TextBlob(new string('x', 100000)), null, new GuidRelation[0]);
-                    sandbox.AddObject(s_Obj, new TextBlob("small"), null, new GuidRelation[0]);
+                    var small = sandbox.AddObject(s_Obj, new[] { Pair(s_Data, "small"), Pair(new BlobResourceType((ResourceTypeValue)9), "note") }, null, new GuidRelation[0]);
                     sandbox.RemoveObject(big);
                     container = Directory.GetFiles(Path.Combine(m_Repository.RepositoryDataPath, project.ProjectGuid.ToString()), "*.mcf").Single();
                     long before = new FileInfo(container).Length;
                     sandbox.Shrink();
                     Assert.True(new FileInfo(container).Length < before);
+                    Assert.Equal("small", Read(sandbox, small, s_Data));
+                    Assert.Equal("note", Read(sandbox, small, new BlobResourceType((ResourceTypeValue)9)));
                     var again = sandbox.AddObject(s_Obj, new TextBlob(new string('y', 100000)), null, new GuidRelation[0]);
                     sandbox.RemoveObject(again);
                     sandbox.CheckpointSandbox();
@@ -307,6 +316,54 @@ namespace BellaVia.Tests
                 using (var sandbox = project.OpenSandbox(sandboxGuid, SandboxModeValue.Read))
                 {
                     Assert.Equal(1u, sandbox.GetNumberOfObjects(s_Obj));
+                }
+
+                // A container of two sessions with nothing to drop comes out of a shrink as it was.
+                using (var sandbox = project.CreateSandbox(null, new Guid[0], s_Source))
+                {
+                    sandboxGuid = sandbox.SandboxGuid;
+                    sandbox.AddObject(s_Obj, new TextBlob("one"), null, new GuidRelation[0]);
+                }
+                using (var sandbox = project.OpenSandbox(sandboxGuid, SandboxModeValue.ReadWriteAccess))
+                {
+                    sandbox.AddObject(s_Obj, new TextBlob("two"), null, new GuidRelation[0]);
+                }
+                string twoSessions = Directory.GetFiles(Path.GetDirectoryName(container), "*.mcf").Single(f => f != container);
+                byte[] written = File.ReadAllBytes(twoSessions);
+                using (var sandbox = project.OpenSandbox(sandboxGuid, SandboxModeValue.Read))
+                {
+                    sandbox.Shrink();
+                }
+                Assert.Equal(written, File.ReadAllBytes(twoSessions));
+            }
+        }
+
+        [Fact]
+        public void FailedShrinkFreesTheProjectAndKeepsTheWriter()
+        {
+            using (var project = CreateProject())
+            {
+                Guid sandboxGuid, late;
+                using (var sandbox = project.CreateSandbox(null, new Guid[0], s_Source))
+                {
+                    sandboxGuid = sandbox.SandboxGuid;
+                    sandbox.AddObject(s_Obj, new TextBlob("payload to damage"), null, new GuidRelation[0]);
+                }
+                string container = Directory.GetFiles(Path.Combine(m_Repository.RepositoryDataPath, project.ProjectGuid.ToString()), "*.mcf").Single();
+                byte[] bytes = File.ReadAllBytes(container);
+                bytes[IndexOf(bytes, System.Text.Encoding.UTF8.GetBytes("payload"))] ^= 0xFF;
+                File.WriteAllBytes(container, bytes);
+                using (var sandbox = project.OpenSandbox(sandboxGuid, SandboxModeValue.ReadWriteAccess))
+                {
+                    Assert.Throws<InvalidDataException>(() => sandbox.Shrink());
+                    using (new SProjectFactory().OpenProject(m_Repository.RepositoryGuid, project.ProjectGuid))
+                    {
+                    }
+                    late = sandbox.AddObject(s_Obj, new TextBlob("late"), null, new GuidRelation[0]);
+                }
+                using (var sandbox = project.OpenSandbox(sandboxGuid, SandboxModeValue.Read))
+                {
+                    Assert.Equal("late", Read(sandbox, late, s_Data));
                 }
             }
         }
@@ -357,9 +414,33 @@ namespace BellaVia.Tests
                 file.Write(new byte[100], 0, 100);
             }
             Assert.ThrowsAny<Exception>(() => new SProjectFactory().OpenProject(m_Repository.RepositoryGuid, projectGuid));
-            // A reference left taken would throw from its finalizer and end the process.
+            Assert.DoesNotContain(database, OpenFiles());
+            // A reference left taken is reported from its finalizer, which must not end the process.
+            LeaveAReferenceTaken();
             GC.Collect();
             GC.WaitForPendingFinalizers();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void LeaveAReferenceTaken()
+        {
+            new SharedDisposeReference<MemoryStream>(new MemoryStream());
+        }
+
+        [DllImport("libc")]
+        static extern int readlink(string path, byte[] buffer, int size);
+
+        /// <summary>
+        /// The files this process holds open.
+        /// </summary>
+        static IEnumerable<string> OpenFiles()
+        {
+            var buffer = new byte[4096];
+            foreach (var fd in Directory.GetFiles("/proc/self/fd"))
+            {
+                int length = readlink(fd, buffer, buffer.Length);
+                if (length > 0) yield return System.Text.Encoding.UTF8.GetString(buffer, 0, length);
+            }
         }
 
         static IMetadata Meta(long id, string value)

@@ -3520,7 +3520,7 @@ internal partial class Module1
 		if (p != 0u)
 		{
 			nint p2 = new IntPtr(p);
-			result = (gs.ValueType)gs.Runtime.InteropServices.GCHandle.FromIntPtr(p2);
+			result = (gs.ValueType)gs.Runtime.InteropServices.GCHandle.FromIntPtr(p2).Target;
 		}
 		else
 		{

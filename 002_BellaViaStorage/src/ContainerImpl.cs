@@ -198,80 +198,94 @@ namespace BellaVia.Storage
             { throw new InvalidOperationException(string.Format(Container.Properties.Resources.ResContainer_TransactionOnShrink, m_SandboxGuid)); }
 
             // The project stays locked until every stream has been shrunk; if a stream fails, the
-            // exception leaves the project locked.
+            // finally still frees the project lock.
             m_ImplConfig.ProjectLockHandling.LockProject();
-            uint streamID = UInt32.MaxValue;
-            // free up currently open stream (if in read/write mode)
-            if (null != m_ContainerStreamRW)
+            try
             {
-                // The own read/write stream is closed and unlocked first so that its state is no
-                // longer ReadWrite in the check below and it is shrunk like the others.
-                streamID = m_ContainerStreamRW.StreamID;
-                m_ContainerStreamRW.Dispose();
-                m_ImplConfig.StreamMgr.UnlockStream(streamID);
-                m_DicIdContainerStream.Remove(streamID);
+                uint streamID = UInt32.MaxValue;
+                // free up currently open stream (if in read/write mode)
+                if (null != m_ContainerStreamRW)
+                {
+                    // The own read/write stream is closed and unlocked first so that its state is no
+                    // longer ReadWrite in the check below and it is shrunk like the others.
+                    streamID = m_ContainerStreamRW.StreamID;
+                    m_ContainerStreamRW.Dispose();
+                    m_ImplConfig.StreamMgr.UnlockStream(streamID);
+                    m_DicIdContainerStream.Remove(streamID);
+                }
+
+                Dictionary<uint, StreamState> streamStateDictionary = m_ImplConfig.StreamMgr.GetStreamStatesForSandbox(m_SandboxGuid);
+
+                // shrink all single databases for the given sandbox
+                foreach(var streamStatePair in streamStateDictionary)
+                {
+                    // No shrink of the sandbox is allowed at the moment if one of the streams is currently used
+                    if (StreamState.IsLocked == streamStatePair.Value)
+                    { throw new InvalidOperationException(string.Format(Container.Properties.Resources.ResContainer_InvalidStreamState, streamStatePair.Key)); }
+
+                    m_Log.Info(string.Format(Container.Properties.Resources.ResContainer_Shrink, streamStatePair.Key));
+
+                    ContainerStream containerStreamRW = null;
+                    Stream journalStream = null;
+                    try
+                    {
+                        // open read/write access to the stream
+                        containerStreamRW = GetContainerStreamR(streamStatePair.Key);
+
+                        containerStreamRW.StartTransaction();
+
+                        // create stream for new container file
+                        var hashStreamFactory = m_ImplConfig.HashStreamFactoryFactory.Create(containerStreamRW.GuidChecksum);
+                        journalStream = m_ImplConfig.ContainerStreamFactory.CreateJournalWriteStream(streamStatePair.Key);
+
+                        // all checksum writes go to nowhere, checksum is written to header last
+                        var outputHashStream = hashStreamFactory.Create(journalStream);
+                        var hashRangeStreamForWriter = m_ImplConfig.HashRangeStreamFactory.Create(outputHashStream);
+                        var hasableBinaryWriter = new HashableBinaryWriter(hashRangeStreamForWriter);
+                        var nullHashableStream = hashStreamFactory.Create(Stream.Null);
+
+                        // Checksum updates for the copied data go to a null hash stream; only the blob
+                        // data is hashed through the writer.
+                        containerStreamRW.TransferBlobData(hasableBinaryWriter, nullHashableStream);
+
+                        containerStreamRW.CommitTransaction();
+
+                        // Close inputstream (close underlying I/O)
+                        containerStreamRW.Dispose();
+                        // Close output stream
+                        hasableBinaryWriter.Close();
+
+                        m_ImplConfig.ContainerStreamFactory.CommitJournalWriteStream(streamStatePair.Key);
+
+                        containerStreamRW.ShrinkSingleDatabase();
+                    }
+                    catch(Exception ex)
+                    {
+                        m_Log.Fatal(string.Format(Container.Properties.Resources.ResContainer_ShrinkFailed, streamStatePair.Key), ex);
+                        // The index keeps its old offsets and the journal file is closed.
+                        if (null != containerStreamRW && containerStreamRW.HasTransaction)
+                        { containerStreamRW.RollbackTransaction(); }
+                        if (null != journalStream)
+                        { journalStream.Dispose(); }
+                        throw;
+                    }
+                }
             }
-
-            Dictionary<uint, StreamState> streamStateDictionary = m_ImplConfig.StreamMgr.GetStreamStatesForSandbox(m_SandboxGuid);
-
-            // shrink all single databases for the given sandbox
-            foreach(var streamStatePair in streamStateDictionary)
+            finally
             {
-                // No shrink of the sandbox is allowed at the moment if one of the streams is currently used
-                if (StreamState.IsLocked == streamStatePair.Value)
-                { throw new InvalidOperationException(string.Format(Container.Properties.Resources.ResContainer_InvalidStreamState, streamStatePair.Key)); }
+                // Cached stream objects are all invalid after a shrink, or may point at
+                // half-rewritten files after a failed one, so they are disposed and removed from
+                // the dictionary.
+                foreach(var pair in m_DicIdContainerStream)
+                { pair.Value.Dispose(); }
+                m_DicIdContainerStream.Clear();
+                // free up project lock, also when a stream could not be shrunk
+                m_ImplConfig.ProjectLockHandling.UnlockProject();
 
-                m_Log.Info(string.Format(Container.Properties.Resources.ResContainer_Shrink, streamStatePair.Key));
-
-                try
-                {
-                    // open read/write access to the stream
-                    var containerStreamRW = GetContainerStreamR(streamStatePair.Key);
-
-                    containerStreamRW.StartTransaction();
-
-                    // create stream for new container file
-                    var hashStreamFactory = m_ImplConfig.HashStreamFactoryFactory.Create(containerStreamRW.GuidChecksum);
-                    var journalStream = m_ImplConfig.ContainerStreamFactory.CreateJournalWriteStream(streamStatePair.Key);
-
-                    // all checksum writes go to nowhere, checksum is written to header last
-                    var outputHashStream = hashStreamFactory.Create(journalStream);
-                    var hashRangeStreamForWriter = m_ImplConfig.HashRangeStreamFactory.Create(outputHashStream);
-                    var hasableBinaryWriter = new HashableBinaryWriter(hashRangeStreamForWriter);
-                    var nullHashableStream = hashStreamFactory.Create(Stream.Null);
-
-                    // Checksum updates for the copied data go to a null hash stream; only the blob
-                    // data is hashed through the writer.
-                    containerStreamRW.TransferBlobData(hasableBinaryWriter, nullHashableStream);
-
-                    containerStreamRW.CommitTransaction();
-
-                    // Close inputstream (close underlying I/O)
-                    containerStreamRW.Dispose();
-                    // Close output stream
-                    hasableBinaryWriter.Close();
-
-                    m_ImplConfig.ContainerStreamFactory.CommitJournalWriteStream(streamStatePair.Key);
-
-                    containerStreamRW.ShrinkSingleDatabase();
-                }
-                catch(Exception ex)
-                {
-                    m_Log.Fatal(string.Format(Container.Properties.Resources.ResContainer_ShrinkFailed, streamStatePair.Key), ex);
-                    // Cached stream objects may point at half-rewritten files, so the cache is
-                    // dropped before rethrowing.
-                    m_DicIdContainerStream.Clear();
-                    throw;
-                }
+                // Reopen the read/write stream so the container is usable again after the shrink.
+                if (SandboxModeValue.ReadWriteAccess == m_Mode)
+                { InitRWStream(out m_ContainerStreamRW); }
             }
-            // container stream objects are all invalid after shrink so remove them from dictionary
-            m_DicIdContainerStream.Clear();
-            // free up stream lock, container was successfully shrunk at this point
-            m_ImplConfig.ProjectLockHandling.UnlockProject();
-
-            // Reopen the read/write stream so the container is usable again after the shrink.
-            if (SandboxModeValue.ReadWriteAccess == m_Mode)
-            { InitRWStream(out m_ContainerStreamRW); }
         }
 
         /// <summary>

@@ -471,9 +471,11 @@ namespace BellaVia.Storage
 					SessionFooter sFooter;
 					ReadSessionFooterHelper(ref localHeader, out readFooter, out sFooter, m_Reader, m_Header.ChecksumLength);
 					// The footer gets the hash of the journal entries since the previous footer,
-					// then hashing restarts for the next session; the process info is kept.
+					// then hashing restarts for the next session, seeded with this footer's
+					// checksums as on append; the process info is kept.
 					SessionFooter updatedSFooter = new SessionFooter(sFooter.DataSourceID, csWriteStream.StopHash(), sFooter.ProcessInfo);
 					csWriteStream.StartHash();
+					csWriteStream.Write(updatedSFooter.Checksum, 0, updatedSFooter.Checksum.Length);
 
 					doStreamObj = delegate(HashableBinaryWriter localWriter)
 					{

@@ -37,11 +37,11 @@ namespace BellaVia.Storage
 
         ~SharedDisposeReference()
         {
-            // Throwing from a finalizer runs on the finalizer thread; any reference not released
-            // before collection ends here.
+            // Any reference not released before collection is reported here. It is logged, not
+            // thrown: an exception on the finalizer thread would end the process.
             if (m_Counter > 0)
             {
-                throw new InvalidOperationException("AddRef/Release do not match for " + typeof(T).Name + " - " + m_Counter + " references left");
+                m_Log.Error("AddRef/Release do not match for " + typeof(T).Name + " - " + m_Counter + " references left");
             }
         }
 

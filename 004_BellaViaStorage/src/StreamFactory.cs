@@ -206,8 +206,8 @@ namespace BellaVia.Storage
         // drop off, will be handled in FileDiskSpaceManager (if there's an issue)
       }
 
-      // We found some valid disk info...
-      if (0 < numberOfBytesAvailable)
+      // We found some valid disk info, also a full disk...
+      if (0 <= numberOfBytesAvailable)
       {
         // Check that there's room for the file + padding
         if (numberOfBytesNeeded > numberOfBytesAvailable)
@@ -337,6 +337,10 @@ namespace BellaVia.Storage
         m_Log.Error(string.Format(Resources.ResIntF_ErrorCreateRWStream, sandboxGuid, streamID), ex);
 
         m_srStreamMgr.Ref.RollbackProjectDbTransaction();
+        if (null != fstreamReadWrite)
+        {
+          fstreamReadWrite.Dispose();
+        }
         throw;
       }
       return fstreamReadWrite;

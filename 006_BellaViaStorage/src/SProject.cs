@@ -515,9 +515,10 @@ namespace BellaVia.Storage
       }
       {
         {
-          Dictionary<string, FileStream> allFilesOfSandbox;
+          Dictionary<string, FileStream> allFilesOfSandbox = null;
           // The project stays locked for this whole block, and the finally releases it whether or
-          // not the files were deleted.
+          // not the files were deleted. On failure the catch closes the files still open and
+          // unlocks the streams, so the sandbox can be opened or deleted again.
           try
           {
             // open all files for exclusive read - we could not use any new 
@@ -547,6 +548,18 @@ namespace BellaVia.Storage
               kvPair.Value.Dispose();
               File.Delete(kvPair.Key);
             }
+          }
+          catch (Exception)
+          {
+            if (null != allFilesOfSandbox)
+            {
+              foreach (var kvPair in allFilesOfSandbox)
+              {
+                kvPair.Value.Dispose();
+              }
+            }
+            UnLockStreamsOfSandbox(streamsOfSandbox);
+            throw;
           }
           finally
           {
@@ -960,6 +973,15 @@ namespace BellaVia.Storage
             kvPair2.Value.Dispose();
           }
           allFilesOfSandbox.Clear();
+          // The one file of this stream that did open is released too.
+          if (fileStreamIndexOk)
+          {
+            fsStreamIndex.Dispose();
+          }
+          if (fileStreamContainerOk)
+          {
+            fsStreamContainer.Dispose();
+          }
 
           // Names the file that failed; when both fail, the index file is reported.
           string conflictingStreamFile = (fileStreamIndexOk ? filenameStreamContainer : filenameStreamIndex);

@@ -171,10 +171,8 @@ namespace BellaVia.Storage
         {
             Int32 dictMarker = reader.ReadInt32();
 
-            // The error message reports the project magic number as the expected value, not the
-            // dictionary marker.
             if (c_MagicNumberDictionary != dictMarker)
-                throw new InvalidDataException(string.Format(Resources.ResPrjMeta_CookieMismatch, dictMarker, c_MagicNumberProjectMetadata));
+                throw new InvalidDataException(string.Format(Resources.ResPrjMeta_CookieMismatch, dictMarker, c_MagicNumberDictionary));
 
 
             // A negative count skips the loop. A repeated key makes Add throw ArgumentException.
@@ -193,7 +191,7 @@ namespace BellaVia.Storage
             Int32 dictMarker = reader.ReadInt32();
 
             if (c_MagicNumberDictionary != dictMarker)
-                throw new InvalidDataException(string.Format(Resources.ResPrjMeta_CookieMismatch, dictMarker, c_MagicNumberProjectMetadata));
+                throw new InvalidDataException(string.Format(Resources.ResPrjMeta_CookieMismatch, dictMarker, c_MagicNumberDictionary));
 
 
 
@@ -212,7 +210,7 @@ namespace BellaVia.Storage
             Int32 dictMarker = reader.ReadInt32();
 
             if (c_MagicNumberDictionary != dictMarker)
-                throw new InvalidDataException(string.Format(Resources.ResPrjMeta_CookieMismatch, dictMarker, c_MagicNumberProjectMetadata));
+                throw new InvalidDataException(string.Format(Resources.ResPrjMeta_CookieMismatch, dictMarker, c_MagicNumberDictionary));
 
 
             Int32 count = reader.ReadInt32();

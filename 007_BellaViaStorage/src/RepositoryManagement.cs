@@ -190,11 +190,12 @@ namespace BellaVia.Storage
             File.Delete(fileNameFull);
 
             // CreateNew fails if the file shows up again between the delete and the open.
-            FileStream fs = new FileStream(fileNameFull, FileMode.CreateNew);
-            XmlSerializer ser = new XmlSerializer(typeof(RepositoryData));
-            ser.Serialize(fs, data);
-            // If Serialize throws, the stream is never closed and the old file is already gone.
-            fs.Close();
+            // If Serialize throws, the stream is still closed, but the old file is already gone.
+            using (FileStream fs = new FileStream(fileNameFull, FileMode.CreateNew))
+            {
+                XmlSerializer ser = new XmlSerializer(typeof(RepositoryData));
+                ser.Serialize(fs, data);
+            }
         }
 
         /// <summary>
@@ -211,10 +212,11 @@ namespace BellaVia.Storage
             File.Delete(fileNameFull);
 
             // The directory must already exist; unlike SaveConfig, this method does not create it.
-            FileStream fs = new FileStream(fileNameFull, FileMode.CreateNew);
-            XmlSerializer ser = new XmlSerializer(typeof(RepositoryEntry));
-            ser.Serialize(fs, entry);
-            fs.Close();
+            using (FileStream fs = new FileStream(fileNameFull, FileMode.CreateNew))
+            {
+                XmlSerializer ser = new XmlSerializer(typeof(RepositoryEntry));
+                ser.Serialize(fs, entry);
+            }
         }
 
         /// <summary>
@@ -229,11 +231,12 @@ namespace BellaVia.Storage
             // When the file is missing, entry keeps the value it had when passed in.
             if( File.Exists(fileNameFull))
             {
-                FileStream fs = new FileStream(fileNameFull, FileMode.Open, FileAccess.Read);
-                XmlSerializer ser = new XmlSerializer(typeof(RepositoryEntry));
-                Object o = ser.Deserialize(fs);
-                entry = (RepositoryEntry)o;
-                fs.Close();
+                using (FileStream fs = new FileStream(fileNameFull, FileMode.Open, FileAccess.Read))
+                {
+                    XmlSerializer ser = new XmlSerializer(typeof(RepositoryEntry));
+                    Object o = ser.Deserialize(fs);
+                    entry = (RepositoryEntry)o;
+                }
             }
         }
 

@@ -203,15 +203,15 @@ namespace BellaVia.Storage.Utilities
         /// </summary>
         public override void StartHash()
         {
-            // The algorithm is reset before the active check, so calling StartHash twice also
-            // discards the digest already in progress before throwing.
-            m_HashAlgorithm.Initialize();
+            // The algorithm is reset only after the active check, so calling StartHash twice
+            // keeps the digest already in progress.
             if (m_HashActive)
             {
                 throw new System.InvalidOperationException(Resources.ResHashStream_HashAlreadyStarted);
             }
             else
             {
+                m_HashAlgorithm.Initialize();
                 m_HashActive = true;
             }
         }

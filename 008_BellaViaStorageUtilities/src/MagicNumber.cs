@@ -72,17 +72,20 @@ namespace BellaVia.Storage.Utilities
         public string GetMagicString(uint magicNumber)
         {
             string magicString = "<not defined>";
-            // The registry is read here without taking the lock that the writers use.
-            if (s_MapNameValue.ContainsValue(magicNumber))
+            // The registry is read under the lock that the writers use.
+            lock (s_MapNameValue)
             {
-                // Names and numbers are kept one-to-one by AddToDictionary, so the first match is
-                // the only match.
-                foreach (KeyValuePair<string, uint> keyValuePair in s_MapNameValue)
+                if (s_MapNameValue.ContainsValue(magicNumber))
                 {
-                    if (magicNumber == keyValuePair.Value)
+                    // Names and numbers are kept one-to-one by AddToDictionary, so the first match is
+                    // the only match.
+                    foreach (KeyValuePair<string, uint> keyValuePair in s_MapNameValue)
                     {
-                        magicString = keyValuePair.Key;
-                        break;
+                        if (magicNumber == keyValuePair.Value)
+                        {
+                            magicString = keyValuePair.Key;
+                            break;
+                        }
                     }
                 }
             }
@@ -133,10 +136,13 @@ namespace BellaVia.Storage.Utilities
 
         private static uint GetHashForString(string theString)
         {
-            MD5 md5 = MD5.Create();
-            // Encoding.Default is the machine's ANSI code page, so names with non-ASCII characters
-            // may hash differently on machines with other settings.
-            byte[] hashed = md5.ComputeHash(Encoding.Default.GetBytes(theString));
+            byte[] hashed;
+            using (MD5 md5 = MD5.Create())
+            {
+                // Encoding.Default is the machine's ANSI code page, so names with non-ASCII
+                // characters may hash differently on machines with other settings.
+                hashed = md5.ComputeHash(Encoding.Default.GetBytes(theString));
+            }
             // Only the first four of the sixteen hash bytes are used, read little-endian on common
             // hardware.
             return BitConverter.ToUInt32(hashed, 0);

@@ -42,7 +42,7 @@ namespace BellaVia.Storage
         /// <summary>
         /// SQL statement for updating container index.
         /// </summary>
-        private const string c_UpdateContainerIndex = "update ContainerIndex set [Offset]=@off where [GuidA]=@guida and [GuidB]=@guidb;";
+        private const string c_UpdateContainerIndex = "update ContainerIndex set [Offset]=@off where [GuidA]=@guida and [GuidB]=@guidb and [BlobResType]=@blobres;";
         /// <summary>
         /// SQL statement for inserting a relation.
         /// </summary>
@@ -121,8 +121,7 @@ namespace BellaVia.Storage
         }
         public static string UpdateContainerIndexForGuidStatement
         {
-            // Only Offset changes, and the update applies to every blob resource type of the
-            // object, since BlobResType is not in the where clause.
+            // Only Offset changes, for the one blob resource type of the object.
             get { return c_UpdateContainerIndex; }
         }
         public static string InsertRelationStatement

@@ -679,8 +679,16 @@ namespace BellaVia.Storage
                 cmd.CommandText = DatabaseStrings.CopySandboxMemberStatement;
                 DatabaseCommon.SetDbCmdParameter(m_ObjectList, cmd);
                 m_DatabaseCommon.StartTransaction();
-                m_DatabaseCommon.OptionalTransactionExecuteNonQuery(cmd);
-                m_DatabaseCommon.CommitTransaction();
+                try
+                {
+                    m_DatabaseCommon.OptionalTransactionExecuteNonQuery(cmd);
+                    m_DatabaseCommon.CommitTransaction();
+                }
+                catch
+                {
+                    m_DatabaseCommon.RollbackTransaction();
+                    throw;
+                }
             }
         }
 
@@ -1094,6 +1102,7 @@ namespace BellaVia.Storage
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidA, guidA));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameOffset, location.Offset));
+            m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameBlobResource, blobResType.Value));
 
             using (var cmd = m_DatabaseCommon.CreateCommand())
             {
