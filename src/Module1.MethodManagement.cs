@@ -9,7 +9,7 @@ internal partial class Module1
 	/// The virtual destructor of boost's NativeObjectBase: it runs the destructor of the object
 	/// that derives from it.
 	/// </summary>
-	internal unsafe static void ph(boost.NativeObjectBase* e)
+	internal unsafe static void DestroyNativeObject(boost.NativeObjectBase* e)
 	{
 		((delegate*<boost.NativeObjectBase*, void>)e->Destructor)(e);
 	}
@@ -17,7 +17,7 @@ internal partial class Module1
 	/// <summary>
 	/// The destructor of the native user-management object.
 	/// </summary>
-	internal unsafe static void pi(BELLAVIA.MethodManagement.UnmanagedUserManagement* e)
+	internal unsafe static void DestroyUserManagement(BELLAVIA.MethodManagement.UnmanagedUserManagement* e)
 	{
 		BELLAVIA.MethodManagement.UnmanagedUserManagement.Destroy(e);
 	}
@@ -25,7 +25,7 @@ internal partial class Module1
 	/// <summary>
 	/// CWnd::FromHandle: the window object for a window handle, null for a zero handle.
 	/// </summary>
-	internal unsafe static CWnd* tl(int hWnd)
+	internal unsafe static CWnd* WindowFromHandle(int hWnd)
 	{
 		return CWnd.FromHandle(new IntPtr(hWnd));
 	}
@@ -33,10 +33,10 @@ internal partial class Module1
 	[DllImport("msvcp100.dll", EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern std.NativeCopyable* tf(std.NativeCopyable* p0, std.NativeCopyable* p1);
+	public unsafe static extern std.NativeCopyable* CopyConstructString(std.NativeCopyable* p0, std.NativeCopyable* p1);
 
 	[DllImport("msvcp100.dll", EntryPoint = "??1?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern void tg(std.NativeCopyable* p0);
+	public unsafe static extern void DestroyString(std.NativeCopyable* p0);
 }

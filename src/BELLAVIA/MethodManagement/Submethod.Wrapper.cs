@@ -111,7 +111,7 @@ namespace msclr {
       if ((m_ptr != null)) {
         BELLAVIA.MethodManagement.UnmanagedUserManagement* pointer = m_ptr;
         boost.NativeObjectBase* basePointer = ((boost.NativeObjectBase*) pointer);
-        Module1.ph(basePointer);
+        Module1.DestroyNativeObject(basePointer);
         Module1.delete(pointer);
       }
       m_ptr = null;
@@ -124,7 +124,7 @@ namespace msclr {
       if ((m_ptr != null)) {
         BELLAVIA.MethodManagement.UnmanagedUserManagement* pointer = m_ptr;
         boost.NativeObjectBase* basePointer = ((boost.NativeObjectBase*) pointer);
-        Module1.ph(basePointer);
+        Module1.DestroyNativeObject(basePointer);
         Module1.delete(pointer);
       }
     }
@@ -134,7 +134,7 @@ namespace msclr {
       if (disposing) {
         if ((m_ptr != null)) {
           BELLAVIA.MethodManagement.UnmanagedUserManagement* pointer = m_ptr;
-          Module1.pi(pointer);
+          Module1.DestroyUserManagement(pointer);
           Module1.delete(pointer);
         }
         m_ptr = null;
@@ -163,7 +163,7 @@ namespace msclr {
         BELLAVIA.MethodManagement.UnmanagedUserManagement* pointer = m_ptr;
         if ((pointer != null)) {
           boost.NativeObjectBase* basePointer = ((boost.NativeObjectBase*) pointer);
-          Module1.ph(basePointer);
+          Module1.DestroyNativeObject(basePointer);
           Module1.delete(pointer);
         }
         // Ownership of ptr passes to this wrapper, which frees it on the next Reset or on dispose.
@@ -217,12 +217,12 @@ namespace BELLAVIA.MethodManagement {
       }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    protected void raise_LockApplication(System.Object value0, System.EventArgs value1) {
+    protected void raise_LockApplication(System.Object sender, System.EventArgs e) {
       // The handler is copied to a local first, so a handler removed between the check and the
       // call cannot leave a null delegate.
       System.EventHandler handler = this.LockApplicationEvent;
       if ((handler != null)) {
-        handler(value0, value1);
+        handler(sender, e);
       }
     }
     public event System.EventHandler UnLockApplication {
@@ -236,10 +236,10 @@ namespace BELLAVIA.MethodManagement {
       }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    protected void raise_UnLockApplication(System.Object value0, System.EventArgs value1) {
+    protected void raise_UnLockApplication(System.Object sender, System.EventArgs e) {
       System.EventHandler handler = this.UnLockApplicationEvent;
       if ((handler != null)) {
-        handler(value0, value1);
+        handler(sender, e);
       }
     }
     private System.EventHandler<BELLAVIA.MethodManagement.UserChangedEventArgs> NewUserLoggedInEvent;
@@ -254,10 +254,10 @@ namespace BELLAVIA.MethodManagement {
       }
     }
     [System.Runtime.CompilerServices.SpecialName]
-    protected void raise_NewUserLoggedIn(System.Object value0, BELLAVIA.MethodManagement.UserChangedEventArgs value1) {
+    protected void raise_NewUserLoggedIn(System.Object sender, BELLAVIA.MethodManagement.UserChangedEventArgs e) {
       System.EventHandler<BELLAVIA.MethodManagement.UserChangedEventArgs> handler = this.NewUserLoggedInEvent;
       if ((handler != null)) {
-        handler(value0, value1);
+        handler(sender, e);
       }
     }
     /// <summary>
@@ -325,7 +325,7 @@ namespace BELLAVIA {
       public static unsafe CWnd* GetWindow(System.IntPtr handle) {
         // IntPtr.ToInt32 throws OverflowException in a 64-bit process when the handle does not fit
         // in 32 bits.
-        return Module1.tl(handle.ToInt32());
+        return Module1.WindowFromHandle(handle.ToInt32());
       }
       public static unsafe CWnd* GetWindow(System.Windows.Forms.Form form) {
         System.IntPtr handle;
@@ -337,7 +337,7 @@ namespace BELLAVIA {
         else {
           handle = form.Handle;
         }
-        return Module1.tl(handle.ToInt32());
+        return Module1.WindowFromHandle(handle.ToInt32());
       }
     }
     internal static partial class MethodManagementHelper {
@@ -879,10 +879,10 @@ namespace std {
   [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 28)]
   internal struct NativeCopyable {
     public static unsafe void CopyConstruct(NativeCopyable* target, NativeCopyable* source) {
-      Module1.tf(target, source);
+      Module1.CopyConstructString(target, source);
     }
     public static unsafe void Destroy(NativeCopyable* target) {
-      Module1.tg(target);
+      Module1.DestroyString(target);
     }
   }
   internal struct NativeTrivialCopyA {
