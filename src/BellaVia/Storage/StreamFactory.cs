@@ -110,7 +110,7 @@ namespace BellaVia.Storage
 
       StreamState state = m_srStreamMgr.Ref.GetStreamState(streamID);
 
-      // Any state other than UnassignedDont is treated as having a file on disk;
+      // Any state other than DoesNotExist is treated as having a file on disk;
       // FileShare.ReadWrite lets a writer keep the file open while it is read.
       if (StreamState.DoesNotExist != state)
       {
@@ -139,11 +139,11 @@ namespace BellaVia.Storage
       bCreateNew = false;
 
       // Are there already streams created to write in this sandbox
-      //     - if so, it must contain an UnassignedWritable stream, because
+      //     - if so, it must contain an IsNotLocked stream, because
       //             a Sandbox cannot have more than one writeable stream, when
       //             it was successfully committed
       //  loop through streams in project, find sandboxes that match with this Sandbox Guid
-      //    and whose state is UnassignedWritable...    
+      //    and whose state is IsNotLocked...    
       //
       foreach (KeyValuePair<uint, StreamState> kvpStreamIDAndState in m_srStreamMgr.Ref.GetStreamStatesForSandbox(sandboxGuid))
       {
@@ -151,7 +151,7 @@ namespace BellaVia.Storage
         {
           string filename = GetFilenameForStream(kvpStreamIDAndState.Key);
           // A stream whose file cannot be opened, for example because another writer holds it, is
-          // skipped and the next UnassignedWritable stream is tried.
+          // skipped and the next IsNotLocked stream is tried.
           if (UnmanagedFileLoader.GetFileStreamNoThrow(out fstreamReadWrite, filename, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
           {
             streamID = kvpStreamIDAndState.Key;
