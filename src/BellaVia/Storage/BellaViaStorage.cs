@@ -320,7 +320,7 @@ public interface ISProject : IDisposable {
     ISandbox CreateSandbox(IMetadata metadata, IEnumerable<Guid> parentGuids, IDataSource dataSource, SandboxTypeValue sandboxType);
 
     /// <summary>
-    /// Creates a new sandbox of type UsualSandbox.
+    /// Creates a new sandbox of type Standard.
     /// </summary>
     /// <param name="metadata">Meta information of the sandbox.</param>
     /// <param name="parentGuids">GUIDs of parent sandboxes.</param>
@@ -696,7 +696,7 @@ public interface ISandbox : IDisposable {
                              Int64 metadataId);
 
     /// <summary>
-    /// Fetches a BLOB triple or simple ObjectResourceTypeVal.BLOB container from the sandbox.
+    /// Fetches a BLOB triple or simple ResourceTypeValue.Data container from the sandbox.
     /// </summary>
     /// <param name="objReader">Reader for the object resource.</param>
     /// <param name="guid">GUID of object.</param>
