@@ -33,16 +33,16 @@ namespace BellaVia.Storage
         public static void CreateCookie(string projectDisplayName, string displayDirectory, Guid projectGuid, 
             IProjectMetadata metadata, IEnumerable<string> hierarchy)
         {
-            // An empty hierarchy leaves h empty, so the cookie goes straight into
+            // An empty hierarchy leaves hierarchyPath empty, so the cookie goes straight into
             // displayDirectory. A rooted element makes Path.Combine discard what came before it.
-            string h = "";
+            string hierarchyPath = "";
             foreach (string sub in hierarchy)
             {
-                h = Path.Combine(h, sub);
+                hierarchyPath = Path.Combine(hierarchyPath, sub);
             }
 
             // combine paths
-            displayDirectory = Path.Combine(displayDirectory, h);
+            displayDirectory = Path.Combine(displayDirectory, hierarchyPath);
 
             // Directory.CreateDirectory succeeds when the folder already exists. An IOException
             // here also covers a file that has the same name as the folder.
@@ -53,7 +53,7 @@ namespace BellaVia.Storage
             }
             catch (IOException e)
             {
-                string msg = String.Format(Resources.ResCore_DirectoryReadonlyProjectExists, projectDisplayName, h);
+                string msg = String.Format(Resources.ResCore_DirectoryReadonlyProjectExists, projectDisplayName, hierarchyPath);
                 string logMsg = msg + "\n" + e.Message;
                 m_Log.Error(logMsg);
                 throw new ArgumentException(msg);
@@ -65,7 +65,7 @@ namespace BellaVia.Storage
             // Check if this file already existed, throw an exception in this case
             if (File.Exists(fullCookiePath))
             {
-                string msg = String.Format(Resources.ResCore_ProjectAlreadyExists, projectDisplayName, h);
+                string msg = String.Format(Resources.ResCore_ProjectAlreadyExists, projectDisplayName, hierarchyPath);
                 m_Log.Error(msg);
                 throw new ArgumentException(msg);
             }
