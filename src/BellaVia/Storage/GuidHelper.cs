@@ -40,8 +40,7 @@ namespace BellaVia.Storage
             byte[] baB = BitConverter.GetBytes(guidB);
             baA.CopyTo(ba, 0);
             baB.CopyTo(ba, 8);
-            Guid b = new Guid(ba);
-            return b;
+            return new Guid(ba);
         }
     }
 }
