@@ -239,7 +239,7 @@ namespace BellaVia.Storage
 
             // Description is left out of the comparison, so two entries that differ only in their
             // description are equal.
-            return Equals((IRepositoryEntry)(RepositoryEntry)obj);
+            return Equals((IRepositoryEntry)obj);
         }
 
         #endregion
