@@ -234,8 +234,7 @@ namespace BellaVia.Storage
                 using (FileStream fs = new FileStream(fileNameFull, FileMode.Open, FileAccess.Read))
                 {
                     XmlSerializer ser = new XmlSerializer(typeof(RepositoryEntry));
-                    Object o = ser.Deserialize(fs);
-                    entry = (RepositoryEntry)o;
+                    entry = (RepositoryEntry)ser.Deserialize(fs);
                 }
             }
         }
@@ -280,10 +279,9 @@ namespace BellaVia.Storage
                     using (FileStream fs = new FileStream(fileNameFull, FileMode.Open, FileAccess.Read))
                     {
                         XmlSerializer ser = new XmlSerializer(typeof (RepositoryData));
-                        Object o = ser.Deserialize(fs);
                         // A file that deserializes to a RepositoryData with no Entries element is
                         // expected to still carry the list created by its field initialiser.
-                        data = (RepositoryData)o;
+                        data = (RepositoryData)ser.Deserialize(fs);
                     }
                 }
                 catch (Exception ex)
@@ -336,9 +334,8 @@ namespace BellaVia.Storage
             {
                 // This returns a new list each time, so adding to or removing from it does not
                 // change what is mounted; the entries themselves are shared.
-                List<IRepositoryEntry> ret = m_MachineData.Entries.ConvertAll<IRepositoryEntry>(
+                return m_MachineData.Entries.ConvertAll<IRepositoryEntry>(
                     delegate(RepositoryEntry entry) { return entry; } );
-                return ret;
             }
         }
 
@@ -349,9 +346,8 @@ namespace BellaVia.Storage
         {
             get
             {
-                List<IRepositoryEntry> ret = m_UserData.Entries.ConvertAll<IRepositoryEntry>(
+                return m_UserData.Entries.ConvertAll<IRepositoryEntry>(
                     delegate(RepositoryEntry entry) { return entry; } );
-                return ret;
             }
         }
 
