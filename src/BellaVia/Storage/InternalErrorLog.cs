@@ -37,10 +37,10 @@ namespace BellaVia.Storage
         /// <summary>
         /// Add a fatal error message to the database for later situation inspections
         /// </summary>
-        /// <param name="errorDesciption">The description for the error. It will be appended to the error list</param>
-        public void AddFatalError(string errorDesciption)
+        /// <param name="errorDescription">The description for the error. It will be appended to the error list</param>
+        public void AddFatalError(string errorDescription)
         {
-            m_FatalErrors.Add(errorDesciption);
+            m_FatalErrors.Add(errorDescription);
         }
 
         /// <summary>
