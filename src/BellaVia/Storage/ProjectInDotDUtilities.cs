@@ -42,14 +42,14 @@ namespace BellaVia.Storage
         Guid projectGuid = Guid.Empty;
         var projectFile = Path.Combine(path, c_SProjectFile);
         DatabaseCommon dbCommon = null;
-        SharedDisposeReference<DatabaseCommon> sr_DB = null;
-        ISProjectDatabase m_SProject = null;
+        SharedDisposeReference<DatabaseCommon> srDbCommon = null;
+        ISProjectDatabase projectDb = null;
         try
         {
             dbCommon = new DatabaseCommon(projectFile, guidHelper, metadataFactory);
-            sr_DB = new SharedDisposeReference<DatabaseCommon>(dbCommon);
-            m_SProject = new SProjectDatabase(guidHelper, sr_DB, true);
-            projectGuid = m_SProject.GetProjectGuid();
+            srDbCommon = new SharedDisposeReference<DatabaseCommon>(dbCommon);
+            projectDb = new SProjectDatabase(guidHelper, srDbCommon, true);
+            projectGuid = projectDb.GetProjectGuid();
         }
         catch (Exception e)
         {
@@ -60,10 +60,10 @@ namespace BellaVia.Storage
         {
             // Each object is released only if it was created, so a failure partway through the try
             // block still cleans up what exists.
-            if (sr_DB != null)
-                sr_DB.Release();
-            if (m_SProject != null)
-                m_SProject.Dispose();
+            if (srDbCommon != null)
+                srDbCommon.Release();
+            if (projectDb != null)
+                projectDb.Dispose();
         }
 
         return projectGuid;
