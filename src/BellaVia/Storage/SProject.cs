@@ -870,13 +870,13 @@ namespace BellaVia.Storage
     {
       if (parentGuids != null)
       {
-        long sandboxGuidEval1;
-        long sandboxGuidEval2;
-        m_GuidHelper.GuidToInt(out sandboxGuidEval1, out sandboxGuidEval2, sandboxGuid);
+        long sandboxGuidA;
+        long sandboxGuidB;
+        m_GuidHelper.GuidToInt(out sandboxGuidA, out sandboxGuidB, sandboxGuid);
 
         foreach (Guid parentGuid in parentGuids)
         {
-          m_ProjectDb.AddSandboxParent(sandboxGuidEval1, sandboxGuidEval2, parentGuid);
+          m_ProjectDb.AddSandboxParent(sandboxGuidA, sandboxGuidB, parentGuid);
         }
       }
     }
