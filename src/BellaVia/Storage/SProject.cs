@@ -1045,7 +1045,7 @@ namespace BellaVia.Storage
       foreach (KeyValuePair<uint, StreamState> streamState in streamsOfSandbox)
       {
         // Any stream that is not Unlocked, in any state, blocks deletion.
-        if (((byte)StreamState.IsNotLocked) != (byte)streamState.Value)
+        if (StreamState.IsNotLocked != streamState.Value)
         {
           streamsAreUnlocked = false;
           break;
