@@ -968,9 +968,9 @@ namespace BellaVia.Storage
         {
           // not all files could be opened exclusively. Unfortunately there are further
           // references to single data bases. 
-          foreach (var kvPair2 in allFilesOfSandbox)
+          foreach (var openedFile in allFilesOfSandbox)
           {
-            kvPair2.Value.Dispose();
+            openedFile.Value.Dispose();
           }
           allFilesOfSandbox.Clear();
           // The one file of this stream that did open is released too.
