@@ -437,10 +437,10 @@ using System.Diagnostics;
           // The cached list of single databases is refreshed first, so streams created during this
           // session are found by key in the loop below.
           m_srStreamMgr.Ref.RefreshListOfSingleDbs();
-          IDictionary<UInt32, ISingleDatabase> singledDbs = m_srStreamMgr.Ref.ListOfSingleDbs;
+          IDictionary<UInt32, ISingleDatabase> singleDbs = m_srStreamMgr.Ref.ListOfSingleDbs;
           foreach (var currentStreamState in streamStatesThisSandbox)
           {
-              singledDbs[currentStreamState.Key].CreateIndex();
+              singleDbs[currentStreamState.Key].CreateIndex();
           }
           m_Log.Debug(string.Format(Properties.Resources.ResPrj_SandboxCheckpoint, m_SandboxGuid));
           // Set last, so the sandbox stays writable if any earlier step throws. Note that the
