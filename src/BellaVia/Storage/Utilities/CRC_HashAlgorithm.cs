@@ -24,11 +24,9 @@ namespace BellaVia.Storage.Utilities
         /// </summary>
         protected override byte[] HashFinal()
         {
-            uint value = this.m_Crc.CrcValue;
             // The four bytes come out in the machine's byte order, little-endian on common
             // hardware.
-            byte[] hash = System.BitConverter.GetBytes(value);
-            return hash;
+            return System.BitConverter.GetBytes(this.m_Crc.CrcValue);
         }
 
         /// <summary>

@@ -162,8 +162,7 @@ namespace BellaVia.Storage.Utilities
             {
                 throw new System.InvalidOperationException(Resources.ResHashStream_SeekDuringHash);
             }
-            long result = m_Stream.Seek(offset, origin);
-            return result;
+            return m_Stream.Seek(offset, origin);
         }
 
         /// <summary>
@@ -233,8 +232,7 @@ namespace BellaVia.Storage.Utilities
             }
             // An empty final block closes the computation so that Hash becomes readable.
             this.m_HashAlgorithm.TransformFinalBlock(m_DummyBuffer, 0, 0);
-            byte[] hash = m_HashAlgorithm.Hash;
-            return hash;
+            return m_HashAlgorithm.Hash;
         }
 
         /// <summary>
