@@ -50,17 +50,17 @@ namespace BellaVia.Storage.Utilities
             BinaryReader reader = new BinaryReader(stream);
             // The lookup runs before the read, so an unknown name is hashed and registered even if
             // the read then fails.
-            uint magicNumber1 = GetMagicNumberForName(magicName);
+            uint expectedNumber = GetMagicNumberForName(magicName);
             // Reads four bytes with BinaryReader's little-endian layout, matching what Serialize
             // writes.
-            uint magicNumber2 = reader.ReadUInt32();
-            if (magicNumber1 != magicNumber2)
+            uint foundNumber = reader.ReadUInt32();
+            if (expectedNumber != foundNumber)
             {
                 // Both numbers are turned back into names only to make the exception message
                 // readable; unknown numbers show as "<not defined>".
-                string magicString1 = GetMagicString(magicNumber1);
-                string magicString2 = GetMagicString(magicNumber2);
-                throw new MagicNumberException(magicNumber1, magicString1, magicNumber2, magicString2);
+                string expectedName = GetMagicString(expectedNumber);
+                string foundName = GetMagicString(foundNumber);
+                throw new MagicNumberException(expectedNumber, expectedName, foundNumber, foundName);
             }
         }
 
