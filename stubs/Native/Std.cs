@@ -41,13 +41,6 @@ namespace std
 	{
 	}
 
-	/// <summary>The vector header that ObjectWriterHeapBinary reads: first +4, last +8, end +12.</summary>
-	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	[NativeCppClass]
-	internal struct NativeVectorHeader
-	{
-	}
-
 	/// <summary>Checked iterator of std.ax: owning container +0, element pointer +4.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]

@@ -30,15 +30,15 @@ namespace BellaVia.BlobResult
             byte* pBuffer;
             int iRead;
             int iByte;
-            NativeVectorHeader* pVector;
+            bq* pVector;
 
-            pVector = (NativeVectorHeader*)((byte*)m_oBinary + 8);
+            pVector = (bq*)((byte*)m_oBinary + 8);
             iRead = (int)readStream.Length;
 
             // The old bytes are freed and room for the whole stream is bought; last is moved to
             // the end of that room, so the vector's size is the stream length.
-            Module1.ByteVectorTidy((bq*)pVector);
-            if (Module1.ByteVectorBuy((bq*)pVector, (uint)iRead)) {
+            Module1.ByteVectorTidy(pVector);
+            if (Module1.ByteVectorBuy(pVector, (uint)iRead)) {
                 *(int*)((byte*)pVector + 8) = *(int*)((byte*)pVector + 12);
             }
             pBuffer = Module1.GetHeapBinaryData(m_oBinary);

@@ -25,11 +25,11 @@ namespace BellaVia.BlobResult
             byte* pBuffer;
             uint iIndex;
             int iWrite;
-            NativeVectorHeader* pVector;
+            bq* pVector;
 
             // access the internal structure of the blob result and get the item which is actually used
             pBuffer = Module1.GetHeapBinaryData(m_oBinary);
-            pVector = (NativeVectorHeader*)((byte*)m_oBinary + 8);
+            pVector = (bq*)((byte*)m_oBinary + 8);
 
             // A zero here means nothing is written, whatever the second value holds.
             iIndex = (uint)(*(int*)((byte*)pVector + 4));
