@@ -23,7 +23,7 @@ namespace BellaVia.BlobResult
             BufferedStream obs = new BufferedStream(writeStream);
 
             byte* pBuffer;
-            uint iIndex;
+            int iFirst;
             int iWrite;
             bq* pVector;
 
@@ -32,14 +32,14 @@ namespace BellaVia.BlobResult
             pVector = (bq*)((byte*)m_oBinary + 8);
 
             // A zero here means nothing is written, whatever the second value holds.
-            iIndex = (uint)(*(int*)((byte*)pVector + 4));
+            iFirst = *(int*)((byte*)pVector + 4);
 
-            if (iIndex == 0) {
+            if (iFirst == 0) {
                 iWrite = 0;
             } else { 
                 // Byte count is the int at header offset 8 minus the one at offset 4, e.g. 160 -
                 // 100 = 60 bytes.
-                iWrite = *(int*)((byte*)pVector + 8) - (int)iIndex;
+                iWrite = *(int*)((byte*)pVector + 8) - iFirst;
             }
 
 
