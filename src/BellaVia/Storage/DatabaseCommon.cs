@@ -211,8 +211,7 @@ namespace BellaVia.Storage
       {
         cmd.CommandText = statement;
         SetDbCmdParameter(values, cmd);
-        int num = OptionalTransactionExecuteNonQuery(cmd);
-        return num;
+        return OptionalTransactionExecuteNonQuery(cmd);
       }
     }
 
@@ -330,10 +329,10 @@ namespace BellaVia.Storage
       // A null entry map is skipped, so a metadata object may carry only some of the four kinds.
       if (entries != null)
       {
-        foreach (KeyValuePair<long, T> me in entries)
+        foreach (KeyValuePair<long, T> entry in entries)
         {
-          long metadataId = me.Key;
-          AddMetadataEntry<T>(statement, guidA, guidB, metadataId, me.Value);
+          long metadataId = entry.Key;
+          AddMetadataEntry<T>(statement, guidA, guidB, metadataId, entry.Value);
         }
       }
     }
@@ -399,8 +398,7 @@ namespace BellaVia.Storage
       IDictionary<long, string> stringEntries = GetMetadataEntries<string>(partA, partB, DatabaseCommonStrings.SelectMetadataStringForGuidStatement);
       IDictionary<long, double> doubleEntries = GetMetadataEntries<double>(partA, partB, DatabaseCommonStrings.SelectMetadataDoubleForGuidStatement);
       IDictionary<long, byte[]> blobEntries = GetMetadataEntries<byte[]>(partA, partB, DatabaseCommonStrings.SelectMetadataBlobForGuidStatement);
-      IMetadata result = m_MetadataFactory.Create(intEntries, stringEntries, doubleEntries, blobEntries);
-      return result;
+      return m_MetadataFactory.Create(intEntries, stringEntries, doubleEntries, blobEntries);
     }
 
     /// <summary>
@@ -421,7 +419,7 @@ namespace BellaVia.Storage
       // The 50 second timeout is only applied when a transaction is active; commands run outside
       // one keep the provider default.
       cmd.Transaction = m_Transaction;
-      cmd.CommandTimeout = Convert.ToInt32(50);
+      cmd.CommandTimeout = 50;
     }
 
   }
