@@ -273,10 +273,10 @@ namespace BellaVia.Storage
                     while (dr.Read())
                     {
                         long metadataId = (long)dr[0];
-                        string permanantName = (string)dr[1];
+                        string permanentName = (string)dr[1];
                         string displayName = (string)dr[2];
                         // A duplicate metadata id in the result makes Dictionary.Add throw.
-                        retval.Add(metadataId, new KeyValuePair<string, string>(permanantName, displayName));
+                        retval.Add(metadataId, new KeyValuePair<string, string>(permanentName, displayName));
                     }
                 }
             }
@@ -746,14 +746,14 @@ namespace BellaVia.Storage
         /// </returns>
         public Guid GetTipSandbox(string identification)
         {
-            IDictionary<string, Guid> dDummy = GetAllTipSandboxes();
+            IDictionary<string, Guid> tipSandboxes = GetAllTipSandboxes();
             // Every call rereads all tip rows from the database. An unknown identification raises
             // ArgumentException rather than returning Guid.Empty.
-            if (!dDummy.ContainsKey(identification))
+            if (!tipSandboxes.ContainsKey(identification))
             {
                 throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, Resources.ResIDb_NoTipSandbox, identification));
             }
-            return dDummy[identification];
+            return tipSandboxes[identification];
         }
 
         /// <summary>
@@ -765,10 +765,10 @@ namespace BellaVia.Storage
         /// </returns>
         public bool HasTipSandbox(string identification)
         {
-            IDictionary<string, Guid> dDummy = GetAllTipSandboxes();
+            IDictionary<string, Guid> tipSandboxes = GetAllTipSandboxes();
             // A missing TipSandbox table makes this return false, because GetAllTipSandboxes
             // yields an empty dictionary in that case.
-            return dDummy.ContainsKey(identification);
+            return tipSandboxes.ContainsKey(identification);
         }
 
         /// <summary>
@@ -779,8 +779,7 @@ namespace BellaVia.Storage
         /// </returns>
         public IDictionary<string, Guid> RetrieveAllTipSandboxes()
         {
-            IDictionary<string, Guid> ret = GetAllTipSandboxes();
-            return ret;
+            return GetAllTipSandboxes();
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace BellaVia.Storage
         /// </summary>
         public static string SelectMetadataIdForPermanentNameStatement
         {
-            get { return c_SelectMetadatIdForPermanentName; }
+            get { return c_SelectMetadataIdForPermanentName; }
         }
         /// <summary>
         /// Gets the SQL select statement for sandboxinfo.
@@ -414,7 +414,7 @@ namespace BellaVia.Storage
         private static string c_SelectAllSandboxes = "select [sandboxGuidA],[sandboxGuidB],[dataSourceId] from SandboxDatasource;";
         private static string c_SelectSandboxesWithParents = "select [sandboxGuidA],[sandboxGuidB],[parentGuidA],[parentGuidB] from SandboxParents;";
         
-        private static string c_SelectMetadatIdForPermanentName = "select [metadataId] from MetadataId where [permanentName]=@perm;";
+        private static string c_SelectMetadataIdForPermanentName = "select [metadataId] from MetadataId where [permanentName]=@perm;";
         private static string c_SelectSandboxesForMetadataString = "select si.[sandboxGuidA],si.[sandboxGuidB] from SandboxInfo si, MetaDataString ms, MetadataId mi where ms.[GuidA]=si.[sandboxGuidA] and ms.[GuidB]=si.[sandboxGuidB] and ms.[MetaDataId]=mi.[metadataId] and mi.[permanentName]=@perm and ms.[Value]=@val;";
         private static string c_SelectSandboxInfo = "select [sandboxType],[hasCheckpoint] from SandboxInfo where [sandboxGuidA]=@guidA and [sandboxGuidB]=@guidB;";
         /// <summary>
