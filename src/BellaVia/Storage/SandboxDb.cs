@@ -109,11 +109,11 @@ namespace BellaVia.Storage
         /// </summary>
         private bool HasObjectOptionalRefresh(Guid guid, bool refreshIfNeeded)
         {
-            bool flag = false;
+            bool found = false;
             // Both fields start at zero, so before the first hit no cached database is tried.
             if (m_LastSuccessfulSingleDatabase != c_NotFoundStreamId)
-                flag = m_SingleDatabases[m_LastSuccessfulSingleDatabase].HasObject(guid, m_ThisSandboxGuid);
-            if (flag == false)
+                found = m_SingleDatabases[m_LastSuccessfulSingleDatabase].HasObject(guid, m_ThisSandboxGuid);
+            if (found == false)
             {
                 if (refreshIfNeeded)
                     m_srStreamMgr.Ref.RefreshListOfSingleDbs();
@@ -124,12 +124,12 @@ namespace BellaVia.Storage
                         // The hit is cached so that later lookups of objects in the same file need
                         // one query.
                         m_LastSuccessfulSingleDatabase = pair.Key;
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            return flag;
+            return found;
         }
 
         /// <summary>
@@ -140,10 +140,10 @@ namespace BellaVia.Storage
         /// <returns>Determines whether an object of this Guid and the given resource type exists or not</returns>
         public bool HasObjectBlob(Guid guid, BlobResourceType blobResType)
         {
-            bool flag = false;
+            bool found = false;
             if (m_LastSuccessfulSingleDatabase != c_NotFoundStreamId)
-                flag = m_SingleDatabases[m_LastSuccessfulSingleDatabase].HasObjectBlob(guid, blobResType, m_ThisSandboxGuid);
-            if (flag == false)
+                found = m_SingleDatabases[m_LastSuccessfulSingleDatabase].HasObjectBlob(guid, blobResType, m_ThisSandboxGuid);
+            if (found == false)
             {
                 m_srStreamMgr.Ref.RefreshListOfSingleDbs();
                 foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
@@ -151,12 +151,12 @@ namespace BellaVia.Storage
                     if (pair.Value.HasObjectBlob(guid, blobResType, m_ThisSandboxGuid))
                     {
                         m_LastSuccessfulSingleDatabase = pair.Key;
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            return flag;
+            return found;
         }
 
         /// <summary>
@@ -170,8 +170,7 @@ namespace BellaVia.Storage
             m_srStreamMgr.Ref.RefreshListOfSingleDbs();
             foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
             {
-                List<ObjectResourceType> tmpList = pair.Value.GetAvailableObjectResourceTypesForSandbox(m_ThisSandboxGuid);
-                list.AddRange(tmpList);
+                list.AddRange(pair.Value.GetAvailableObjectResourceTypesForSandbox(m_ThisSandboxGuid));
             }
             // Several databases may report the same type; sorting puts duplicates next to each
             // other so that Unique can drop them, for example [3, 1, 3] becomes [1, 3].
@@ -201,8 +200,7 @@ namespace BellaVia.Storage
             m_srStreamMgr.Ref.RefreshListOfSingleDbs();
             foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
             {
-                List<Guid> tmpList = pair.Value.GetAvailableObjectGuids(resType, m_ThisSandboxGuid);
-                list.AddRange(tmpList);
+                list.AddRange(pair.Value.GetAvailableObjectGuids(resType, m_ThisSandboxGuid));
             }
             // No duplicate removal is done here, unlike for the resource types.
             return list;
@@ -245,7 +243,7 @@ namespace BellaVia.Storage
         /// <returns>true if at least one metadata value has been supplied</returns>
         public bool GetMetadataValueFor(IList<Guid> listGuids, ref IList<int?> listValues, long metadataId)
         {
-            bool flag = false;
+            bool supplied = false;
             // Only the first guid is checked for presence in this sandbox; an empty list returns
             // false without querying any database.
             if ((listGuids.Count > 0) && HasObject(listGuids[0]))
@@ -254,10 +252,10 @@ namespace BellaVia.Storage
                 {
                     // Each database fills in the values it holds and the results are combined with
                     // OR, so true means at least one database supplied a value.
-                    flag |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
+                    supplied |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
                 }
             }
-            return flag;
+            return supplied;
         }
 
         /// <summary>
@@ -270,15 +268,15 @@ namespace BellaVia.Storage
         /// <returns>true if at least one metadata value has been supplied</returns>
         public bool GetMetadataValueFor(IList<Guid> listGuids, ref IList<string> listValues, long metadataId)
         {
-            bool flag = false;
+            bool supplied = false;
             if ((listGuids.Count > 0) && HasObject(listGuids[0]))
             {
                 foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
                 {
-                    flag |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
+                    supplied |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
                 }
             }
-            return flag;
+            return supplied;
         }
 
         /// <summary>
@@ -291,15 +289,15 @@ namespace BellaVia.Storage
         /// <returns>true if at least one metadata value has been supplied</returns>
         public bool GetMetadataValueFor(IList<Guid> listGuids, ref IList<double?> listValues, long metadataId)
         {
-            bool flag = false;
+            bool supplied = false;
             if ((listGuids.Count > 0) && HasObject(listGuids[0]))
             {
                 foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
                 {
-                    flag |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
+                    supplied |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
                 }
             }
-            return flag;
+            return supplied;
         }
 
         /// <summary>
@@ -312,15 +310,15 @@ namespace BellaVia.Storage
         /// <returns>true if at least one metadata value has been supplied</returns>
         public bool GetMetadataValueFor(IList<Guid> listGuids, ref IList<byte[]> listValues, long metadataId)
         {
-            bool flag = false;
+            bool supplied = false;
             if ((listGuids.Count > 0) && HasObject(listGuids[0]))
             {
                 foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
                 {
-                    flag |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
+                    supplied |= pair.Value.GetMetadataValueFor(listGuids, ref listValues, metadataId);
                 }
             }
-            return flag;
+            return supplied;
         }
 
         /// <summary>
@@ -693,8 +691,7 @@ namespace BellaVia.Storage
             List<Guid> res = new List<Guid>();
             foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
             {
-                List<Guid> tmpRes = pair.Value.GetChildObjects(guid, relationType);
-                res.AddRange(tmpRes);
+                res.AddRange(pair.Value.GetChildObjects(guid, relationType));
             }
             return res;
         }
@@ -709,8 +706,7 @@ namespace BellaVia.Storage
             List<Guid> res = new List<Guid>();
             foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
             {
-                List<Guid> tmpRes = pair.Value.GetChildObjects(guid);
-                res.AddRange(tmpRes);
+                res.AddRange(pair.Value.GetChildObjects(guid));
             }
             return res;
         }
@@ -729,8 +725,7 @@ namespace BellaVia.Storage
             // search parents
             foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
             {
-                List<Guid> tmpRes = pair.Value.GetParentObjects(guid, relationType);
-                res.AddRange(tmpRes);
+                res.AddRange(pair.Value.GetParentObjects(guid, relationType));
             }
             return res;
         }
@@ -754,17 +749,17 @@ namespace BellaVia.Storage
         /// <returns>Parents of specified guid</returns>
         public List<Guid> GetParentObjects(Guid guid, RelationTypeValue relationType, ObjectResourceType objectType)
         {
-            List<Guid> li = GetParentObjects(guid, relationType);
+            List<Guid> parents = GetParentObjects(guid, relationType);
             List<Guid> res = new List<Guid>();
             int count;
-            foreach (Guid parentGuid in li)
+            foreach (Guid parentGuid in parents)
             {
                 foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
                 {
-                    long rt = pair.Value.GetObjectResourceTypeForGuid(parentGuid, out count);
+                    long resourceType = pair.Value.GetObjectResourceTypeForGuid(parentGuid, out count);
                     // A parent is kept only when a database reports the requested type with a
                     // count of exactly one.
-                    if ((objectType.Value == (ulong)rt) && (count == 1))
+                    if ((objectType.Value == (ulong)resourceType) && (count == 1))
                     {
                         res.Add(parentGuid);
                         break;
@@ -783,17 +778,17 @@ namespace BellaVia.Storage
         /// <returns>Children of specified guid</returns>
         public List<Guid> GetChildObjects(Guid guid, RelationTypeValue relationType, ObjectResourceType objectType)
         {
-            List<Guid> li = GetChildObjects(guid, relationType);
+            List<Guid> children = GetChildObjects(guid, relationType);
             List<Guid> res = new List<Guid>();
             int count;
-            foreach (Guid childGuid in li)
+            foreach (Guid childGuid in children)
             {
                 foreach (KeyValuePair<uint, ISingleDatabase> pair in m_SingleDatabases)
                 {
-                    long rt = pair.Value.GetObjectResourceTypeForGuid(childGuid, out count);
+                    long resourceType = pair.Value.GetObjectResourceTypeForGuid(childGuid, out count);
                     // A child is kept only when a database reports the requested type with a count
                     // of exactly one; the inner loop stops at the first such database.
-                    if ((objectType.Value == (ulong)rt) && (count == 1))
+                    if ((objectType.Value == (ulong)resourceType) && (count == 1))
                     {
                         res.Add(childGuid);
                         break;
