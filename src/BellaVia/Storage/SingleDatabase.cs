@@ -534,9 +534,7 @@ namespace BellaVia.Storage
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameBlobResource, blobResType.Value));
 
-            var found = 1L == m_DatabaseCommon.GetFirstValueFor(ref numFound, DatabaseStrings.CountBlobsForBlobResourceAndObjectGuidStatement, m_ObjectList);
-
-            return found;
+            return 1L == m_DatabaseCommon.GetFirstValueFor(ref numFound, DatabaseStrings.CountBlobsForBlobResourceAndObjectGuidStatement, m_ObjectList);
         }
 
         public List<ObjectResourceType> GetAvailableObjectResourceTypesForSandbox(Guid sandboxGuid)
@@ -648,9 +646,7 @@ namespace BellaVia.Storage
                 }
             }
 
-            var location = new BlobLocationData(m_MyStreamId, offset, blobSize, null);
-
-            return location;
+            return new BlobLocationData(m_MyStreamId, offset, blobSize, null);
         }
 
         /// <summary>
@@ -920,8 +916,7 @@ namespace BellaVia.Storage
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidA, guidA));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
 
-            var childList = m_DatabaseCommon.ListGuids(DatabaseStrings.SelectChildRelationGuidsStatement, m_ObjectList, m_LogPerf, "GetChildObjects");
-            return childList;
+            return m_DatabaseCommon.ListGuids(DatabaseStrings.SelectChildRelationGuidsStatement, m_ObjectList, m_LogPerf, "GetChildObjects");
         }
 
         // ReSharper disable RedundantNameQualifier
@@ -937,8 +932,7 @@ namespace BellaVia.Storage
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameGuidB, guidB));
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameType, relationType));
 
-            var childList = m_DatabaseCommon.ListGuids(DatabaseStrings.SelectChildRelationGuidsWithTypeStatement, m_ObjectList, m_LogPerf, "GetChildObjects");
-            return childList;
+            return m_DatabaseCommon.ListGuids(DatabaseStrings.SelectChildRelationGuidsWithTypeStatement, m_ObjectList, m_LogPerf, "GetChildObjects");
         }
 
         // ReSharper disable RedundantNameQualifier
@@ -955,8 +949,7 @@ namespace BellaVia.Storage
             m_ObjectList.Add(new KeyValuePair<string, object>(DatabaseCommonStrings.ParameterNameType, relationType));
 
             // The log tag here is "GetChildObjects", the same tag the child queries use.
-            var parentList = m_DatabaseCommon.ListGuids(DatabaseStrings.SelectParentRelationGuidsWithTypeStatement, m_ObjectList, m_LogPerf, "GetChildObjects");
-            return parentList;
+            return m_DatabaseCommon.ListGuids(DatabaseStrings.SelectParentRelationGuidsWithTypeStatement, m_ObjectList, m_LogPerf, "GetChildObjects");
         }
 
         public List<BlobLocationExData> GetBlobLocations()
@@ -1091,11 +1084,11 @@ namespace BellaVia.Storage
             // This blob location must already be known. If it is not, the caller has done something wrong. We leave the stream
             // in a consistent state and throw an exception. If the blob location was not correctly given to the caller, then a 
             // previous commit has not been correct or not done correctly.
-            var size = GetBlob(objectGuid, blobResType);
+            var knownLocation = GetBlob(objectGuid, blobResType);
 
-            if (size.BlobSize != location.BlobSize)
+            if (knownLocation.BlobSize != location.BlobSize)
             {
-                throw new InvalidOperationException(string.Format(Resources.ResIDb_BlobSizeChanged, size.BlobSize, location.BlobSize));
+                throw new InvalidOperationException(string.Format(Resources.ResIDb_BlobSizeChanged, knownLocation.BlobSize, location.BlobSize));
             }
 
             m_ObjectList.Clear();
@@ -1133,10 +1126,10 @@ namespace BellaVia.Storage
                 {
                     while (reader.Read())
                     {
-                        var blobGuidA = reader.GetInt64(0);
-                        var blobGuidB = reader.GetInt64(1);
-                        var blobGuid = m_GuidHelper.IntToGuid(blobGuidA, blobGuidB);
-                        existingObjects.Add(blobGuid);
+                        var objectGuidA = reader.GetInt64(0);
+                        var objectGuidB = reader.GetInt64(1);
+                        var objectGuid = m_GuidHelper.IntToGuid(objectGuidA, objectGuidB);
+                        existingObjects.Add(objectGuid);
                     }
                 }
             }
