@@ -117,11 +117,11 @@ namespace BellaVia.Storage
             if (NumberOfStreams() > 0)
             {
                 m_ObjectList.Clear();
-                int objcnt = 0;
-                Int64 res = m_srDatabaseCommon.Ref.GetFirstValueFor(ref objcnt, SProjectDatabaseStrings.MaxStreamIdStatement, m_ObjectList);
+                int numEntries = 0;
+                Int64 res = m_srDatabaseCommon.Ref.GetFirstValueFor(ref numEntries, SProjectDatabaseStrings.MaxStreamIdStatement, m_ObjectList);
                 // No value read counts as no streams, for example when a stream is removed between
                 // the count and the max query.
-                if (objcnt == 0)
+                if (numEntries == 0)
                 {
                     return 0;
                 }
@@ -162,7 +162,7 @@ namespace BellaVia.Storage
         public StreamState GetStreamState(uint streamID)
         {
             // Default value.
-            bool value = true;
+            bool locked = true;
 
             // Create list.
             m_ObjectList.Clear();
@@ -184,7 +184,7 @@ namespace BellaVia.Storage
                     if (reader.Read())
                     {
                         // Read data for first and only row.
-                        value = (bool)reader[0];
+                        locked = (bool)reader[0];
                         
                         // Make sure that only a single row is returned.
                         if (reader.Read())
@@ -203,7 +203,7 @@ namespace BellaVia.Storage
             }
 
             // Return result.
-            return value ? StreamState.IsLocked : StreamState.IsNotLocked;
+            return locked ? StreamState.IsLocked : StreamState.IsNotLocked;
         }
 
         /// <summary>
@@ -375,12 +375,12 @@ namespace BellaVia.Storage
             // Only adds wrappers for streams not yet cached; streams deleted from the table are
             // not removed here, use RemoveSingleDb for that. Returns true when at least one
             // wrapper was added.
-            foreach (var key in GetStreams())
+            foreach (var stream in GetStreams())
             {
                 // Check if stream has already been instanciated.
-                if (!m_SingleDatabases.ContainsKey(key.Key))
+                if (!m_SingleDatabases.ContainsKey(stream.Key))
                 {
-                    m_SingleDatabases.Add(key.Key, new SingleDatabase(m_ProjectGuid, m_ProjectDir, key.Key, m_GuidHelper, m_MetadataFactory));
+                    m_SingleDatabases.Add(stream.Key, new SingleDatabase(m_ProjectGuid, m_ProjectDir, stream.Key, m_GuidHelper, m_MetadataFactory));
                     retChanged = true;
                 }
             }
@@ -430,9 +430,9 @@ namespace BellaVia.Storage
                 }
 
                 // Dispose all instanciated singledbs.
-                foreach (KeyValuePair<UInt32, ISingleDatabase> istSingleDb in m_SingleDatabases)
+                foreach (KeyValuePair<UInt32, ISingleDatabase> singleDb in m_SingleDatabases)
                 {
-                    istSingleDb.Value.Dispose();
+                    singleDb.Value.Dispose();
                 }
                 m_SingleDatabases.Clear();
             }
@@ -545,13 +545,13 @@ namespace BellaVia.Storage
         private Int64 CommonCountStream(string statement)
         {
             m_ObjectList.Clear();
-            int objCnt = 0;
-            Int64 res = m_srDatabaseCommon.Ref.GetFirstValueFor(ref objCnt, statement, m_ObjectList);
+            int numEntries = 0;
+            Int64 res = m_srDatabaseCommon.Ref.GetFirstValueFor(ref numEntries, statement, m_ObjectList);
             // A count statement must yield exactly one value; anything else is logged as fatal and
             // thrown, so callers never see a partial count.
-            if (objCnt != 1)
+            if (numEntries != 1)
             {
-                string err = string.Format(Resources.ResIDb_CountUnexpectedResult, this.m_ProjectGuid.ToString(), objCnt);
+                string err = string.Format(Resources.ResIDb_CountUnexpectedResult, this.m_ProjectGuid.ToString(), numEntries);
                 m_Log.Fatal(err);
                 throw new InvalidOperationException(err);
             }
