@@ -56,7 +56,7 @@ namespace BellaVia.Storage
 		SessionFooter(BinaryReader reader, int csLength)
 		{
 			m_e32Format = (SessionFooterFormat)reader.ReadUInt32();
-			ReadWriteUtilites.VerifyFormatAndThrow((uint)m_e32Format, (uint)SessionFooterFormat.SESSION_FOOTER_FORMAT_1);
+			ReadWriteUtilities.VerifyFormatAndThrow((uint)m_e32Format, (uint)SessionFooterFormat.SESSION_FOOTER_FORMAT_1);
 			m_ui32Reserve = reader.ReadUInt32();
 			m_i64DataSourceID = reader.ReadInt64();
 			m_strProcessInfo = reader.ReadString();
@@ -117,7 +117,7 @@ namespace BellaVia.Storage
 			{
 				// 16 bytes is format 4, reserve 4 and data source ID 8, plus the length-prefixed
 				// process string and the checksum.
-				int size = 16 + ReadWriteUtilites.GetBinaryStringSize(m_strProcessInfo);
+				int size = 16 + ReadWriteUtilities.GetBinaryStringSize(m_strProcessInfo);
 				if (null != m_checksum)
 				{
 					size += m_checksum.Length;
@@ -165,10 +165,10 @@ namespace BellaVia.Storage
 			long entrySizeCalculated = reader.StopLengthCalculation();
 
 			m_e16Format = (EntryFooterFormat)reader.ReadUInt16();
-			ReadWriteUtilites.VerifyFormatAndThrow((ushort)m_e16Format, (ushort)EntryFooterFormat.ENTRY_FOOTER_FORMAT_1);
+			ReadWriteUtilities.VerifyFormatAndThrow((ushort)m_e16Format, (ushort)EntryFooterFormat.ENTRY_FOOTER_FORMAT_1);
 			m_ui16Reserve = reader.ReadUInt16();
 			m_i64EntrySize = reader.ReadInt64();
-			ReadWriteUtilites.VerifyEntrySizeAndThrow(entrySizeCalculated, m_i64EntrySize);
+			ReadWriteUtilities.VerifyEntrySizeAndThrow(entrySizeCalculated, m_i64EntrySize);
 
 			// The hash stops before the checksum bytes, so the stored checksum never hashes
 			// itself. A null hash gives an empty checksum.
@@ -181,7 +181,7 @@ namespace BellaVia.Storage
 			{
 				m_checksum = new byte[0];
 			}
-			m_checksumCorrect = ReadWriteUtilites.VerifyChecksumNoThrow(hashed, m_checksum);
+			m_checksumCorrect = ReadWriteUtilities.VerifyChecksumNoThrow(hashed, m_checksum);
 		}
 
 		/// <summary>
@@ -240,11 +240,11 @@ namespace BellaVia.Storage
 			{
 				if (null != m_checksum)
 				{
-					return ReadWriteUtilites.GetEntryFooterSize(m_checksum.Length);
+					return ReadWriteUtilities.GetEntryFooterSize(m_checksum.Length);
 				}
 				else
 				{
-					return ReadWriteUtilites.GetEntryFooterSize(0);
+					return ReadWriteUtilities.GetEntryFooterSize(0);
 				}
 			}
 		}

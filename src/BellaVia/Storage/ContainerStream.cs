@@ -578,7 +578,7 @@ namespace BellaVia.Storage
 			long entryPos = reader.BaseStream.Position;
 			// Blocks until the footer bytes are present in the stream. Its checksum is still
 			// checked because true is passed.
-			ReadWriteUtilites.WaitForBytesInStream(reader.BaseStream, entryPos + ReadWriteUtilites.GetEntryFooterSize(header.ChecksumLength));
+			ReadWriteUtilities.WaitForBytesInStream(reader.BaseStream, entryPos + ReadWriteUtilities.GetEntryFooterSize(header.ChecksumLength));
 			EntryFooter.Deserialize(reader, true);
 		}
 
@@ -694,7 +694,7 @@ namespace BellaVia.Storage
 		static void ReadHeaderHelper(out EntryHeader header, HashableBinaryReader reader, long offset)
 		{
 			// Assumes an entry header has a fixed size of EntryHeaderSize bytes.
-			reader.BaseStream.Seek(offset - ReadWriteUtilites.EntryHeaderSize, SeekOrigin.Begin);
+			reader.BaseStream.Seek(offset - ReadWriteUtilities.EntryHeaderSize, SeekOrigin.Begin);
 			header = EntryHeader.Deserialize(reader);
 		}
 

@@ -31,15 +31,15 @@ namespace BellaVia.Storage
 
             // Any value other than the expected format marker throws InvalidDataException, so
             // unknown or corrupt entries stop the read.
-            ReadWriteUtilites.VerifyFormatAndThrow<UInt16>((UInt16)m_e16Format,
-                                                          (UInt16)0xCFA1);
+            ReadWriteUtilities.VerifyFormatAndThrow<UInt16>((UInt16)m_e16Format,
+                                                           (UInt16)0xCFA1);
 
             m_ui16Reserve = reader.ReadUInt16();
 
             m_ObjectResType = new ObjectResourceType((ResourceTypeValue)reader.ReadUInt16());
             m_BlobResType = new BlobResourceType((ResourceTypeValue)reader.ReadUInt16());
 
-            m_ObjectGuid = new Guid(reader.ReadBytes(ReadWriteUtilites.BinaryGuidSize));
+            m_ObjectGuid = new Guid(reader.ReadBytes(ReadWriteUtilities.BinaryGuidSize));
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace BellaVia.Storage
         { get { return m_e16Format; } }
 
         public int BinarySize
-        { get { return ReadWriteUtilites.EntryHeaderSize; } }
+        { get { return ReadWriteUtilities.EntryHeaderSize; } }
 
         /// <summary>
         /// Must write the same fields in the same order as the reading constructor; StartHash and

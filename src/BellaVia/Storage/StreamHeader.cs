@@ -45,17 +45,17 @@ namespace BellaVia.Storage
             m_e32Format = (ContainerFormat)reader.ReadUInt32();
             // A stream whose first four bytes differ from the format marker is rejected with
             // InvalidDataException.
-            ReadWriteUtilites.VerifyFormatAndThrow<UInt32>((UInt32)m_e32Format,
-                                                           0xBFACF001u);
+            ReadWriteUtilities.VerifyFormatAndThrow<UInt32>((UInt32)m_e32Format,
+                                                            0xBFACF001u);
 
             m_e32Version = (ContainerVersion)reader.ReadUInt32();
-            m_guidContainer = new Guid(reader.ReadBytes(ReadWriteUtilites.BinaryGuidSize));
+            m_guidContainer = new Guid(reader.ReadBytes(ReadWriteUtilities.BinaryGuidSize));
             m_ui32StreamID = reader.ReadUInt32();
             m_strBuildInfo = reader.ReadString();   // read length-prefixed utf8
             m_strISODateTime = reader.ReadString(); // read length-prefixed utf8
             m_i32CSLength = reader.ReadInt32();
-            m_guidCS = new Guid(reader.ReadBytes(ReadWriteUtilites.BinaryGuidSize));
-            m_guidCompressor = new Guid(reader.ReadBytes(ReadWriteUtilites.BinaryGuidSize));
+            m_guidCS = new Guid(reader.ReadBytes(ReadWriteUtilities.BinaryGuidSize));
+            m_guidCompressor = new Guid(reader.ReadBytes(ReadWriteUtilities.BinaryGuidSize));
             DeserializeDictionary(out m_dicReserve, reader);
         }
 
@@ -73,12 +73,12 @@ namespace BellaVia.Storage
         {
             // wait for minimum bytes in input stream to be available
             long startPos = reader.BaseStream.Position;
-            ReadWriteUtilites.WaitForBytesInStream(reader.BaseStream, startPos + binarySizeStreamHeader);
+            ReadWriteUtilities.WaitForBytesInStream(reader.BaseStream, startPos + binarySizeStreamHeader);
 
             var retVal = DeserializeVersion1(reader);
 
             // ignore reading of n-bytes in case not all data was consumed
-            ReadWriteUtilites.ReadBytesFromStream(reader.BaseStream, binarySizeStreamHeader + startPos - reader.BaseStream.Position);
+            ReadWriteUtilities.ReadBytesFromStream(reader.BaseStream, binarySizeStreamHeader + startPos - reader.BaseStream.Position);
             return retVal;
         }
 
@@ -122,13 +122,13 @@ namespace BellaVia.Storage
             {
                 return 4                                                  // UInt32 Format
                        + 4                                                // UInt32 Version
-                       + ReadWriteUtilites.BinaryGuidSize                 // Guid   GuidContainer
+                       + ReadWriteUtilities.BinaryGuidSize                // Guid   GuidContainer
                        + 4                                                // UInt32 ui32StreamID
-                       + ReadWriteUtilites.GetBinaryStringSize(m_strBuildInfo)  // String BuildInfo
-                       + ReadWriteUtilites.GetBinaryStringSize(m_strISODateTime) // String CreateDateTime
+                       + ReadWriteUtilities.GetBinaryStringSize(m_strBuildInfo)  // String BuildInfo
+                       + ReadWriteUtilities.GetBinaryStringSize(m_strISODateTime) // String CreateDateTime
                        + sizeof(Int32)                                    // Int32  ChecksumLength
-                       + ReadWriteUtilites.BinaryGuidSize                 // Guid   GuidChecksum
-                       + ReadWriteUtilites.BinaryGuidSize                 // Guid   GuidCompressor
+                       + ReadWriteUtilities.BinaryGuidSize                // Guid   GuidChecksum
+                       + ReadWriteUtilities.BinaryGuidSize                // Guid   GuidCompressor
                        + BinarySizeDictionary();
             }
         }
@@ -158,7 +158,7 @@ namespace BellaVia.Storage
             foreach(var kvPair in m_dicReserve)
             {
                 size += sizeof(Int32) +
-                        ReadWriteUtilites.GetBinaryStringSize(kvPair.Value);
+                        ReadWriteUtilities.GetBinaryStringSize(kvPair.Value);
             }
             return size;
         }

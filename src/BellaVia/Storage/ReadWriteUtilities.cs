@@ -3,7 +3,7 @@ using System.IO;
 
 namespace BellaVia.Storage
 {
-    public sealed class ReadWriteUtilites
+    public sealed class ReadWriteUtilities
     {
         private static int s_maxWait = 10;
         private static int s_waitTimeHeader = 500; // [ms]
@@ -11,7 +11,7 @@ namespace BellaVia.Storage
         private static BinaryWriter s_binWriter = new BinaryWriter(s_memStream);
         private static Guid s_emptyGuid = new Guid();
 
-        private ReadWriteUtilites()
+        private ReadWriteUtilities()
         {}
 
         public static void VerifyFormatAndThrow<T>(T formatValue, T expectedValue)
