@@ -32,7 +32,7 @@ namespace BellaVia.Storage
             // Any value other than the expected format marker throws InvalidDataException, so
             // unknown or corrupt entries stop the read.
             ReadWriteUtilities.VerifyFormatAndThrow<UInt16>((UInt16)m_e16Format,
-                                                           (UInt16)0xCFA1);
+                                                           (UInt16)EntryHeaderFormat.ENTRY_HEADER_FORMAT_1);
 
             m_ui16Reserve = reader.ReadUInt16();
 

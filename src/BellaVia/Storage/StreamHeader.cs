@@ -46,7 +46,7 @@ namespace BellaVia.Storage
             // A stream whose first four bytes differ from the format marker is rejected with
             // InvalidDataException.
             ReadWriteUtilities.VerifyFormatAndThrow<UInt32>((UInt32)m_e32Format,
-                                                            0xBFACF001u);
+                                                            (UInt32)ContainerFormat.CONTAINER_FORMAT);
 
             m_e32Version = (ContainerVersion)reader.ReadUInt32();
             m_guidContainer = new Guid(reader.ReadBytes(ReadWriteUtilities.BinaryGuidSize));
