@@ -20,7 +20,7 @@ namespace BellaVia.Storage
         /// <summary>
         /// The version says how to interpret the data and must stay distinct from the format value.
         /// </summary>
-        CONTAINER_VERSION_1 = (uint)0xBCF00001,
+        CONTAINER_VERSION_1 = 0xBCF00001,
         /// <summary>
         /// uint.MaxValue marks a version that could not be recognised.
         /// </summary>
@@ -39,14 +39,14 @@ namespace BellaVia.Storage
         /// The format value guarantees the header itself is interpreted correctly; a new layout
         /// gets a new number, never 0.
         /// </summary>
-        CONTAINER_FORMAT = (uint)0xBFACF001,
+        CONTAINER_FORMAT = 0xBFACF001,
         CONTAINER_FORMAT_UNKOWN = uint.MaxValue,
     }
 
     public enum SessionFooterFormat : uint
     {
         None = 0,
-        SESSION_FOOTER_FORMAT_1 = (uint)0xBCFF0001,
+        SESSION_FOOTER_FORMAT_1 = 0xBCFF0001,
         SESSION_FOOTER_FORMAT_UNKNOWN = uint.MaxValue,
     }
 
@@ -59,7 +59,7 @@ namespace BellaVia.Storage
         /// Entry markers are 16 bits wide, unlike the 32-bit container and session markers.
         /// </summary>
         None = 0,
-        ENTRY_HEADER_FORMAT_1 = (ushort)0xCFA1,
+        ENTRY_HEADER_FORMAT_1 = 0xCFA1,
         ENTRY_HEADER_FORMAT_UNKNOWN = ushort.MaxValue,
     }
 
@@ -69,7 +69,7 @@ namespace BellaVia.Storage
     public enum EntryFooterFormat : ushort
     {
         None = 0,
-        ENTRY_FOOTER_FORMAT_1 = (ushort)0xCFF1,
+        ENTRY_FOOTER_FORMAT_1 = 0xCFF1,
         ENTRY_FOOTER_FORMAT_UNKNOWN = ushort.MaxValue,
     }
 }

@@ -65,11 +65,10 @@ namespace BellaVia.Storage
             // because they may already be finalized.
             if (isDisposing)
             {
-                // The container stream factory is owned by this configuration and disposed with
-                // it; it must implement IDisposable or the cast throws.
+                // The container stream factory is owned by this configuration and disposed with it.
                 if (null != m_ContStreamFactory)
                 {
-                    ((IDisposable)m_ContStreamFactory).Dispose();
+                    m_ContStreamFactory.Dispose();
                 }
                 if (null != m_srStreamMgr)
                 {

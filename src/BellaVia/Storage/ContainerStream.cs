@@ -727,9 +727,7 @@ namespace BellaVia.Storage
 				string sMsg = string.Format(Container.Properties.Resources.ResCStream_MismatchHeaderGuid, location.Guid, header.ObjectGuid);
 				throw new InvalidDataException(sMsg);
 			}
-			// Widened via ulong so large resource values compare as the same bit pattern as the
-			// stored long.
-			if ((long)(ulong)header.BlobResType.Value != location.BlobResType) // Not allowed to mismatch
+			if (header.BlobResType.Value != location.BlobResType) // Not allowed to mismatch
 			{
 				string sMsg = string.Format(Container.Properties.Resources.ResCStream_MismatchHeaderBlobRes, location.BlobResType, header.BlobResType);
 				throw new InvalidDataException(sMsg);

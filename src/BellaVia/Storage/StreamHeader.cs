@@ -165,10 +165,10 @@ namespace BellaVia.Storage
 
         private static void SerializeDictionary(Dictionary<int,string> dic, HashableBinaryWriter writer)
         {
-            writer.Write((Int32)dic.Count);
+            writer.Write(dic.Count);
             foreach(var kvPair in dic)
             {
-                writer.Write((Int32)kvPair.Key);
+                writer.Write(kvPair.Key);
                 writer.Write(kvPair.Value); // write length-prefixed utf8
             }
         }
