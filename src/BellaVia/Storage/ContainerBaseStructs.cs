@@ -73,9 +73,7 @@ namespace BellaVia.Storage
 		/// <returns>Returns a SessionFooter.</returns>
 		public static SessionFooter Deserialize(BinaryReader reader, int csLength)
 		{
-				SessionFooter header = new SessionFooter(reader, csLength);
-
-				return header;
+				return new SessionFooter(reader, csLength);
 		}
 		
 		//----------------------------------------------------------------------
@@ -192,13 +190,13 @@ namespace BellaVia.Storage
 		/// <returns>Returns the EntryFooter.</returns>
 		public static EntryFooter Deserialize(HashableBinaryReader reader, bool throwOnChecksumMismatch)
 		{
-				EntryFooter header = new EntryFooter(reader);
-				if (throwOnChecksumMismatch && !header.ChecksumCorrect)
+				EntryFooter footer = new EntryFooter(reader);
+				if (throwOnChecksumMismatch && !footer.ChecksumCorrect)
 				{
 					throw new InvalidDataException(Container.Properties.Resources.ResCStream_FooterChecksumMismatch);
 				}
 
-				return header;
+				return footer;
 		}
 
 		//----------------------------------------------------------------------

@@ -459,9 +459,7 @@ namespace BellaVia.Storage
                 m_Log.Error(error);
                 throw new InvalidOperationException(error);
             }
-            var retVal = listOfSingleDbs[m_LastSuccessfulSingleDatabase].GetBlob(objectGuid, blobResType);
-
-            return retVal;
+            return listOfSingleDbs[m_LastSuccessfulSingleDatabase].GetBlob(objectGuid, blobResType);
         }
 
     }

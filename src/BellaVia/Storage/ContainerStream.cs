@@ -335,9 +335,7 @@ namespace BellaVia.Storage
 		{
 			get
 			{
-				bool bHas = m_SingleDb.HasOpenTransaction();
-
-				return bHas;
+				return m_SingleDb.HasOpenTransaction();
 			}
 		}
 
@@ -559,8 +557,7 @@ namespace BellaVia.Storage
 				throw new InvalidDataException(Container.Properties.Resources.ResCStream_TooManyHeaders);
 			}
 
-			BlobLocationData location = singleDatabase.GetBlob(listObjects[0], ContainerConstants.StreamHeaderBlobResType);
-			return location;
+			return singleDatabase.GetBlob(listObjects[0], ContainerConstants.StreamHeaderBlobResType);
 		}
 
 		void ReadHeader(out StreamHeader header, HashableBinaryReader reader)
