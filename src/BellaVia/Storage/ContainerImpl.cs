@@ -241,19 +241,19 @@ namespace BellaVia.Storage
                         // all checksum writes go to nowhere, checksum is written to header last
                         var outputHashStream = hashStreamFactory.Create(journalStream);
                         var hashRangeStreamForWriter = m_ImplConfig.HashRangeStreamFactory.Create(outputHashStream);
-                        var hasableBinaryWriter = new HashableBinaryWriter(hashRangeStreamForWriter);
+                        var hashableBinaryWriter = new HashableBinaryWriter(hashRangeStreamForWriter);
                         var nullHashableStream = hashStreamFactory.Create(Stream.Null);
 
                         // Checksum updates for the copied data go to a null hash stream; only the blob
                         // data is hashed through the writer.
-                        containerStreamRW.TransferBlobData(hasableBinaryWriter, nullHashableStream);
+                        containerStreamRW.TransferBlobData(hashableBinaryWriter, nullHashableStream);
 
                         containerStreamRW.CommitTransaction();
 
                         // Close inputstream (close underlying I/O)
                         containerStreamRW.Dispose();
                         // Close output stream
-                        hasableBinaryWriter.Close();
+                        hashableBinaryWriter.Close();
 
                         m_ImplConfig.ContainerStreamFactory.CommitJournalWriteStream(streamStatePair.Key);
 
