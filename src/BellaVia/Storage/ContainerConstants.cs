@@ -74,7 +74,7 @@ namespace BellaVia.Storage
 		/// Both blob types share one value; header and footer entries are told apart by their
 		/// object resource types.
 		/// </summary>
-		static BlobResourceType s_StreamHeaderBlobResType = new BlobResourceType((ResourceTypeValue)1);
-		static BlobResourceType s_SessionFooterBlobResType = new BlobResourceType((ResourceTypeValue)1);
+		static BlobResourceType s_StreamHeaderBlobResType = new BlobResourceType(ResourceTypeValue.Data);
+		static BlobResourceType s_SessionFooterBlobResType = new BlobResourceType(ResourceTypeValue.Data);
 	}
 }
