@@ -146,8 +146,8 @@ namespace BellaVia.Storage
         {
             BlobLocationData blobLoc = GetBlobLocation(m_SandboxGuid, guid, blobResType);
 
-            ContainerStream cs = GetContainerStreamR(blobLoc.StreamID);
-            cs.GetBlob(objReader, blobLoc);
+            ContainerStream containerStream = GetContainerStreamR(blobLoc.StreamID);
+            containerStream.GetBlob(objReader, blobLoc);
         }
 
         /// <summary>
