@@ -19,7 +19,7 @@ namespace BellaVia.Example {
       Module1.InitMetadataFactoryHandle((msclr.fi*)((byte*)adapter + 8), new MetadataFactory());
       Module1.InitDataSourceFactoryHandle((msclr.fj*)((byte*)adapter + 12), new DataSourceFactory());
       Module1.InitLogRoot((msclr.br*)((byte*)adapter + 16), Common.Logging.LogManager.GetLogger("BridgeExample"));
-      std.ax* entries = stackalloc std.ax[1];
+      std.MetaDataEntryVector* entries = stackalloc std.MetaDataEntryVector[1];
       Module1.InitResultVector(entries);
 
       Guid parent = Guid.Empty, result;

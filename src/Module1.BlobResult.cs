@@ -13,7 +13,7 @@ internal partial class Module1
 	/// references the sandbox is a copy of the parent that refers to the parent's objects; without,
 	/// the parent is only its parent sandbox, and an empty parent Guid gives a root sandbox.
 	/// </summary>
-	internal unsafe static BellaVia.Storage.ISandbox aez(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.ax* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
+	internal unsafe static BellaVia.Storage.ISandbox aez(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
 	{
 		nint p = new IntPtr(*(int*)((nint)e + 4));
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -28,7 +28,7 @@ internal partial class Module1
 			// Elements are 8-byte shared pointers from first on; the entry pointer is their first word.
 			BELLAVIA.BLOBRESULT.IMetaDataEntry* ptr = GetMetaDataEntry((boost.ay*)(*(int*)((nint)metaDataEntries + 4) + (int)num2 * 8));
 			int num3 = *(int*)ptr;
-			string text = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.aj*>)(*(int*)(num3 + 4)))(ptr));
+			string text = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(num3 + 4)))(ptr));
 			long key = project.RegisterMetadataStrings(text, text);
 			switch (((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, BELLAVIA.BLOBRESULT.EMetaDataType>)(*(int*)(num3 + 8)))(ptr))
 			{
@@ -39,11 +39,11 @@ internal partial class Module1
 				doubleEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, double>)(*(int*)(num3 + 16)))(ptr);
 				break;
 			case BELLAVIA.BLOBRESULT.EMetaDataType.META_STRING:
-				stringEntries[key] = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.aj*>)(*(int*)(num3 + 20)))(ptr));
+				stringEntries[key] = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(num3 + 20)))(ptr));
 				break;
 			case BELLAVIA.BLOBRESULT.EMetaDataType.META_BLOB:
 			{
-				std.bq* e2 = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.bq*>)(*(int*)(num3 + 24)))(ptr);
+				std.ByteVector* e2 = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.ByteVector*>)(*(int*)(num3 + 24)))(ptr);
 				byte[] array = new byte[ByteVectorSize(e2)];
 				if (array.Length != 0)
 				{

@@ -52,32 +52,32 @@ internal partial class Module1
 	[DllImport("msvcp100.dll", EntryPoint = "??H?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBE?AV01@V?$basic_string_span@$$CBD@stdext@@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern std.aj* StringConcat(std.aj* p0, sbyte* p1);
+	public unsafe static extern std.basic_string* StringConcat(std.basic_string* p0, sbyte* p1);
 
 	[DllImport("msvcp100.dll", EntryPoint = "??H?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBE?AV01@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern std.aj* StringConcat(std.aj* p0, std.aj* p1);
+	public unsafe static extern std.basic_string* StringConcat(std.basic_string* p0, std.basic_string* p1);
 
 	[DllImport("msvcp100.dll", EntryPoint = "?c_str@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern void StringCStr(std.aj* p0);
+	public unsafe static extern void StringCStr(std.basic_string* p0);
 
 	[DllImport("msvcp100.dll", EntryPoint = "?data@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern sbyte* StringData(std.aj* p0);
+	public unsafe static extern sbyte* StringData(std.basic_string* p0);
 
 	[DllImport("msvcr100.dll", EntryPoint = "??4?$basic_ios@DU?$char_traits@D@std@@@std@@IAEAAV01@AAV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern std.bu* BasicIosAssign(std.bu* p0, std.bu* p1);
+	public unsafe static extern std.basic_ios* BasicIosAssign(std.basic_ios* p0, std.basic_ios* p1);
 
 	[DllImport("msvcp100.dll", EntryPoint = "??4?$basic_stringbuf@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV01@AAV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern std.ci* StringBufAssign(std.ci* p0, std.ci* p1);
+	public unsafe static extern std.basic_stringbuf* StringBufAssign(std.basic_stringbuf* p0, std.basic_stringbuf* p1);
 
 	[DllImport("msvcr100.dll", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
@@ -96,11 +96,11 @@ internal partial class Module1
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern boost.ay* NumericCastMessage(boost.ay* p0, std.aj* p1, std.aj* p2, std.aj* p3);
+	public unsafe static extern boost.ay* NumericCastMessage(boost.ay* p0, std.basic_string* p1, std.basic_string* p2, std.basic_string* p3);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BELLAVIA.BLOBRESULT.CBlobResultException* ConstructBlobResultException(BELLAVIA.BLOBRESULT.CBlobResultException* p0, BELLAVIA.BLOBRESULT.EBlobResultError p1, std.aj* p2);
+	public unsafe static extern BELLAVIA.BLOBRESULT.CBlobResultException* ConstructBlobResultException(BELLAVIA.BLOBRESULT.CBlobResultException* p0, BELLAVIA.BLOBRESULT.EBlobResultError p1, std.basic_string* p2);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -187,18 +187,18 @@ internal partial class Module1
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BellaVia.BlobResult.CResultDescriptionImpl* ConstructResultDescription(BellaVia.BlobResult.CResultDescriptionImpl* p0, BELLAVIA.BFL.GENERIC.Guid* p1, BELLAVIA.BFL.GENERIC.Guid* p2, std.ax* p3);
+	public unsafe static extern BellaVia.BlobResult.CResultDescriptionImpl* ConstructResultDescription(BellaVia.BlobResult.CResultDescriptionImpl* p0, BELLAVIA.BFL.GENERIC.Guid* p1, BELLAVIA.BFL.GENERIC.Guid* p2, std.MetaDataEntryVector* p3);
 
 	[DllImport("msvcp100.dll", EntryPoint = "??0?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern std.aj* StringCopy(std.aj* p0);
+	public unsafe static extern std.basic_string* StringCopy(std.basic_string* p0);
 
 	[DllImport("msvcp100.dll", EntryPoint = "?empty@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBE_NXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool StringEmpty(std.aj* p0);
+	public unsafe static extern bool StringEmpty(std.basic_string* p0);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -326,12 +326,12 @@ internal partial class Module1
 
 	internal unsafe static sbyte* LogicErrorWhat(std.logic_error* e)
 	{
-		return StringData((std.aj*)((nint)e + 12));
+		return StringData((std.basic_string*)((nint)e + 12));
 	}
 
 	internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* e)
 	{
-		return StringData((std.aj*)((nint)e + 12));
+		return StringData((std.basic_string*)((nint)e + 12));
 	}
 
 	internal unsafe static void DestroyNegativeOverflow(boost.numeric.negative_overflow* e)
@@ -372,7 +372,7 @@ internal partial class Module1
 	/// Standard vector layout used throughout: first at offset 4, last at 8, end of storage at 12.
 	/// Size is last minus first, and 0 when no buffer was ever allocated.
 	/// </summary>
-	internal unsafe static uint ByteVectorSize(std.bq* e)
+	internal unsafe static uint ByteVectorSize(std.ByteVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -455,7 +455,7 @@ internal partial class Module1
 		return t;
 	}
 
-	internal unsafe static std.ax* InitResultVector(std.ax* e)
+	internal unsafe static std.MetaDataEntryVector* InitResultVector(std.MetaDataEntryVector* e)
 	{
 		*(int*)((nint)e + 4) = 0;
 		*(int*)((nint)e + 8) = 0;
@@ -463,7 +463,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static void DestroyResultVector(std.ax* e)
+	internal unsafe static void DestroyResultVector(std.MetaDataEntryVector* e)
 	{
 		ResultVectorTidy(e);
 	}
@@ -518,7 +518,7 @@ internal partial class Module1
 	/// at the new block and end points capacity bytes past it.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ByteVectorBuy(std.bq* e, uint _Capacity)
+	internal unsafe static bool ByteVectorBuy(std.ByteVector* e, uint _Capacity)
 	{
 		*(int*)((nint)e + 4) = 0;
 		*(int*)((nint)e + 8) = 0;
@@ -534,7 +534,7 @@ internal partial class Module1
 			{
 				aan();
 			}
-			byte* p = aaq((std.cc*)e, _Capacity);
+			byte* p = aaq((std.ByteAllocator*)e, _Capacity);
 			*(int*)((nint)e + 4) = (int)p;
 			*(int*)((nint)e + 8) = (int)p;
 			*(int*)((nint)e + 12) = (int)((nint)p + (int)_Capacity);
@@ -543,11 +543,11 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void ByteVectorDestroyRange(std.bq* e, byte* _First, byte* _Last)
+	internal unsafe static void ByteVectorDestroyRange(std.ByteVector* e, byte* _First, byte* _Last)
 	{
 	}
 
-	internal unsafe static void ByteAllocatorDeallocate(std.cc* e, byte* _Ptr, uint __unnamed001)
+	internal unsafe static void ByteAllocatorDeallocate(std.ByteAllocator* e, byte* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
@@ -636,7 +636,7 @@ internal partial class Module1
 	/// Elements here are 8 bytes wide, so byte spans are shifted right by 3. A 48-byte span holds 6
 	/// elements.
 	/// </summary>
-	internal unsafe static uint ResultVectorCapacity(std.ax* e)
+	internal unsafe static uint ResultVectorCapacity(std.MetaDataEntryVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -655,7 +655,7 @@ internal partial class Module1
 	/// Iterators are two words: the owning container, then the element pointer. The owner is
 	/// cleared first and filled in only after the check that first is not past last.
 	/// </summary>
-	internal unsafe static std.ac* ResultVectorBegin(std.ax* e, std.ac* p)
+	internal unsafe static std.MetaDataEntryVectorIterator* ResultVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
 	{
 		boost.ay* r = (boost.ay*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -668,7 +668,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.ac* ResultVectorEnd(std.ax* e, std.ac* p)
+	internal unsafe static std.MetaDataEntryVectorIterator* ResultVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
 	{
 		boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -681,7 +681,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static uint ResultVectorSize(std.ax* e)
+	internal unsafe static uint ResultVectorSize(std.MetaDataEntryVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -699,7 +699,7 @@ internal partial class Module1
 	/// <summary>
 	/// 536870911 is 0xFFFFFFFF / 8, the largest count of 8-byte elements a 32-bit size can address.
 	/// </summary>
-	internal unsafe static uint ResultVectorMaxSize(std.ax* e)
+	internal unsafe static uint ResultVectorMaxSize(std.MetaDataEntryVector* e)
 	{
 		return 536870911u;
 	}
@@ -709,7 +709,7 @@ internal partial class Module1
 	/// maximum element count goes to aae before any allocation.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ResultVectorBuy(std.ax* e, uint _Capacity)
+	internal unsafe static bool ResultVectorBuy(std.MetaDataEntryVector* e, uint _Capacity)
 	{
 		*(int*)((nint)e + 4) = 0;
 		*(int*)((nint)e + 8) = 0;
@@ -725,7 +725,7 @@ internal partial class Module1
 			{
 				aae();
 			}
-			boost.ay* p = aai((std.bw*)e, _Capacity);
+			boost.ay* p = aai((std.MetaDataEntryAllocator*)e, _Capacity);
 			*(int*)((nint)e + 4) = (int)p;
 			*(int*)((nint)e + 8) = (int)p;
 			*(int*)((nint)e + 12) = (int)((int)_Capacity * 8 + (nint)p);
@@ -734,7 +734,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void ResultVectorDestroyRange(std.ax* e, boost.ay* _First, boost.ay* _Last)
+	internal unsafe static void ResultVectorDestroyRange(std.MetaDataEntryVector* e, boost.ay* _First, boost.ay* _Last)
 	{
 		boost.ay* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -752,7 +752,7 @@ internal partial class Module1
 	/// Destroys every live element from first up to last, not up to end, then frees the block and
 	/// zeroes the pointers. Calling it on an empty vector only zeroes.
 	/// </summary>
-	internal unsafe static void ResultVectorTidy(std.ax* e)
+	internal unsafe static void ResultVectorTidy(std.MetaDataEntryVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		if (p != 0u)
@@ -775,28 +775,28 @@ internal partial class Module1
 		*(int*)((nint)e + 12) = 0;
 	}
 
-	internal unsafe static std.cg* InitResultTempBuffer(std.cg* e, std.bw* _Al)
+	internal unsafe static std.MetaDataEntryReboundAllocator* InitResultTempBuffer(std.MetaDataEntryReboundAllocator* e, std.MetaDataEntryAllocator* _Al)
 	{
 		return e;
 	}
 
-	internal unsafe static std.bw* ResultAllocator(std.bw* e)
+	internal unsafe static std.MetaDataEntryAllocator* ResultAllocator(std.MetaDataEntryAllocator* e)
 	{
 		return e;
 	}
 
 	[SpecialName]
-	internal unsafe static std.bw* ResultAllocator(std.bw* e, std.bw* p)
+	internal unsafe static std.MetaDataEntryAllocator* ResultAllocator(std.MetaDataEntryAllocator* e, std.MetaDataEntryAllocator* p)
 	{
 		return e;
 	}
 
-	internal unsafe static void ResultAllocatorDeallocate(std.bw* e, boost.ay* _Ptr, uint __unnamed001)
+	internal unsafe static void ResultAllocatorDeallocate(std.MetaDataEntryAllocator* e, boost.ay* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
 
-	internal unsafe static std.ae* ByteVectorBegin(std.bq* e, std.ae* p)
+	internal unsafe static std.ByteVectorIterator* ByteVectorBegin(std.ByteVector* e, std.ByteVectorIterator* p)
 	{
 		byte* r = (byte*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -809,7 +809,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.ae* ByteVectorEnd(std.bq* e, std.ae* p)
+	internal unsafe static std.ByteVectorIterator* ByteVectorEnd(std.ByteVector* e, std.ByteVectorIterator* p)
 	{
 		byte* r = (byte*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -822,7 +822,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static uint ByteVectorMaxSize(std.bq* e)
+	internal unsafe static uint ByteVectorMaxSize(std.ByteVector* e)
 	{
 		return uint.MaxValue;
 	}
@@ -831,7 +831,7 @@ internal partial class Module1
 	/// Bytes need no per-element destruction, so only the block is freed before the pointers are
 	/// reset.
 	/// </summary>
-	internal unsafe static void ByteVectorTidy(std.bq* e)
+	internal unsafe static void ByteVectorTidy(std.ByteVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		if (p != 0u)
@@ -843,18 +843,18 @@ internal partial class Module1
 		*(int*)((nint)e + 12) = 0;
 	}
 
-	internal unsafe static std.cl* InitByteAllocatorWrapper(std.cl* e, std.cc* _Al)
+	internal unsafe static std.ByteReboundAllocator* InitByteAllocatorWrapper(std.ByteReboundAllocator* e, std.ByteAllocator* _Al)
 	{
 		return e;
 	}
 
 	[SpecialName]
-	internal unsafe static std.cc* ByteAllocatorAssign(std.cc* e, std.cc* p)
+	internal unsafe static std.ByteAllocator* ByteAllocatorAssign(std.ByteAllocator* e, std.ByteAllocator* p)
 	{
 		return e;
 	}
 
-	internal unsafe static uint ResultAllocatorMaxSize(std.bw* e)
+	internal unsafe static uint ResultAllocatorMaxSize(std.MetaDataEntryAllocator* e)
 	{
 		return 536870911u;
 	}
@@ -863,7 +863,7 @@ internal partial class Module1
 	/// The pointer must lie between the container's first and last inclusive, so an end iterator is
 	/// valid. A null container or an out-of-range pointer goes to _invalid_parameter_noinfo.
 	/// </summary>
-	internal unsafe static std.ac* InitResultIterator(std.ac* e, boost.ay* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.MetaDataEntryVectorIterator* InitResultIterator(std.MetaDataEntryVectorIterator* e, boost.ay* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -879,7 +879,7 @@ internal partial class Module1
 	/// Both iterators must belong to the same non-null container before their distance is taken.
 	/// The result counts 8-byte elements, so a gap of 24 bytes gives 3.
 	/// </summary>
-	internal unsafe static int ResultIteratorDifference(std.ac* e, std.cm* _Right)
+	internal unsafe static int ResultIteratorDifference(std.MetaDataEntryVectorIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -890,7 +890,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ResultIteratorNotEqual(std.cm* e, std.cm* _Right)
+	internal unsafe static bool ResultIteratorNotEqual(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -900,12 +900,12 @@ internal partial class Module1
 		return (byte)((byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) == 0 ? 1 : 0) != 0;
 	}
 
-	internal unsafe static uint ByteAllocatorMaxSize(std.cc* e)
+	internal unsafe static uint ByteAllocatorMaxSize(std.ByteAllocator* e)
 	{
 		return uint.MaxValue;
 	}
 
-	internal unsafe static std.cm* InitResultConstIterator(std.cm* e, boost.ay* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* InitResultConstIterator(std.MetaDataEntryVectorConstIterator* e, boost.ay* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -917,7 +917,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static int ResultConstIteratorDifference(std.cm* e, std.cm* _Right)
+	internal unsafe static int ResultConstIteratorDifference(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -928,7 +928,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ResultConstIteratorEqual(std.cm* e, std.cm* _Right)
+	internal unsafe static bool ResultConstIteratorEqual(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -938,7 +938,7 @@ internal partial class Module1
 		return (byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) != 0;
 	}
 
-	internal unsafe static std.ae* InitByteIterator(std.ae* e, byte* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.ByteVectorIterator* InitByteIterator(std.ByteVectorIterator* e, byte* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -950,23 +950,23 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static std.cn* ClearIteratorProxy(std.cn* e)
+	internal unsafe static std.MetaDataEntryVectorProxy* ClearIteratorProxy(std.MetaDataEntryVectorProxy* e)
 	{
 		*(int*)e = 0;
 		return e;
 	}
 
-	internal unsafe static std.co* ClearContainerBase(std.co* e)
+	internal unsafe static std.ByteVectorContainerBase* ClearContainerBase(std.ByteVectorContainerBase* e)
 	{
 		*(int*)e = 0;
 		return e;
 	}
 
-	internal unsafe static void DestroyByteRange(byte* _First, byte* _Last, std.cc* _Al)
+	internal unsafe static void DestroyByteRange(byte* _First, byte* _Last, std.ByteAllocator* _Al)
 	{
 	}
 
-	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.bw* _Al)
+	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.MetaDataEntryAllocator* _Al)
 	{
 		boost.ay* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -1114,7 +1114,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void DestroyByteRange(byte* _First, byte* _Last, std.cc* _Al, std._Scalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyByteRange(byte* _First, byte* _Last, std.ByteAllocator* _Al, std._Scalar_ptr_iterator_tag __unnamed003)
 	{
 	}
 
@@ -1134,7 +1134,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.bw* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.MetaDataEntryAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
 	{
 		if ((nint)_First != (nint)_Last)
 		{
@@ -1160,7 +1160,7 @@ internal partial class Module1
 		*(int*)_Right = (int)e;
 	}
 
-	internal unsafe static void AllocatorDestroyResult(std.bw* e, boost.ay* _Ptr)
+	internal unsafe static void AllocatorDestroyResult(std.MetaDataEntryAllocator* e, boost.ay* _Ptr)
 	{
 		yn(_Ptr);
 	}
@@ -1201,17 +1201,17 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static boost.ay* ResultIteratorPointer(std.ac* _It)
+	internal unsafe static boost.ay* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It)
 	{
 		return (boost.ay*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static byte* ByteIteratorPointer(std.ae* _It)
+	internal unsafe static byte* ByteIteratorPointer(std.ByteVectorIterator* _It)
 	{
 		return (byte*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static std._Scalar_ptr_iterator_tag ByteIteratorCategory(std.ae* e, byte** p)
+	internal unsafe static std._Scalar_ptr_iterator_tag ByteIteratorCategory(std.ByteVectorIterator* e, byte** p)
 	{
 		std._Scalar_ptr_iterator_tag result = default(std._Scalar_ptr_iterator_tag);
 		return result;
@@ -1221,7 +1221,7 @@ internal partial class Module1
 	/// Returns dest plus the byte count, so it can be chained. A count of 0 skips memmove_s, which
 	/// also makes overlapping ranges acceptable.
 	/// </summary>
-	internal unsafe static byte* CopyBytes(byte* _First, byte* _Last, byte* _Dest, std.cc* __unnamed003, std._Scalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
+	internal unsafe static byte* CopyBytes(byte* _First, byte* _Last, byte* _Dest, std.ByteAllocator* __unnamed003, std._Scalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
 	{
 		uint num = (uint)(int)((nint)_Last - (nint)_First);
 		nint result = (int)num + (nint)_Dest;
@@ -1271,22 +1271,22 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static boost.ay* ResultIteratorPointer(std.ac* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.ay* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (boost.ay*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static byte* ByteIteratorPointer(std.ae* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static byte* ByteIteratorPointer(std.ByteVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (byte*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.ay* ResultIteratorValue(std.ac* e)
+	internal unsafe static boost.ay* ResultIteratorValue(std.MetaDataEntryVectorIterator* e)
 	{
 		return (boost.ay*)*(int*)((nint)e + 4);
 	}
 
-	internal unsafe static byte* ByteIteratorValue(std.ae* e)
+	internal unsafe static byte* ByteIteratorValue(std.ByteVectorIterator* e)
 	{
 		return (byte*)*(int*)((nint)e + 4);
 	}
@@ -1305,7 +1305,7 @@ internal partial class Module1
 	/// project GCHandle is at offset 4 and the logger GCHandle at offset 16. When the flag is set,
 	/// nothing is created and the call throws.
 	/// </summary>
-	internal unsafe static BellaVia.Storage.ISandbox CreateSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.ax* metaDataEntries)
+	internal unsafe static BellaVia.Storage.ISandbox CreateSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
 	{
 		BellaVia.Storage.ISandbox result = null;
 		nint p = new IntPtr(*(int*)((nint)e + 4));
@@ -1375,7 +1375,7 @@ internal partial class Module1
 	/// Same flow as CreateSandbox except that aez is called with true; keep the two in step when
 	/// changing either.
 	/// </summary>
-	internal unsafe static BellaVia.Storage.ISandbox CreateSandboxWithReferences(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.ax* metaDataEntries)
+	internal unsafe static BellaVia.Storage.ISandbox CreateSandboxWithReferences(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
 	{
 		BellaVia.Storage.ISandbox result = null;
 		nint p = new IntPtr(*(int*)((nint)e + 4));
@@ -1538,7 +1538,7 @@ internal partial class Module1
 	/// Like DeleteSandbox, but records who deleted the sandbox and why through IDeleteSandboxInfo
 	/// before the store deletes it.
 	/// </summary>
-	internal unsafe static void DeleteSandboxWithCheckpoint(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid, std.aj* sUser, std.aj* sReason)
+	internal unsafe static void DeleteSandboxWithCheckpoint(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid, std.basic_string* sUser, std.basic_string* sReason)
 	{
 		nint p = new IntPtr(*(int*)((nint)e + 4));
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1804,7 +1804,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static std.cm* ResultVectorBegin(std.ax* e, std.cm* p)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* ResultVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
 	{
 		boost.ay* r = (boost.ay*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -1817,7 +1817,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.cm* ResultVectorEnd(std.ax* e, std.cm* p)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* ResultVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
 	{
 		boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -1830,7 +1830,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static uint MetaDataVectorSize(std.fa* e)
+	internal unsafe static uint MetaDataVectorSize(std.CloneVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -2003,7 +2003,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static uint CloneVectorCapacity(std.fa* e)
+	internal unsafe static uint CloneVectorCapacity(std.CloneVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -2018,7 +2018,7 @@ internal partial class Module1
 		return (uint)r;
 	}
 
-	internal unsafe static std.fe* CloneVectorBegin(std.fa* e, std.fe* p)
+	internal unsafe static std.CloneVectorIterator* CloneVectorBegin(std.CloneVector* e, std.CloneVectorIterator* p)
 	{
 		boost.fg* r = (boost.fg*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -2031,7 +2031,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.fe* CloneVectorEnd(std.fa* e, std.fe* p)
+	internal unsafe static std.CloneVectorIterator* CloneVectorEnd(std.CloneVector* e, std.CloneVectorIterator* p)
 	{
 		boost.fg* r = (boost.fg*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -2047,7 +2047,7 @@ internal partial class Module1
 	/// <summary>
 	/// Guid elements are 16 bytes, so spans are shifted right by 4.
 	/// </summary>
-	internal unsafe static uint GuidVectorCapacity(std.fb* e)
+	internal unsafe static uint GuidVectorCapacity(std.GuidVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -2062,7 +2062,7 @@ internal partial class Module1
 		return (uint)r;
 	}
 
-	internal unsafe static std.ff* GuidVectorBegin(std.fb* e, std.ff* p)
+	internal unsafe static std.GuidVectorIterator* GuidVectorBegin(std.GuidVector* e, std.GuidVectorIterator* p)
 	{
 		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -2075,7 +2075,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.ff* GuidVectorEnd(std.fb* e, std.ff* p)
+	internal unsafe static std.GuidVectorIterator* GuidVectorEnd(std.GuidVector* e, std.GuidVectorIterator* p)
 	{
 		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -2088,7 +2088,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static uint GuidVectorSize(std.fb* e)
+	internal unsafe static uint GuidVectorSize(std.GuidVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -2143,7 +2143,7 @@ internal partial class Module1
 	/// <summary>
 	/// Destroys each 8-byte element in [first, last) with aew; an empty range does nothing.
 	/// </summary>
-	internal unsafe static void CloneVectorDestroyRange(std.fa* e, boost.fg* _First, boost.fg* _Last)
+	internal unsafe static void CloneVectorDestroyRange(std.CloneVector* e, boost.fg* _First, boost.fg* _Last)
 	{
 		boost.fg* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -2160,7 +2160,7 @@ internal partial class Module1
 	/// <summary>
 	/// Runs DestroyGuid on each 16-byte element; an empty range does nothing.
 	/// </summary>
-	internal unsafe static void GuidVectorDestroyRange(std.fb* e, BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last)
+	internal unsafe static void GuidVectorDestroyRange(std.GuidVector* e, BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last)
 	{
 		BELLAVIA.BFL.GENERIC.Guid* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -2174,7 +2174,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static std.fe* InitCloneIterator(std.fe* e, boost.fg* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.CloneVectorIterator* InitCloneIterator(std.CloneVectorIterator* e, boost.fg* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -2186,7 +2186,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static int CloneIteratorDifference(std.fe* e, std.fn* _Right)
+	internal unsafe static int CloneIteratorDifference(std.CloneVectorIterator* e, std.CloneVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2197,7 +2197,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool CloneIteratorNotEqual(std.fn* e, std.fn* _Right)
+	internal unsafe static bool CloneIteratorNotEqual(std.CloneVectorConstIterator* e, std.CloneVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2207,7 +2207,7 @@ internal partial class Module1
 		return (byte)(((*(int*)((nint)e + 4) != *(int*)((nint)_Right + 4))) ? 1 : 0) != 0;
 	}
 
-	internal unsafe static std.ff* InitGuidIterator(std.ff* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.GuidVectorIterator* InitGuidIterator(std.GuidVectorIterator* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -2222,7 +2222,7 @@ internal partial class Module1
 	/// <summary>
 	/// The Guid variant divides by 16 instead; a 32-byte gap gives 2.
 	/// </summary>
-	internal unsafe static int GuidIteratorDifference(std.ff* e, std.fo* _Right)
+	internal unsafe static int GuidIteratorDifference(std.GuidVectorIterator* e, std.GuidVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2233,7 +2233,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool GuidIteratorNotEqual(std.fo* e, std.fo* _Right)
+	internal unsafe static bool GuidIteratorNotEqual(std.GuidVectorConstIterator* e, std.GuidVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2252,12 +2252,12 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static uint CloneVectorMaxSize(std.fa* e)
+	internal unsafe static uint CloneVectorMaxSize(std.CloneVector* e)
 	{
 		return 536870911u;
 	}
 
-	internal unsafe static void CloneAllocatorDeallocate(std.fp* e, boost.fg* _Ptr, uint __unnamed001)
+	internal unsafe static void CloneAllocatorDeallocate(std.CloneAllocator* e, boost.fg* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
@@ -2265,17 +2265,17 @@ internal partial class Module1
 	/// <summary>
 	/// 268435455 is 0xFFFFFFFF / 16, for the 16-byte Guid elements.
 	/// </summary>
-	internal unsafe static uint GuidVectorMaxSize(std.fb* e)
+	internal unsafe static uint GuidVectorMaxSize(std.GuidVector* e)
 	{
 		return 268435455u;
 	}
 
-	internal unsafe static void GuidAllocatorDeallocate(std.fr* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, uint __unnamed001)
+	internal unsafe static void GuidAllocatorDeallocate(std.GuidAllocator* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
 
-	internal unsafe static std.fn* InitCloneConstIterator(std.fn* e, boost.fg* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.CloneVectorConstIterator* InitCloneConstIterator(std.CloneVectorConstIterator* e, boost.fg* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -2287,7 +2287,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static int CloneConstIteratorDifference(std.fn* e, std.fn* _Right)
+	internal unsafe static int CloneConstIteratorDifference(std.CloneVectorConstIterator* e, std.CloneVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2298,7 +2298,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool CloneConstIteratorEqual(std.fn* e, std.fn* _Right)
+	internal unsafe static bool CloneConstIteratorEqual(std.CloneVectorConstIterator* e, std.CloneVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2308,7 +2308,7 @@ internal partial class Module1
 		return (byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) != 0;
 	}
 
-	internal unsafe static std.fo* InitGuidConstIterator(std.fo* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.GuidVectorConstIterator* InitGuidConstIterator(std.GuidVectorConstIterator* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -2320,7 +2320,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static int GuidConstIteratorDifference(std.fo* e, std.fo* _Right)
+	internal unsafe static int GuidConstIteratorDifference(std.GuidVectorConstIterator* e, std.GuidVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2331,7 +2331,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool GuidConstIteratorEqual(std.fo* e, std.fo* _Right)
+	internal unsafe static bool GuidConstIteratorEqual(std.GuidVectorConstIterator* e, std.GuidVectorConstIterator* _Right)
 	{
 		uint num = (uint)(*(int*)e);
 		if (num == 0u || (int)num != *(int*)_Right)
@@ -2341,29 +2341,29 @@ internal partial class Module1
 		return (byte)((*(int*)((nint)e + 4) == *(int*)((nint)_Right + 4)) ? 1 : 0) != 0;
 	}
 
-	internal unsafe static std.ft* ClearCloneIteratorProxy(std.ft* e)
+	internal unsafe static std.CloneVectorProxy* ClearCloneIteratorProxy(std.CloneVectorProxy* e)
 	{
 		*(int*)e = 0;
 		return e;
 	}
 
-	internal unsafe static std.fu* ClearGuidIteratorProxy(std.fu* e)
+	internal unsafe static std.GuidVectorProxy* ClearGuidIteratorProxy(std.GuidVectorProxy* e)
 	{
 		*(int*)e = 0;
 		return e;
 	}
 
-	internal unsafe static uint CloneAllocatorMaxSize(std.fp* e)
+	internal unsafe static uint CloneAllocatorMaxSize(std.CloneAllocator* e)
 	{
 		return 536870911u;
 	}
 
-	internal unsafe static uint GuidAllocatorMaxSize(std.fr* e)
+	internal unsafe static uint GuidAllocatorMaxSize(std.GuidAllocator* e)
 	{
 		return 268435455u;
 	}
 
-	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.fp* _Al)
+	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.CloneAllocator* _Al)
 	{
 		boost.fg* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -2382,7 +2382,7 @@ internal partial class Module1
 		ajs(_First, _Last, _Val);
 	}
 
-	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.fr* _Al)
+	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.GuidAllocator* _Al)
 	{
 		BELLAVIA.BFL.GENERIC.Guid* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -2428,7 +2428,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.fp* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.CloneAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
 	{
 		if ((nint)_First != (nint)_Last)
 		{
@@ -2447,7 +2447,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.fr* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.GuidAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
 	{
 		if ((nint)_First != (nint)_Last)
 		{
@@ -2466,12 +2466,12 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void AllocatorDestroyClone(std.fp* e, boost.fg* _Ptr)
+	internal unsafe static void AllocatorDestroyClone(std.CloneAllocator* e, boost.fg* _Ptr)
 	{
 		aew(_Ptr);
 	}
 
-	internal unsafe static void AllocatorDestroyGuid(std.fr* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr)
+	internal unsafe static void AllocatorDestroyGuid(std.GuidAllocator* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr)
 	{
 		DestroyGuid(_Ptr);
 	}
@@ -2525,7 +2525,7 @@ internal partial class Module1
 	/// An empty std::string maps to "" without touching its buffer. Otherwise the bytes are read as
 	/// a null-terminated ANSI string in the system code page.
 	/// </summary>
-	internal unsafe static string ToManagedString(std.aj* str)
+	internal unsafe static string ToManagedString(std.basic_string* str)
 	{
 		string result;
 		if (StringEmpty(str))
@@ -2594,7 +2594,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static std.fo* GuidVectorBegin(std.fb* e, std.fo* p)
+	internal unsafe static std.GuidVectorConstIterator* GuidVectorBegin(std.GuidVector* e, std.GuidVectorConstIterator* p)
 	{
 		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -2607,7 +2607,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.fo* GuidVectorEnd(std.fb* e, std.fo* p)
+	internal unsafe static std.GuidVectorConstIterator* GuidVectorEnd(std.GuidVector* e, std.GuidVectorConstIterator* p)
 	{
 		BELLAVIA.BFL.GENERIC.Guid* r = (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -2629,38 +2629,38 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static boost.ay* ResultConstIteratorPointer(std.cm* _It)
+	internal unsafe static boost.ay* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It)
 	{
 		return (boost.ay*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultConstIteratorCategory(std.cm* e, boost.ay** p)
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultConstIteratorCategory(std.MetaDataEntryVectorConstIterator* e, boost.ay** p)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
 	}
 
-	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.ff* _It)
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.GuidVectorIterator* _It)
 	{
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.ay* ResultConstIteratorPointer(std.cm* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.ay* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (boost.ay*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.ff* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.GuidVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.ay* ResultConstIteratorValue(std.cm* e)
+	internal unsafe static boost.ay* ResultConstIteratorValue(std.MetaDataEntryVectorConstIterator* e)
 	{
 		return (boost.ay*)*(int*)((nint)e + 4);
 	}
 
-	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorValue(std.ff* e)
+	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorValue(std.GuidVectorIterator* e)
 	{
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)e + 4);
 	}
@@ -2705,7 +2705,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static byte* GetHeapBinaryData(BELLAVIA.BFL.GENERIC.OHeapBinary* e)
 	{
-		std.bq* ptr = (std.bq*)((nint)e + 8);
+		std.ByteVector* ptr = (std.ByteVector*)((nint)e + 8);
 		uint num = (uint)(*(int*)((nint)ptr + 4));
 		int result;
 		if (num == 0u || *(int*)((nint)ptr + 8) - (int)num == 0)
@@ -2739,7 +2739,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ByteVectorEmpty(std.bq* e)
+	internal unsafe static bool ByteVectorEmpty(std.ByteVector* e)
 	{
 		int num;
 		uint r = (uint)(*(int*)((nint)e + 4));
@@ -2757,7 +2757,7 @@ internal partial class Module1
 	/// <summary>
 	/// _Pos must be below the current size; index 0 on an empty vector is rejected.
 	/// </summary>
-	internal unsafe static byte* ByteVectorAt(std.bq* e, uint _Pos)
+	internal unsafe static byte* ByteVectorAt(std.ByteVector* e, uint _Pos)
 	{
 		uint num = (uint)(*(int*)((nint)e + 4));
 		if (num == 0u || !(_Pos < (uint)(*(int*)((nint)e + 8) - (int)num)))

@@ -17,7 +17,7 @@ namespace BellaVia.Tests
     {
         readonly string m_Dir = Path.Combine(Path.GetTempPath(), "bv-" + Guid.NewGuid().ToString("N"));
         readonly SProject m_Project;
-        readonly IntPtr m_NoEntries = (IntPtr)Module1.InitResultVector((std.ax*)Module1.@new(16u));
+        readonly IntPtr m_NoEntries = (IntPtr)Module1.InitResultVector((std.MetaDataEntryVector*)Module1.@new(16u));
 
         public BridgeTests()
         {
@@ -48,7 +48,7 @@ namespace BellaVia.Tests
             long id = m_Project.RegisterMetadataStrings("name", "Name");
             CProjectAdapter* e = Adapter(m_Project, false);
             Guid none = Guid.Empty, parent, child;
-            using (ISandbox sandbox = Module1.CreateSandbox(e, &none, (std.ax*)m_NoEntries))
+            using (ISandbox sandbox = Module1.CreateSandbox(e, &none, (std.MetaDataEntryVector*)m_NoEntries))
             {
                 parent = sandbox.SandboxGuid;
                 sandbox.CheckpointSandbox();
@@ -57,7 +57,7 @@ namespace BellaVia.Tests
             {
                 Assert.Equal(SandboxModeValue.Read, sandbox.Mode);
             }
-            using (ISandbox sandbox = Module1.CreateSandboxWithReferences(e, &parent, (std.ax*)m_NoEntries))
+            using (ISandbox sandbox = Module1.CreateSandboxWithReferences(e, &parent, (std.MetaDataEntryVector*)m_NoEntries))
             {
                 child = sandbox.SandboxGuid;
                 Assert.Equal(new[] { parent }, sandbox.GetParentSandboxes());
@@ -133,7 +133,7 @@ namespace BellaVia.Tests
             IntPtr e = (IntPtr)Adapter(m_Project, true);
             IntPtr none = (IntPtr)Module1.@new(16u);
             *(Guid*)none = Guid.Empty;
-            var error = Assert.Throws<CBlobResultExceptionManaged>(() => { Module1.CreateSandbox((CProjectAdapter*)e, (Guid*)none, (std.ax*)m_NoEntries); });
+            var error = Assert.Throws<CBlobResultExceptionManaged>(() => { Module1.CreateSandbox((CProjectAdapter*)e, (Guid*)none, (std.MetaDataEntryVector*)m_NoEntries); });
             Assert.Equal(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, error.ErrorCode);
             Assert.Throws<CBlobResultExceptionManaged>(() => Module1.DeleteSandbox((CProjectAdapter*)e, (Guid*)none));
             Assert.Empty(m_Project.GetSandboxes());
@@ -147,7 +147,7 @@ namespace BellaVia.Tests
             IntPtr e = (IntPtr)Adapter(m_Project, false);
             IntPtr guid = (IntPtr)Module1.@new(16u);
             *(Guid*)guid = Guid.Empty;
-            using (ISandbox sandbox = Module1.CreateSandbox((CProjectAdapter*)e, (Guid*)guid, (std.ax*)m_NoEntries)) { *(Guid*)guid = sandbox.SandboxGuid; }
+            using (ISandbox sandbox = Module1.CreateSandbox((CProjectAdapter*)e, (Guid*)guid, (std.MetaDataEntryVector*)m_NoEntries)) { *(Guid*)guid = sandbox.SandboxGuid; }
             var error = Assert.Throws<CBlobResultExceptionManaged>(() => { Module1.OpenSandboxReadOnly((CProjectAdapter*)e, (BELLAVIA.BFL.GENERIC.Guid*)guid); });
             Assert.Equal(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_ROOTFOLDER_HEADER_CORRUPTED, error.ErrorCode);
             Module1.delete((void*)guid);

@@ -20,14 +20,14 @@ namespace boost
 	{
 	}
 
-	/// <summary>boost::shared_ptr&lt;BELLAVIA::BLOBRESULT::IMetaDataEntry&gt;, the element of std.ax.</summary>
+	/// <summary>boost::shared_ptr&lt;BELLAVIA::BLOBRESULT::IMetaDataEntry&gt;, the element of std.MetaDataEntryVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
 	internal struct ay
 	{
 	}
 
-	/// <summary>boost::shared_ptr element of std.fa.</summary>
+	/// <summary>boost::shared_ptr element of std.CloneVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
 	internal struct fg

@@ -44,13 +44,13 @@ internal partial class Module1
 	}
 
 	/// <summary>std::allocator&lt;shared_ptr&gt;::allocate: 8 bytes an element, from operator new.</summary>
-	internal unsafe static boost.ay* aai(std.bw* e, uint _Count)
+	internal unsafe static boost.ay* aai(std.MetaDataEntryAllocator* e, uint _Count)
 	{
 		return (boost.ay*)@new(_Count * 8u);
 	}
 
 	/// <summary>std::allocator&lt;unsigned char&gt;::allocate.</summary>
-	internal unsafe static byte* aaq(std.cc* e, uint _Count)
+	internal unsafe static byte* aaq(std.ByteAllocator* e, uint _Count)
 	{
 		return (byte*)@new(_Count);
 	}

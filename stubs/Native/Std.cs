@@ -9,154 +9,154 @@ namespace std
 	/// <summary>std::basic_string&lt;char&gt;: 28 bytes.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 28)]
 	[NativeCppClass]
-	internal struct aj
+	internal struct basic_string
 	{
 	}
 
 	/// <summary>std::vector&lt;boost::shared_ptr&lt;IMetaDataEntry&gt;&gt;: proxy at +0, first +4, last +8, end +12.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	[NativeCppClass]
-	internal struct ax
+	internal struct MetaDataEntryVector
 	{
 	}
 
 	/// <summary>std::vector&lt;unsigned char&gt;: proxy at +0, first +4, last +8, end +12.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	[NativeCppClass]
-	internal struct bq
+	internal struct ByteVector
 	{
 	}
 
 	/// <summary>std::vector of 8-byte shared pointers (boost.fg): first +4, last +8, end +12.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	[NativeCppClass]
-	internal struct fa
+	internal struct CloneVector
 	{
 	}
 
 	/// <summary>std::vector&lt;BELLAVIA::BFL::GENERIC::Guid&gt;: first +4, last +8, end +12.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	[NativeCppClass]
-	internal struct fb
+	internal struct GuidVector
 	{
 	}
 
-	/// <summary>Checked iterator of std.ax: owning container +0, element pointer +4.</summary>
+	/// <summary>Checked iterator of std.MetaDataEntryVector: owning container +0, element pointer +4.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct ac
+	internal struct MetaDataEntryVectorIterator
 	{
 	}
 
-	/// <summary>Checked iterator of std.bq.</summary>
+	/// <summary>Checked iterator of std.ByteVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct ae
+	internal struct ByteVectorIterator
 	{
 	}
 
-	/// <summary>Checked const iterator of std.ax.</summary>
+	/// <summary>Checked const iterator of std.MetaDataEntryVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct cm
+	internal struct MetaDataEntryVectorConstIterator
 	{
 	}
 
-	/// <summary>Checked iterator of std.fa.</summary>
+	/// <summary>Checked iterator of std.CloneVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct fe
+	internal struct CloneVectorIterator
 	{
 	}
 
-	/// <summary>Checked iterator of std.fb.</summary>
+	/// <summary>Checked iterator of std.GuidVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct ff
+	internal struct GuidVectorIterator
 	{
 	}
 
-	/// <summary>Checked const iterator of std.fa.</summary>
+	/// <summary>Checked const iterator of std.CloneVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct fn
+	internal struct CloneVectorConstIterator
 	{
 	}
 
-	/// <summary>Checked const iterator of std.fb.</summary>
+	/// <summary>Checked const iterator of std.GuidVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct fo
+	internal struct GuidVectorConstIterator
 	{
 	}
 
 	/// <summary>std::allocator&lt;boost::shared_ptr&lt;IMetaDataEntry&gt;&gt; (empty).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 1)]
 	[NativeCppClass]
-	internal struct bw
+	internal struct MetaDataEntryAllocator
 	{
 	}
 
 	/// <summary>std::allocator&lt;unsigned char&gt; (empty).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 1)]
 	[NativeCppClass]
-	internal struct cc
+	internal struct ByteAllocator
 	{
 	}
 
-	/// <summary>Allocator of std.fa's elements (empty).</summary>
+	/// <summary>Allocator of std.CloneVector's elements (empty).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 1)]
 	[NativeCppClass]
-	internal struct fp
+	internal struct CloneAllocator
 	{
 	}
 
 	/// <summary>std::allocator&lt;Guid&gt; (empty).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 1)]
 	[NativeCppClass]
-	internal struct fr
+	internal struct GuidAllocator
 	{
 	}
 
-	/// <summary>Rebound allocator of std.bw (empty).</summary>
+	/// <summary>Rebound allocator of std.MetaDataEntryAllocator (empty).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 1)]
 	[NativeCppClass]
-	internal struct cg
+	internal struct MetaDataEntryReboundAllocator
 	{
 	}
 
-	/// <summary>Rebound allocator of std.cc (empty).</summary>
+	/// <summary>Rebound allocator of std.ByteAllocator (empty).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 1)]
 	[NativeCppClass]
-	internal struct cl
+	internal struct ByteReboundAllocator
 	{
 	}
 
-	/// <summary>std::_Container_proxy of std.ax: one pointer.</summary>
+	/// <summary>std::_Container_proxy of std.MetaDataEntryVector: one pointer.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct cn
+	internal struct MetaDataEntryVectorProxy
 	{
 	}
 
-	/// <summary>std::_Container_base of std.bq: one pointer.</summary>
+	/// <summary>std::_Container_base of std.ByteVector: one pointer.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct co
+	internal struct ByteVectorContainerBase
 	{
 	}
 
-	/// <summary>std::_Container_proxy of std.fa: one pointer.</summary>
+	/// <summary>std::_Container_proxy of std.CloneVector: one pointer.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct ft
+	internal struct CloneVectorProxy
 	{
 	}
 
-	/// <summary>std::_Container_proxy of std.fb: one pointer.</summary>
+	/// <summary>std::_Container_proxy of std.GuidVector: one pointer.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct fu
+	internal struct GuidVectorProxy
 	{
 	}
 
@@ -177,14 +177,14 @@ namespace std
 	/// <summary>std::basic_ios&lt;char&gt; (not read here).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct bu
+	internal struct basic_ios
 	{
 	}
 
 	/// <summary>std::basic_stringbuf&lt;char&gt; (not read here).</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct ci
+	internal struct basic_stringbuf
 	{
 	}
 

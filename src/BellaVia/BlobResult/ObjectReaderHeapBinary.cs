@@ -30,9 +30,9 @@ namespace BellaVia.BlobResult
             byte* pBuffer;
             int iRead;
             int iByte;
-            bq* pVector;
+            ByteVector* pVector;
 
-            pVector = (bq*)((byte*)m_oBinary + 8);
+            pVector = (ByteVector*)((byte*)m_oBinary + 8);
             iRead = (int)readStream.Length;
 
             // The old bytes are freed and room for the whole stream is bought; last is moved to

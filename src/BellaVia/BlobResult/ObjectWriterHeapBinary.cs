@@ -25,11 +25,11 @@ namespace BellaVia.BlobResult
             byte* pBuffer;
             int iFirst;
             int iWrite;
-            bq* pVector;
+            ByteVector* pVector;
 
             // access the internal structure of the blob result and get the item which is actually used
             pBuffer = Module1.GetHeapBinaryData(m_oBinary);
-            pVector = (bq*)((byte*)m_oBinary + 8);
+            pVector = (ByteVector*)((byte*)m_oBinary + 8);
 
             // A zero here means nothing is written, whatever the second value holds.
             iFirst = *(int*)((byte*)pVector + 4);
