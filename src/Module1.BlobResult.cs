@@ -26,7 +26,7 @@ internal partial class Module1
 		for (uint num2 = 0u; num2 < num; num2++)
 		{
 			// Elements are 8-byte shared pointers from first on; the entry pointer is their first word.
-			BELLAVIA.BLOBRESULT.IMetaDataEntry* ptr = GetMetaDataEntry((boost.ay*)(*(int*)((nint)metaDataEntries + 4) + (int)num2 * 8));
+			BELLAVIA.BLOBRESULT.IMetaDataEntry* ptr = GetMetaDataEntry((boost.MetaDataEntrySharedPtr*)(*(int*)((nint)metaDataEntries + 4) + (int)num2 * 8));
 			int num3 = *(int*)ptr;
 			string text = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(num3 + 4)))(ptr));
 			long key = project.RegisterMetadataStrings(text, text);

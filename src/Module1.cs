@@ -96,7 +96,7 @@ internal partial class Module1
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern boost.ay* NumericCastMessage(boost.ay* p0, std.basic_string* p1, std.basic_string* p2, std.basic_string* p3);
+	public unsafe static extern boost.MetaDataEntrySharedPtr* NumericCastMessage(boost.MetaDataEntrySharedPtr* p0, std.basic_string* p1, std.basic_string* p2, std.basic_string* p3);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -404,7 +404,7 @@ internal partial class Module1
 		return (global::Common.Logging.ILog)r.Target;
 	}
 
-	internal unsafe static BellaVia.BlobResult.CProjectAdapter* GetProjectAdapter(boost.av* e)
+	internal unsafe static BellaVia.BlobResult.CProjectAdapter* GetProjectAdapter(boost.ProjectAdapterSharedPtr* e)
 	{
 		return (BellaVia.BlobResult.CProjectAdapter*)*(int*)e;
 	}
@@ -505,7 +505,7 @@ internal partial class Module1
 		return (BellaVia.Storage.ObjectResourceType)r.Target;
 	}
 
-	internal unsafe static boost.aw* InitSharedPtr(boost.aw* e)
+	internal unsafe static boost.BlobResultSharedPtr* InitSharedPtr(boost.BlobResultSharedPtr* e)
 	{
 		*(int*)e = 0;
 		*(int*)((nint)e + 4) = 0;
@@ -657,7 +657,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static std.MetaDataEntryVectorIterator* ResultVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
 	{
-		boost.ay* r = (boost.ay*)*(int*)((nint)e + 4);
+		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
 		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
 		{
@@ -670,7 +670,7 @@ internal partial class Module1
 
 	internal unsafe static std.MetaDataEntryVectorIterator* ResultVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
 	{
-		boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
+		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
 		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
 		{
@@ -725,7 +725,7 @@ internal partial class Module1
 			{
 				aae();
 			}
-			boost.ay* p = aai((std.MetaDataEntryAllocator*)e, _Capacity);
+			boost.MetaDataEntrySharedPtr* p = aai((std.MetaDataEntryAllocator*)e, _Capacity);
 			*(int*)((nint)e + 4) = (int)p;
 			*(int*)((nint)e + 8) = (int)p;
 			*(int*)((nint)e + 12) = (int)((int)_Capacity * 8 + (nint)p);
@@ -734,15 +734,15 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void ResultVectorDestroyRange(std.MetaDataEntryVector* e, boost.ay* _First, boost.ay* _Last)
+	internal unsafe static void ResultVectorDestroyRange(std.MetaDataEntryVector* e, boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last)
 	{
-		boost.ay* p = _First;
+		boost.MetaDataEntrySharedPtr* p = _First;
 		if ((nint)_First != (nint)_Last)
 		{
 			do
 			{
 				yn(p);
-				p = (boost.ay*)((nint)p + 8);
+				p = (boost.MetaDataEntrySharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
 		}
@@ -757,14 +757,14 @@ internal partial class Module1
 		uint p = (uint)(*(int*)((nint)e + 4));
 		if (p != 0u)
 		{
-			boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
-			boost.ay* s = (boost.ay*)p;
+			boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 8);
+			boost.MetaDataEntrySharedPtr* s = (boost.MetaDataEntrySharedPtr*)p;
 			if ((nint)s != (nint)r)
 			{
 				do
 				{
 					yn(s);
-					s = (boost.ay*)((nint)s + 8);
+					s = (boost.MetaDataEntrySharedPtr*)((nint)s + 8);
 				}
 				while ((nint)s != (nint)r);
 			}
@@ -791,7 +791,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static void ResultAllocatorDeallocate(std.MetaDataEntryAllocator* e, boost.ay* _Ptr, uint __unnamed001)
+	internal unsafe static void ResultAllocatorDeallocate(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
@@ -863,7 +863,7 @@ internal partial class Module1
 	/// The pointer must lie between the container's first and last inclusive, so an end iterator is
 	/// valid. A null container or an out-of-range pointer goes to _invalid_parameter_noinfo.
 	/// </summary>
-	internal unsafe static std.MetaDataEntryVectorIterator* InitResultIterator(std.MetaDataEntryVectorIterator* e, boost.ay* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.MetaDataEntryVectorIterator* InitResultIterator(std.MetaDataEntryVectorIterator* e, boost.MetaDataEntrySharedPtr* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -905,7 +905,7 @@ internal partial class Module1
 		return uint.MaxValue;
 	}
 
-	internal unsafe static std.MetaDataEntryVectorConstIterator* InitResultConstIterator(std.MetaDataEntryVectorConstIterator* e, boost.ay* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* InitResultConstIterator(std.MetaDataEntryVectorConstIterator* e, boost.MetaDataEntrySharedPtr* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -966,21 +966,21 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.MetaDataEntryAllocator* _Al)
+	internal unsafe static void DestroyResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, std.MetaDataEntryAllocator* _Al)
 	{
-		boost.ay* p = _First;
+		boost.MetaDataEntrySharedPtr* p = _First;
 		if ((nint)_First != (nint)_Last)
 		{
 			do
 			{
 				yn(p);
-				p = (boost.ay*)((nint)p + 8);
+				p = (boost.MetaDataEntrySharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
 		}
 	}
 
-	internal unsafe static void FillResultRange(boost.ay* _First, boost.ay* _Last, boost.ay* _Val)
+	internal unsafe static void FillResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
 	{
 		act(_First, _Last, _Val);
 	}
@@ -989,7 +989,7 @@ internal partial class Module1
 	/// Swaps both words of the shared pointer, the object pointer and the count block, so ownership
 	/// moves intact. Swapping only one word would pair an object with another object's count.
 	/// </summary>
-	internal unsafe static void SwapSharedPtr(boost.aw* e, boost.aw* other)
+	internal unsafe static void SwapSharedPtr(boost.BlobResultSharedPtr* e, boost.BlobResultSharedPtr* other)
 	{
 		boost.detail.sp_counted_base* p;
 		BELLAVIA.BLOBRESULT.IBlobResult* r = (BELLAVIA.BLOBRESULT.IBlobResult*)*(int*)e;
@@ -1118,36 +1118,36 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static boost.ay* UncheckedResultIterator(boost.ay** _It)
+	internal unsafe static boost.MetaDataEntrySharedPtr* UncheckedResultIterator(boost.MetaDataEntrySharedPtr** _It)
 	{
-		return (boost.ay*)*(int*)_It;
+		return (boost.MetaDataEntrySharedPtr*)*(int*)_It;
 	}
 
-	internal unsafe static std.random_access_iterator_tag* ResultIteratorTag(std.random_access_iterator_tag* e, boost.ay** p, boost.ay** r)
+	internal unsafe static std.random_access_iterator_tag* ResultIteratorTag(std.random_access_iterator_tag* e, boost.MetaDataEntrySharedPtr** p, boost.MetaDataEntrySharedPtr** r)
 	{
 		return e;
 	}
 
-	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultPointerCategory(boost.ay** e, boost.ay** p)
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultPointerCategory(boost.MetaDataEntrySharedPtr** e, boost.MetaDataEntrySharedPtr** p)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
 	}
 
-	internal unsafe static void DestroyResultRange(boost.ay* _First, boost.ay* _Last, std.MetaDataEntryAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, std.MetaDataEntryAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
 	{
 		if ((nint)_First != (nint)_Last)
 		{
 			do
 			{
 				yn(_First);
-				_First = (boost.ay*)((nint)_First + 8);
+				_First = (boost.MetaDataEntrySharedPtr*)((nint)_First + 8);
 			}
 			while ((nint)_First != (nint)_Last);
 		}
 	}
 
-	internal unsafe static std._Undefined_move_tag ResultMoveCategory(boost.ay** e)
+	internal unsafe static std._Undefined_move_tag ResultMoveCategory(boost.MetaDataEntrySharedPtr** e)
 	{
 		std._Undefined_move_tag result = default(std._Undefined_move_tag);
 		return result;
@@ -1160,7 +1160,7 @@ internal partial class Module1
 		*(int*)_Right = (int)e;
 	}
 
-	internal unsafe static void AllocatorDestroyResult(std.MetaDataEntryAllocator* e, boost.ay* _Ptr)
+	internal unsafe static void AllocatorDestroyResult(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr)
 	{
 		yn(_Ptr);
 	}
@@ -1177,7 +1177,7 @@ internal partial class Module1
 	/// The held adapter pointer sits at offset 12 of the count block. A null adapter is skipped, so
 	/// an empty holder can be disposed.
 	/// </summary>
-	internal unsafe static void DisposeProjectAdapterHolder(boost.detail.cx* e)
+	internal unsafe static void DisposeProjectAdapterHolder(boost.detail.ProjectAdapterCountedImpl* e)
 	{
 		BellaVia.BlobResult.CProjectAdapter* p = (BellaVia.BlobResult.CProjectAdapter*)*(int*)((nint)e + 12);
 		if (p != null)
@@ -1187,7 +1187,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void* GetDeleter(boost.detail.cx* e, type_info* p)
+	internal unsafe static void* GetDeleter(boost.detail.ProjectAdapterCountedImpl* e, type_info* p)
 	{
 		return null;
 	}
@@ -1201,9 +1201,9 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static boost.ay* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It)
+	internal unsafe static boost.MetaDataEntrySharedPtr* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It)
 	{
-		return (boost.ay*)*(int*)((nint)_It + 4);
+		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
 
 	internal unsafe static byte* ByteIteratorPointer(std.ByteVectorIterator* _It)
@@ -1232,12 +1232,12 @@ internal partial class Module1
 		return (byte*)result;
 	}
 
-	internal unsafe static boost.ay* UncheckedResultIterator(boost.ay** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.MetaDataEntrySharedPtr* UncheckedResultIterator(boost.MetaDataEntrySharedPtr** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
 	{
-		return (boost.ay*)*(int*)_It;
+		return (boost.MetaDataEntrySharedPtr*)*(int*)_It;
 	}
 
-	internal unsafe static void DestroyResultAt(boost.ay* _Ptr)
+	internal unsafe static void DestroyResultAt(boost.MetaDataEntrySharedPtr* _Ptr)
 	{
 		yn(_Ptr);
 	}
@@ -1256,7 +1256,7 @@ internal partial class Module1
 		return (void*)e;
 	}
 
-	internal unsafe static void* DeleteResultScalar(boost.ay* e, uint p)
+	internal unsafe static void* DeleteResultScalar(boost.MetaDataEntrySharedPtr* e, uint p)
 	{
 		yn(e);
 		if ((p & 1u) != 0u)
@@ -1271,9 +1271,9 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static boost.ay* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.MetaDataEntrySharedPtr* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
-		return (boost.ay*)*(int*)((nint)_It + 4);
+		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
 
 	internal unsafe static byte* ByteIteratorPointer(std.ByteVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
@@ -1281,9 +1281,9 @@ internal partial class Module1
 		return (byte*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.ay* ResultIteratorValue(std.MetaDataEntryVectorIterator* e)
+	internal unsafe static boost.MetaDataEntrySharedPtr* ResultIteratorValue(std.MetaDataEntryVectorIterator* e)
 	{
-		return (boost.ay*)*(int*)((nint)e + 4);
+		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 	}
 
 	internal unsafe static byte* ByteIteratorValue(std.ByteVectorIterator* e)
@@ -1806,7 +1806,7 @@ internal partial class Module1
 
 	internal unsafe static std.MetaDataEntryVectorConstIterator* ResultVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
 	{
-		boost.ay* r = (boost.ay*)*(int*)((nint)e + 4);
+		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
 		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
 		{
@@ -1819,7 +1819,7 @@ internal partial class Module1
 
 	internal unsafe static std.MetaDataEntryVectorConstIterator* ResultVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
 	{
-		boost.ay* r = (boost.ay*)*(int*)((nint)e + 8);
+		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
 		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
 		{
@@ -1845,7 +1845,7 @@ internal partial class Module1
 		return (uint)r;
 	}
 
-	internal unsafe static BELLAVIA.BLOBRESULT.IMetaDataEntry* GetMetaDataEntry(boost.ay* e)
+	internal unsafe static BELLAVIA.BLOBRESULT.IMetaDataEntry* GetMetaDataEntry(boost.MetaDataEntrySharedPtr* e)
 	{
 		return (BELLAVIA.BLOBRESULT.IMetaDataEntry*)*(int*)e;
 	}
@@ -2020,7 +2020,7 @@ internal partial class Module1
 
 	internal unsafe static std.CloneVectorIterator* CloneVectorBegin(std.CloneVector* e, std.CloneVectorIterator* p)
 	{
-		boost.fg* r = (boost.fg*)*(int*)((nint)e + 4);
+		boost.CloneSharedPtr* r = (boost.CloneSharedPtr*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
 		if (!((uint)(nint)r <= (uint)(*(int*)((nint)e + 8))))
 		{
@@ -2033,7 +2033,7 @@ internal partial class Module1
 
 	internal unsafe static std.CloneVectorIterator* CloneVectorEnd(std.CloneVector* e, std.CloneVectorIterator* p)
 	{
-		boost.fg* r = (boost.fg*)*(int*)((nint)e + 8);
+		boost.CloneSharedPtr* r = (boost.CloneSharedPtr*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
 		if (!((uint)(*(int*)((nint)e + 4)) <= (uint)(nint)r))
 		{
@@ -2143,15 +2143,15 @@ internal partial class Module1
 	/// <summary>
 	/// Destroys each 8-byte element in [first, last) with aew; an empty range does nothing.
 	/// </summary>
-	internal unsafe static void CloneVectorDestroyRange(std.CloneVector* e, boost.fg* _First, boost.fg* _Last)
+	internal unsafe static void CloneVectorDestroyRange(std.CloneVector* e, boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last)
 	{
-		boost.fg* p = _First;
+		boost.CloneSharedPtr* p = _First;
 		if ((nint)_First != (nint)_Last)
 		{
 			do
 			{
 				aew(p);
-				p = (boost.fg*)((nint)p + 8);
+				p = (boost.CloneSharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
 		}
@@ -2174,7 +2174,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static std.CloneVectorIterator* InitCloneIterator(std.CloneVectorIterator* e, boost.fg* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.CloneVectorIterator* InitCloneIterator(std.CloneVectorIterator* e, boost.CloneSharedPtr* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -2257,7 +2257,7 @@ internal partial class Module1
 		return 536870911u;
 	}
 
-	internal unsafe static void CloneAllocatorDeallocate(std.CloneAllocator* e, boost.fg* _Ptr, uint __unnamed001)
+	internal unsafe static void CloneAllocatorDeallocate(std.CloneAllocator* e, boost.CloneSharedPtr* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
@@ -2275,7 +2275,7 @@ internal partial class Module1
 		delete((void*)_Ptr);
 	}
 
-	internal unsafe static std.CloneVectorConstIterator* InitCloneConstIterator(std.CloneVectorConstIterator* e, boost.fg* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.CloneVectorConstIterator* InitCloneConstIterator(std.CloneVectorConstIterator* e, boost.CloneSharedPtr* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -2363,21 +2363,21 @@ internal partial class Module1
 		return 268435455u;
 	}
 
-	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.CloneAllocator* _Al)
+	internal unsafe static void DestroyCloneRange(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, std.CloneAllocator* _Al)
 	{
-		boost.fg* p = _First;
+		boost.CloneSharedPtr* p = _First;
 		if ((nint)_First != (nint)_Last)
 		{
 			do
 			{
 				aew(p);
-				p = (boost.fg*)((nint)p + 8);
+				p = (boost.CloneSharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
 		}
 	}
 
-	internal unsafe static void FillCloneRange(boost.fg* _First, boost.fg* _Last, boost.fg* _Val)
+	internal unsafe static void FillCloneRange(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, boost.CloneSharedPtr* _Val)
 	{
 		ajs(_First, _Last, _Val);
 	}
@@ -2396,17 +2396,17 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static boost.fg* UncheckedCloneIterator(boost.fg** _It)
+	internal unsafe static boost.CloneSharedPtr* UncheckedCloneIterator(boost.CloneSharedPtr** _It)
 	{
-		return (boost.fg*)*(int*)_It;
+		return (boost.CloneSharedPtr*)*(int*)_It;
 	}
 
-	internal unsafe static std.random_access_iterator_tag* CloneIteratorTag(std.random_access_iterator_tag* e, boost.fg** p, boost.fg** r)
+	internal unsafe static std.random_access_iterator_tag* CloneIteratorTag(std.random_access_iterator_tag* e, boost.CloneSharedPtr** p, boost.CloneSharedPtr** r)
 	{
 		return e;
 	}
 
-	internal unsafe static std._Nonscalar_ptr_iterator_tag ClonePointerCategory(boost.fg** e, boost.fg** p)
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ClonePointerCategory(boost.CloneSharedPtr** e, boost.CloneSharedPtr** p)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
@@ -2428,20 +2428,20 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void DestroyCloneRange(boost.fg* _First, boost.fg* _Last, std.CloneAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyCloneRange(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, std.CloneAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
 	{
 		if ((nint)_First != (nint)_Last)
 		{
 			do
 			{
 				aew(_First);
-				_First = (boost.fg*)((nint)_First + 8);
+				_First = (boost.CloneSharedPtr*)((nint)_First + 8);
 			}
 			while ((nint)_First != (nint)_Last);
 		}
 	}
 
-	internal unsafe static std._Undefined_move_tag CloneMoveCategory(boost.fg** e)
+	internal unsafe static std._Undefined_move_tag CloneMoveCategory(boost.CloneSharedPtr** e)
 	{
 		std._Undefined_move_tag result = default(std._Undefined_move_tag);
 		return result;
@@ -2466,7 +2466,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void AllocatorDestroyClone(std.CloneAllocator* e, boost.fg* _Ptr)
+	internal unsafe static void AllocatorDestroyClone(std.CloneAllocator* e, boost.CloneSharedPtr* _Ptr)
 	{
 		aew(_Ptr);
 	}
@@ -2481,9 +2481,9 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static boost.fg* UncheckedCloneIterator(boost.fg** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.CloneSharedPtr* UncheckedCloneIterator(boost.CloneSharedPtr** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
 	{
-		return (boost.fg*)*(int*)_It;
+		return (boost.CloneSharedPtr*)*(int*)_It;
 	}
 
 	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* UncheckedGuidIterator(BELLAVIA.BFL.GENERIC.Guid** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
@@ -2491,7 +2491,7 @@ internal partial class Module1
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)_It;
 	}
 
-	internal unsafe static void DestroyCloneAt(boost.fg* _Ptr)
+	internal unsafe static void DestroyCloneAt(boost.CloneSharedPtr* _Ptr)
 	{
 		aew(_Ptr);
 	}
@@ -2501,7 +2501,7 @@ internal partial class Module1
 		DestroyGuid(_Ptr);
 	}
 
-	internal unsafe static void* DeleteCloneScalar(boost.fg* e, uint p)
+	internal unsafe static void* DeleteCloneScalar(boost.CloneSharedPtr* e, uint p)
 	{
 		aew(e);
 		if ((p & 1u) != 0u)
@@ -2629,12 +2629,12 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static boost.ay* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It)
+	internal unsafe static boost.MetaDataEntrySharedPtr* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It)
 	{
-		return (boost.ay*)*(int*)((nint)_It + 4);
+		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultConstIteratorCategory(std.MetaDataEntryVectorConstIterator* e, boost.ay** p)
+	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultConstIteratorCategory(std.MetaDataEntryVectorConstIterator* e, boost.MetaDataEntrySharedPtr** p)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
@@ -2645,9 +2645,9 @@ internal partial class Module1
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.ay* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.MetaDataEntrySharedPtr* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
-		return (boost.ay*)*(int*)((nint)_It + 4);
+		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
 
 	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorPointer(std.GuidVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
@@ -2655,9 +2655,9 @@ internal partial class Module1
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.ay* ResultConstIteratorValue(std.MetaDataEntryVectorConstIterator* e)
+	internal unsafe static boost.MetaDataEntrySharedPtr* ResultConstIteratorValue(std.MetaDataEntryVectorConstIterator* e)
 	{
-		return (boost.ay*)*(int*)((nint)e + 4);
+		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 	}
 
 	internal unsafe static BELLAVIA.BFL.GENERIC.Guid* GuidIteratorValue(std.GuidVectorIterator* e)

@@ -9,28 +9,28 @@ namespace boost
 	/// <summary>boost::shared_ptr&lt;BellaVia::BlobResult::CProjectAdapter&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct av
+	internal struct ProjectAdapterSharedPtr
 	{
 	}
 
 	/// <summary>boost::shared_ptr&lt;BELLAVIA::BLOBRESULT::IBlobResult&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct aw
+	internal struct BlobResultSharedPtr
 	{
 	}
 
 	/// <summary>boost::shared_ptr&lt;BELLAVIA::BLOBRESULT::IMetaDataEntry&gt;, the element of std.MetaDataEntryVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct ay
+	internal struct MetaDataEntrySharedPtr
 	{
 	}
 
 	/// <summary>boost::shared_ptr element of std.CloneVector.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	[NativeCppClass]
-	internal struct fg
+	internal struct CloneSharedPtr
 	{
 	}
 
@@ -70,7 +70,7 @@ namespace boost
 		/// <summary>sp_counted_impl_p&lt;CProjectAdapter&gt;: the adapter pointer at +12.</summary>
 		[StructLayout(LayoutKind.Sequential, Size = 16)]
 		[NativeCppClass]
-		internal struct cx
+		internal struct ProjectAdapterCountedImpl
 		{
 		}
 

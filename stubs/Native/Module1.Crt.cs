@@ -44,9 +44,9 @@ internal partial class Module1
 	}
 
 	/// <summary>std::allocator&lt;shared_ptr&gt;::allocate: 8 bytes an element, from operator new.</summary>
-	internal unsafe static boost.ay* aai(std.MetaDataEntryAllocator* e, uint _Count)
+	internal unsafe static boost.MetaDataEntrySharedPtr* aai(std.MetaDataEntryAllocator* e, uint _Count)
 	{
-		return (boost.ay*)@new(_Count * 8u);
+		return (boost.MetaDataEntrySharedPtr*)@new(_Count * 8u);
 	}
 
 	/// <summary>std::allocator&lt;unsigned char&gt;::allocate.</summary>
@@ -56,29 +56,29 @@ internal partial class Module1
 	}
 
 	/// <summary>std::fill over shared_ptr elements: each takes a reference on _Val's count block.</summary>
-	internal unsafe static void act(boost.ay* _First, boost.ay* _Last, boost.ay* _Val)
+	internal unsafe static void act(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
 	{
-		for (; _First != _Last; _First = (boost.ay*)((nint)_First + 8))
+		for (; _First != _Last; _First = (boost.MetaDataEntrySharedPtr*)((nint)_First + 8))
 		{
 			SharedPtrAssign((int*)_First, (int*)_Val);
 		}
 	}
 
-	internal unsafe static void ajs(boost.fg* _First, boost.fg* _Last, boost.fg* _Val)
+	internal unsafe static void ajs(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, boost.CloneSharedPtr* _Val)
 	{
-		for (; _First != _Last; _First = (boost.fg*)((nint)_First + 8))
+		for (; _First != _Last; _First = (boost.CloneSharedPtr*)((nint)_First + 8))
 		{
 			SharedPtrAssign((int*)_First, (int*)_Val);
 		}
 	}
 
 	/// <summary>~shared_ptr: releases the count block at +4.</summary>
-	internal unsafe static void yn(boost.ay* e)
+	internal unsafe static void yn(boost.MetaDataEntrySharedPtr* e)
 	{
 		SharedCountRelease((boost.detail.sp_counted_base*)*(int*)((nint)e + 4));
 	}
 
-	internal unsafe static void aew(boost.fg* e)
+	internal unsafe static void aew(boost.CloneSharedPtr* e)
 	{
 		SharedCountRelease((boost.detail.sp_counted_base*)*(int*)((nint)e + 4));
 	}

@@ -27,7 +27,7 @@ namespace std
 	{
 	}
 
-	/// <summary>std::vector of 8-byte shared pointers (boost.fg): first +4, last +8, end +12.</summary>
+	/// <summary>std::vector of 8-byte shared pointers (boost.CloneSharedPtr): first +4, last +8, end +12.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	[NativeCppClass]
 	internal struct CloneVector
