@@ -15,10 +15,10 @@ namespace BellaVia.Example {
     internal static void Run(ISProject project) {
       CProjectAdapter* adapter = (CProjectAdapter*)Module1.@new(20u);
       *(byte*)adapter = 0;
-      Module1.InitProjectHandle((msclr.fh*)((byte*)adapter + 4), project);
-      Module1.InitMetadataFactoryHandle((msclr.fi*)((byte*)adapter + 8), new MetadataFactory());
-      Module1.InitDataSourceFactoryHandle((msclr.fj*)((byte*)adapter + 12), new DataSourceFactory());
-      Module1.InitLogRoot((msclr.br*)((byte*)adapter + 16), Common.Logging.LogManager.GetLogger("BridgeExample"));
+      Module1.InitProjectHandle((msclr.AutoProjectRoot*)((byte*)adapter + 4), project);
+      Module1.InitMetadataFactoryHandle((msclr.AutoMetadataFactoryRoot*)((byte*)adapter + 8), new MetadataFactory());
+      Module1.InitDataSourceFactoryHandle((msclr.AutoDataSourceFactoryRoot*)((byte*)adapter + 12), new DataSourceFactory());
+      Module1.InitLogRoot((msclr.AutoLogRoot*)((byte*)adapter + 16), Common.Logging.LogManager.GetLogger("BridgeExample"));
       std.MetaDataEntryVector* entries = stackalloc std.MetaDataEntryVector[1];
       Module1.InitResultVector(entries);
 

@@ -184,7 +184,7 @@ internal partial class Module1
 	{
 		ConstructOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
 		*(int*)e = BellaVia.BlobResult.CManagedOStreamAdapter.vftable;
-		InitStreamHandle((ha*)((nint)e + 8), new gs.IO.BufferedStream(s));
+		InitStreamHandle((StreamRoot*)((nint)e + 8), new gs.IO.BufferedStream(s));
 		return e;
 	}
 
@@ -196,8 +196,8 @@ internal partial class Module1
 	{
 		ConstructIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
 		*(int*)e = BellaVia.BlobResult.CManagedIStreamAdapter.vftable;
-		InitStreamHandle((ha*)((nint)e + 8), new gs.IO.BufferedStream(s));
-		*(int*)((nint)e + 12) = StreamTarget((ha*)((nint)e + 8)).ReadByte();
+		InitStreamHandle((StreamRoot*)((nint)e + 8), new gs.IO.BufferedStream(s));
+		*(int*)((nint)e + 12) = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
 		return e;
 	}
 
@@ -208,13 +208,13 @@ internal partial class Module1
 	internal unsafe static void anj(BellaVia.BlobResult.CManagedOStreamAdapter* e)
 	{
 		OStreamFlush(e);
-		FreeStreamHandle((ha*)((nint)e + 8));
+		FreeStreamHandle((StreamRoot*)((nint)e + 8));
 		DestroyOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e);
 	}
 
 	internal unsafe static void anv(BellaVia.BlobResult.CManagedIStreamAdapter* e)
 	{
-		FreeStreamHandle((ha*)((nint)e + 8));
+		FreeStreamHandle((StreamRoot*)((nint)e + 8));
 		DestroyIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e);
 	}
 
@@ -225,13 +225,13 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void aet(BellaVia.BlobResult.CProjectAdapter* e)
 	{
-		ResetLog((msclr.br*)((nint)e + 16), null);
-		FreeLogHandle((ce*)((nint)e + 16));
-		ResetDataSourceFactory((msclr.fj*)((nint)e + 12), null);
-		FreeDataSourceFactoryRoot((fm*)((nint)e + 12));
-		ResetMetadataFactory((msclr.fi*)((nint)e + 8), null);
-		FreeMetadataFactoryRoot((fl*)((nint)e + 8));
-		ResetProject((msclr.fh*)((nint)e + 4), null);
-		FreeProjectRoot((fk*)((nint)e + 4));
+		ResetLog((msclr.AutoLogRoot*)((nint)e + 16), null);
+		FreeLogHandle((LogRoot*)((nint)e + 16));
+		ResetDataSourceFactory((msclr.AutoDataSourceFactoryRoot*)((nint)e + 12), null);
+		FreeDataSourceFactoryRoot((DataSourceFactoryRoot*)((nint)e + 12));
+		ResetMetadataFactory((msclr.AutoMetadataFactoryRoot*)((nint)e + 8), null);
+		FreeMetadataFactoryRoot((MetadataFactoryRoot*)((nint)e + 8));
+		ResetProject((msclr.AutoProjectRoot*)((nint)e + 4), null);
+		FreeProjectRoot((ProjectRoot*)((nint)e + 4));
 	}
 }

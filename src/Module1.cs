@@ -390,14 +390,14 @@ internal partial class Module1
 	/// <summary>
 	/// The GCHandle is stored as a 32-bit int, so this layout assumes a 32-bit process.
 	/// </summary>
-	internal unsafe static msclr.br* InitLogRoot(msclr.br* e, global::Common.Logging.ILog _ptr)
+	internal unsafe static msclr.AutoLogRoot* InitLogRoot(msclr.AutoLogRoot* e, global::Common.Logging.ILog _ptr)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
-	internal unsafe static global::Common.Logging.ILog GetLog(msclr.br* e)
+	internal unsafe static global::Common.Logging.ILog GetLog(msclr.AutoLogRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -409,28 +409,28 @@ internal partial class Module1
 		return (BellaVia.BlobResult.CProjectAdapter*)*(int*)e;
 	}
 
-	internal unsafe static msclr.bs* InitSandboxRoot(msclr.bs* e, BellaVia.Storage.ISandbox _ptr)
+	internal unsafe static msclr.AutoSandboxRoot* InitSandboxRoot(msclr.AutoSandboxRoot* e, BellaVia.Storage.ISandbox _ptr)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
-	internal unsafe static BellaVia.Storage.ISandbox GetSandbox(msclr.bs* e)
+	internal unsafe static BellaVia.Storage.ISandbox GetSandbox(msclr.AutoSandboxRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (BellaVia.Storage.ISandbox)r.Target;
 	}
 
-	internal unsafe static BellaVia.Storage.ISandbox SandboxTarget(msclr.bs* e)
+	internal unsafe static BellaVia.Storage.ISandbox SandboxTarget(msclr.AutoSandboxRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (BellaVia.Storage.ISandbox)r.Target;
 	}
 
-	internal unsafe static string SandboxRootAsBool(msclr.bs* e)
+	internal unsafe static string SandboxRootAsBool(msclr.AutoSandboxRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -473,7 +473,7 @@ internal partial class Module1
 	/// later retargets the same handle.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal unsafe static bt* InitResourceTypeHandle(bt* e)
+	internal unsafe static ResourceTypeRoot* InitResourceTypeHandle(ResourceTypeRoot* e)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)null);
 		*(int*)e = (int)p.ToPointer();
@@ -481,7 +481,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeResourceTypeRoot(bt* e)
+	internal unsafe static void FreeResourceTypeRoot(ResourceTypeRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -490,7 +490,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static bt* SetResourceType(bt* e, BellaVia.Storage.ObjectResourceType t)
+	internal unsafe static ResourceTypeRoot* SetResourceType(ResourceTypeRoot* e, BellaVia.Storage.ObjectResourceType t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -498,7 +498,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static BellaVia.Storage.ObjectResourceType ResourceTypeTarget(bt* e)
+	internal unsafe static BellaVia.Storage.ObjectResourceType ResourceTypeTarget(ResourceTypeRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -553,7 +553,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool HasLog(msclr.br* e)
+	internal unsafe static bool HasLog(msclr.AutoLogRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -569,7 +569,7 @@ internal partial class Module1
 		return (byte)s != 0;
 	}
 
-	internal unsafe static ce* InitLogHandle(ce* e, global::Common.Logging.ILog t)
+	internal unsafe static LogRoot* InitLogHandle(LogRoot* e, global::Common.Logging.ILog t)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
 		*(int*)e = (int)p.ToPointer();
@@ -577,7 +577,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeLogHandle(ce* e)
+	internal unsafe static void FreeLogHandle(LogRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -585,7 +585,7 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal unsafe static global::Common.Logging.ILog LogHandleTarget(ce* e)
+	internal unsafe static global::Common.Logging.ILog LogHandleTarget(LogRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -593,7 +593,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool HasSandbox(msclr.bs* e)
+	internal unsafe static bool HasSandbox(msclr.AutoSandboxRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -609,7 +609,7 @@ internal partial class Module1
 		return (byte)s != 0;
 	}
 
-	internal unsafe static cf* InitSandboxHandle(cf* e, BellaVia.Storage.ISandbox t)
+	internal unsafe static SandboxRoot* InitSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox t)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
 		*(int*)e = (int)p.ToPointer();
@@ -617,7 +617,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeSandboxHandle(cf* e)
+	internal unsafe static void FreeSandboxHandle(SandboxRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -625,7 +625,7 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal unsafe static BellaVia.Storage.ISandbox SandboxHandleTarget(cf* e)
+	internal unsafe static BellaVia.Storage.ISandbox SandboxHandleTarget(SandboxRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1608,21 +1608,21 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static msclr.fh* InitProjectHandle(msclr.fh* e, BellaVia.Storage.ISProject _ptr)
+	internal unsafe static msclr.AutoProjectRoot* InitProjectHandle(msclr.AutoProjectRoot* e, BellaVia.Storage.ISProject _ptr)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
-	internal unsafe static BellaVia.Storage.ISProject GetProject(msclr.fh* e)
+	internal unsafe static BellaVia.Storage.ISProject GetProject(msclr.AutoProjectRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (BellaVia.Storage.ISProject)r.Target;
 	}
 
-	internal unsafe static string ProjectHandleAsBool(msclr.fh* e)
+	internal unsafe static string ProjectHandleAsBool(msclr.AutoProjectRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1648,7 +1648,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ProjectHandleIsNull(msclr.fh* e)
+	internal unsafe static bool ProjectHandleIsNull(msclr.AutoProjectRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1668,7 +1668,7 @@ internal partial class Module1
 	/// Replacing the held project disposes the previous one first, then retargets the same
 	/// GCHandle. Passing the object already held does nothing, so it is not disposed.
 	/// </summary>
-	internal unsafe static void ResetProject(msclr.fh* e, BellaVia.Storage.ISProject _new_ptr)
+	internal unsafe static void ResetProject(msclr.AutoProjectRoot* e, BellaVia.Storage.ISProject _new_ptr)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1701,21 +1701,21 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static msclr.fi* InitMetadataFactoryHandle(msclr.fi* e, BellaVia.Data.IMetadataFactory _ptr)
+	internal unsafe static msclr.AutoMetadataFactoryRoot* InitMetadataFactoryHandle(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _ptr)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
-	internal unsafe static BellaVia.Data.IMetadataFactory GetMetadataFactory(msclr.fi* e)
+	internal unsafe static BellaVia.Data.IMetadataFactory GetMetadataFactory(msclr.AutoMetadataFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (BellaVia.Data.IMetadataFactory)r.Target;
 	}
 
-	internal unsafe static void ResetMetadataFactory(msclr.fi* e, BellaVia.Data.IMetadataFactory _new_ptr)
+	internal unsafe static void ResetMetadataFactory(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _new_ptr)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1748,21 +1748,21 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static msclr.fj* InitDataSourceFactoryHandle(msclr.fj* e, BellaVia.Storage.IDataSourceFactory _ptr)
+	internal unsafe static msclr.AutoDataSourceFactoryRoot* InitDataSourceFactoryHandle(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _ptr)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
-	internal unsafe static BellaVia.Storage.IDataSourceFactory GetDataSourceFactory(msclr.fj* e)
+	internal unsafe static BellaVia.Storage.IDataSourceFactory GetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (BellaVia.Storage.IDataSourceFactory)r.Target;
 	}
 
-	internal unsafe static void ResetDataSourceFactory(msclr.fj* e, BellaVia.Storage.IDataSourceFactory _new_ptr)
+	internal unsafe static void ResetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _new_ptr)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1798,7 +1798,7 @@ internal partial class Module1
 	/// <summary>
 	/// Assignment is a reset, so the previously held logger may be disposed.
 	/// </summary>
-	internal unsafe static msclr.br* AssignLog(msclr.br* e, global::Common.Logging.ILog _right)
+	internal unsafe static msclr.AutoLogRoot* AssignLog(msclr.AutoLogRoot* e, global::Common.Logging.ILog _right)
 	{
 		ResetLog(e, _right);
 		return e;
@@ -1851,7 +1851,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool HasProject(msclr.fh* e)
+	internal unsafe static bool HasProject(msclr.AutoProjectRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1867,7 +1867,7 @@ internal partial class Module1
 		return (byte)s != 0;
 	}
 
-	internal unsafe static fk* InitProjectRoot(fk* e, BellaVia.Storage.ISProject t)
+	internal unsafe static ProjectRoot* InitProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject t)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
 		*(int*)e = (int)p.ToPointer();
@@ -1875,7 +1875,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeProjectRoot(fk* e)
+	internal unsafe static void FreeProjectRoot(ProjectRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1884,7 +1884,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static fk* SetProjectRoot(fk* e, BellaVia.Storage.ISProject t)
+	internal unsafe static ProjectRoot* SetProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1892,7 +1892,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static BellaVia.Storage.ISProject ProjectRootTarget(fk* e)
+	internal unsafe static BellaVia.Storage.ISProject ProjectRootTarget(ProjectRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1900,7 +1900,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool HasMetadataFactory(msclr.fi* e)
+	internal unsafe static bool HasMetadataFactory(msclr.AutoMetadataFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1916,7 +1916,7 @@ internal partial class Module1
 		return (byte)s != 0;
 	}
 
-	internal unsafe static fl* InitMetadataFactoryRoot(fl* e, BellaVia.Data.IMetadataFactory t)
+	internal unsafe static MetadataFactoryRoot* InitMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory t)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
 		*(int*)e = (int)p.ToPointer();
@@ -1924,7 +1924,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeMetadataFactoryRoot(fl* e)
+	internal unsafe static void FreeMetadataFactoryRoot(MetadataFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1933,7 +1933,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static fl* SetMetadataFactoryRoot(fl* e, BellaVia.Data.IMetadataFactory t)
+	internal unsafe static MetadataFactoryRoot* SetMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1941,7 +1941,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static BellaVia.Data.IMetadataFactory MetadataFactoryRootTarget(fl* e)
+	internal unsafe static BellaVia.Data.IMetadataFactory MetadataFactoryRootTarget(MetadataFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1949,7 +1949,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool HasDataSourceFactory(msclr.fj* e)
+	internal unsafe static bool HasDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1965,7 +1965,7 @@ internal partial class Module1
 		return (byte)s != 0;
 	}
 
-	internal unsafe static fm* InitDataSourceFactoryRoot(fm* e, BellaVia.Storage.IDataSourceFactory t)
+	internal unsafe static DataSourceFactoryRoot* InitDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory t)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
 		*(int*)e = (int)p.ToPointer();
@@ -1973,7 +1973,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeDataSourceFactoryRoot(fm* e)
+	internal unsafe static void FreeDataSourceFactoryRoot(DataSourceFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1982,7 +1982,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static fm* SetDataSourceFactoryRoot(fm* e, BellaVia.Storage.IDataSourceFactory t)
+	internal unsafe static DataSourceFactoryRoot* SetDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -1990,14 +1990,14 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static BellaVia.Storage.IDataSourceFactory DataSourceFactoryRootTarget(fm* e)
+	internal unsafe static BellaVia.Storage.IDataSourceFactory DataSourceFactoryRootTarget(DataSourceFactoryRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (BellaVia.Storage.IDataSourceFactory)r.Target;
 	}
 
-	internal unsafe static msclr.br* AssignLogHandle(msclr.br* e, global::Common.Logging.ILog _right)
+	internal unsafe static msclr.AutoLogRoot* AssignLogHandle(msclr.AutoLogRoot* e, global::Common.Logging.ILog _right)
 	{
 		ResetLog(e, _right);
 		return e;
@@ -2107,7 +2107,7 @@ internal partial class Module1
 	/// Disposes the old logger when it implements IDisposable, then points the same handle at the
 	/// new one. No new GCHandle is allocated, so the handle value stored natively stays valid.
 	/// </summary>
-	internal unsafe static void ResetLog(msclr.br* e, global::Common.Logging.ILog _new_ptr)
+	internal unsafe static void ResetLog(msclr.AutoLogRoot* e, global::Common.Logging.ILog _new_ptr)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -2244,7 +2244,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ce* SetLogHandle(ce* e, global::Common.Logging.ILog t)
+	internal unsafe static LogRoot* SetLogHandle(LogRoot* e, global::Common.Logging.ILog t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -2561,7 +2561,7 @@ internal partial class Module1
 	/// Same reset rule as for the project: the old sandbox is disposed before the handle is
 	/// retargeted, and passing the current one is ignored.
 	/// </summary>
-	internal unsafe static void ResetSandbox(msclr.bs* e, BellaVia.Storage.ISandbox _new_ptr)
+	internal unsafe static void ResetSandbox(msclr.AutoSandboxRoot* e, BellaVia.Storage.ISandbox _new_ptr)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -2621,7 +2621,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static cf* SetSandboxHandle(cf* e, BellaVia.Storage.ISandbox t)
+	internal unsafe static SandboxRoot* SetSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -2775,7 +2775,7 @@ internal partial class Module1
 		// than propagated directly. If ans returns, the default value false is returned.
 		try
 		{
-			result = StreamTarget((ha*)((nint)e + 8)).CanSeek;
+			result = StreamTarget((StreamRoot*)((nint)e + 8)).CanSeek;
 		}
 		catch (gs.Exception e2)
 		{
@@ -2792,7 +2792,7 @@ internal partial class Module1
 		long result = 0L;
 		try
 		{
-			result = StreamTarget((ha*)((nint)e + 8)).Length;
+			result = StreamTarget((StreamRoot*)((nint)e + 8)).Length;
 		}
 		catch (gs.Exception e2)
 		{
@@ -2806,7 +2806,7 @@ internal partial class Module1
 		long result = 0L;
 		try
 		{
-			result = StreamTarget((ha*)((nint)e + 8)).Position;
+			result = StreamTarget((StreamRoot*)((nint)e + 8)).Position;
 		}
 		catch (gs.Exception e2)
 		{
@@ -2819,7 +2819,7 @@ internal partial class Module1
 	{
 		try
 		{
-			StreamTarget((ha*)((nint)e + 8)).SetLength(*length);
+			StreamTarget((StreamRoot*)((nint)e + 8)).SetLength(*length);
 		}
 		catch (gs.Exception e2)
 		{
@@ -2831,7 +2831,7 @@ internal partial class Module1
 	{
 		try
 		{
-			StreamTarget((ha*)((nint)e + 8)).Flush();
+			StreamTarget((StreamRoot*)((nint)e + 8)).Flush();
 		}
 		catch (gs.Exception e2)
 		{
@@ -2843,7 +2843,7 @@ internal partial class Module1
 	{
 		try
 		{
-			StreamTarget((ha*)((nint)e + 8)).Seek(*position, origin);
+			StreamTarget((StreamRoot*)((nint)e + 8)).Seek(*position, origin);
 		}
 		catch (gs.Exception e2)
 		{
@@ -2861,7 +2861,7 @@ internal partial class Module1
 		{
 			// The stream handle sits at offset 8 in both adapter types. Every stream member here
 			// reads it from there.
-			gs.IO.Stream stream = GetStream((ha*)((nint)e + 8));
+			gs.IO.Stream stream = GetStream((StreamRoot*)((nint)e + 8));
 			uint num = 0u;
 			while (true)
 			{
@@ -2888,7 +2888,7 @@ internal partial class Module1
 		bool result = false;
 		try
 		{
-			result = StreamTarget((ha*)((nint)e + 8)).CanSeek;
+			result = StreamTarget((StreamRoot*)((nint)e + 8)).CanSeek;
 		}
 		catch (gs.Exception e2)
 		{
@@ -2902,7 +2902,7 @@ internal partial class Module1
 		long result = 0L;
 		try
 		{
-			result = StreamTarget((ha*)((nint)e + 8)).Length;
+			result = StreamTarget((StreamRoot*)((nint)e + 8)).Length;
 		}
 		catch (gs.Exception e2)
 		{
@@ -2919,7 +2919,7 @@ internal partial class Module1
 			// The underlying stream is one byte ahead while a look-ahead byte is pending at offset
 			// 12, so the logical position is the stream position minus one. Stream position 10 is
 			// reported as 9. At the end the stream position is the logical one.
-			result = StreamTarget((ha*)((nint)e + 8)).Position - (IStreamAtEnd(e) ? 0L : 1L);
+			result = StreamTarget((StreamRoot*)((nint)e + 8)).Position - (IStreamAtEnd(e) ? 0L : 1L);
 		}
 		catch (gs.Exception e2)
 		{
@@ -2936,7 +2936,7 @@ internal partial class Module1
 	{
 		try
 		{
-			ha* e2 = (ha*)((nint)e + 8);
+			StreamRoot* e2 = (StreamRoot*)((nint)e + 8);
 			StreamTarget(e2).Seek(*position, origin);
 			*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
 		}
@@ -2974,7 +2974,7 @@ internal partial class Module1
 				{
 					// A -1 from ReadByte stops the copy early. The partial count is still
 					// returned, and the refill below then stores -1 as the look-ahead.
-					int num2 = StreamTarget((ha*)((nint)e + 8)).ReadByte();
+					int num2 = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
 					if (-1 == num2)
 					{
 						break;
@@ -2982,7 +2982,7 @@ internal partial class Module1
 					*(sbyte*)((int)num + (nint)dst) = (sbyte)num2;
 					num += 1u;
 				}
-				*(int*)((nint)e + 12) = StreamTarget((ha*)((nint)e + 8)).ReadByte();
+				*(int*)((nint)e + 12) = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
 			}
 			catch (gs.Exception e2)
 			{
@@ -3007,7 +3007,7 @@ internal partial class Module1
 		{
 			try
 			{
-				ha* e2 = (ha*)((nint)e + 8);
+				StreamRoot* e2 = (StreamRoot*)((nint)e + 8);
 				// Seekable streams jump forward with a relative seek. Other streams are read and
 				// the bytes discarded, stopping early if they run out.
 				if (StreamTarget(e2).CanSeek)
@@ -3040,7 +3040,7 @@ internal partial class Module1
 		return (byte)((-1 == *(int*)((nint)e + 12)) ? 1 : 0) != 0;
 	}
 
-	internal unsafe static ha* InitStreamHandle(ha* e, gs.IO.BufferedStream t)
+	internal unsafe static StreamRoot* InitStreamHandle(StreamRoot* e, gs.IO.BufferedStream t)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
 		*(int*)e = (int)p.ToPointer();
@@ -3048,7 +3048,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeStreamHandle(ha* e)
+	internal unsafe static void FreeStreamHandle(StreamRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -3056,14 +3056,14 @@ internal partial class Module1
 		*(int*)e = 0;
 	}
 
-	internal unsafe static gs.IO.BufferedStream GetStream(ha* e)
+	internal unsafe static gs.IO.BufferedStream GetStream(StreamRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
 		return (gs.IO.BufferedStream)r.Target;
 	}
 
-	internal unsafe static gs.IO.BufferedStream StreamTarget(ha* e)
+	internal unsafe static gs.IO.BufferedStream StreamTarget(StreamRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -3254,7 +3254,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* e)
 	{
-		SetMessage((hn*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetMessage((MessageRoot*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		aou();
 	}
 
@@ -3264,7 +3264,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void InitializeUninitializer(b.LanguageSupport* e)
 	{
-		SetMessage((hn*)e, "The C++ module failed to load during registration for the unload events.\n");
+		SetMessage((MessageRoot*)e, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterModuleUninitializer(new gs.EventHandler(DomainUnload));
 	}
 
@@ -3352,7 +3352,7 @@ internal partial class Module1
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			SetMessage((hn*)e, "The C++ module failed to load.\n");
+			SetMessage((MessageRoot*)e, "The C++ module failed to load.\n");
 			// The increment of uw sits in a finally of a constrained region, so it cannot be cut
 			// off by a thread abort. Flag p records that it happened, and Cleanup only undoes it
 			// in that case, which keeps the count balanced.
@@ -3375,7 +3375,7 @@ internal partial class Module1
 			}
 			// Every failure is rethrown as a module load exception that carries the last stage
 			// message and the original exception.
-			ThrowModuleLoadException(GetMessage((hn*)e), e2);
+			ThrowModuleLoadException(GetMessage((MessageRoot*)e), e2);
 		}
 		catch
 		{
@@ -3383,7 +3383,7 @@ internal partial class Module1
 			{
 				Cleanup(e, null);
 			}
-			ThrowModuleLoadException(GetMessage((hn*)e), null);
+			ThrowModuleLoadException(GetMessage((MessageRoot*)e), null);
 		}
 	}
 
@@ -3393,17 +3393,17 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* e)
 	{
-		InitMessageHandle((hn*)e);
+		InitMessageHandle((MessageRoot*)e);
 		return e;
 	}
 
 	internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* e)
 	{
-		FreeMessageHandle((hn*)e);
+		FreeMessageHandle((MessageRoot*)e);
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static hn* InitMessageHandle(hn* e)
+	internal unsafe static MessageRoot* InitMessageHandle(MessageRoot* e)
 	{
 		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)null);
 		*(int*)e = (int)p.ToPointer();
@@ -3411,7 +3411,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void FreeMessageHandle(hn* e)
+	internal unsafe static void FreeMessageHandle(MessageRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -3420,7 +3420,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static hn* SetMessage(hn* e, string t)
+	internal unsafe static MessageRoot* SetMessage(MessageRoot* e, string t)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
@@ -3428,7 +3428,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static string GetMessage(hn* e)
+	internal unsafe static string GetMessage(MessageRoot* e)
 	{
 		nint p = new IntPtr(*(int*)e);
 		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;

@@ -35,10 +35,10 @@ namespace BellaVia.Tests
         {
             CProjectAdapter* e = (CProjectAdapter*)Module1.@new(20u);
             *(byte*)e = readOnly ? (byte)1 : (byte)0;
-            Module1.InitProjectHandle((msclr.fh*)((byte*)e + 4), project);
-            Module1.InitMetadataFactoryHandle((msclr.fi*)((byte*)e + 8), new MetadataFactory());
-            Module1.InitDataSourceFactoryHandle((msclr.fj*)((byte*)e + 12), new DataSourceFactory());
-            Module1.InitLogRoot((msclr.br*)((byte*)e + 16), Common.Logging.LogManager.GetLogger("bridge"));
+            Module1.InitProjectHandle((msclr.AutoProjectRoot*)((byte*)e + 4), project);
+            Module1.InitMetadataFactoryHandle((msclr.AutoMetadataFactoryRoot*)((byte*)e + 8), new MetadataFactory());
+            Module1.InitDataSourceFactoryHandle((msclr.AutoDataSourceFactoryRoot*)((byte*)e + 12), new DataSourceFactory());
+            Module1.InitLogRoot((msclr.AutoLogRoot*)((byte*)e + 16), Common.Logging.LogManager.GetLogger("bridge"));
             return e;
         }
 

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace b
 {
-	/// <summary>LanguageSupport: the stage message handle (hn) at +0.</summary>
+	/// <summary>LanguageSupport: the stage message handle (MessageRoot) at +0.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
 	internal struct LanguageSupport

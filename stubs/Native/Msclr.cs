@@ -9,35 +9,35 @@ namespace msclr
 	/// <summary>auto_gcroot&lt;Common::Logging::ILog^&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct br
+	internal struct AutoLogRoot
 	{
 	}
 
 	/// <summary>auto_gcroot&lt;BellaVia::Storage::ISandbox^&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct bs
+	internal struct AutoSandboxRoot
 	{
 	}
 
 	/// <summary>auto_gcroot&lt;BellaVia::Storage::ISProject^&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct fh
+	internal struct AutoProjectRoot
 	{
 	}
 
 	/// <summary>auto_gcroot&lt;BellaVia::Data::IMetadataFactory^&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct fi
+	internal struct AutoMetadataFactoryRoot
 	{
 	}
 
 	/// <summary>auto_gcroot&lt;BellaVia::Storage::IDataSourceFactory^&gt;.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct fj
+	internal struct AutoDataSourceFactoryRoot
 	{
 	}
 
