@@ -16,28 +16,28 @@ internal partial class Module1
 	internal static int Uninitialized;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State InitializedVtables;
+	internal static CrtImplementationDetails.Progress.State InitializedVtables;
 
 	[FixedAddressValueType]
 	internal static bool IsDefaultDomain;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State InitializedNative;
+	internal static CrtImplementationDetails.Progress.State InitializedNative;
 
 	[FixedAddressValueType]
 	internal static int Initialized;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State InitializedPerProcess;
+	internal static CrtImplementationDetails.Progress.State InitializedPerProcess;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State InitializedPerAppDomain;
+	internal static CrtImplementationDetails.Progress.State InitializedPerAppDomain;
 
 	[FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
 
 	[FixedAddressValueType]
-	internal static b.hr DomainHandle;
+	internal static CrtImplementationDetails.ObjectRoot DomainHandle;
 
 	[FixedAddressValueType]
 	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
@@ -202,11 +202,11 @@ internal partial class Module1
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern BELLAVIA.BFL.GENERIC.Guid* ConstructGuidFrom(BELLAVIA.BFL.GENERIC.Guid* p0, a.gf* p1);
+	public unsafe static extern BELLAVIA.BFL.GENERIC.Guid* ConstructGuidFrom(BELLAVIA.BFL.GENERIC.Guid* p0, _GUID_const* p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	public unsafe static extern void CopyGuidTo(BELLAVIA.BFL.GENERIC.Guid* p0, a.ge* p1);
+	public unsafe static extern void CopyGuidTo(BELLAVIA.BFL.GENERIC.Guid* p0, _GUID* p1);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -3230,29 +3230,29 @@ internal partial class Module1
 
 	internal static void ResetInitializedPerProcess()
 	{
-		InitializedPerProcess = b.Progress.State.Uninitialized;
+		InitializedPerProcess = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	internal static void ResetInitializedNative()
 	{
-		InitializedNative = b.Progress.State.Uninitialized;
+		InitializedNative = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	internal static void ResetInitializedPerAppDomain()
 	{
-		InitializedPerAppDomain = b.Progress.State.Uninitialized;
+		InitializedPerAppDomain = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	internal static void ResetInitializedVtables()
 	{
-		InitializedVtables = b.Progress.State.Uninitialized;
+		InitializedVtables = CrtImplementationDetails.Progress.State.Uninitialized;
 	}
 
 	/// <summary>
 	/// The stage message is set before aou runs, so a failure there is reported against
 	/// default-domain start-up.
 	/// </summary>
-	internal unsafe static void InitializeDefaultAppDomain(b.LanguageSupport* e)
+	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* e)
 	{
 		SetMessage((MessageRoot*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		aou();
@@ -3262,7 +3262,7 @@ internal partial class Module1
 	/// DomainUnload is registered as the handler for domain unload.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal unsafe static void InitializeUninitializer(b.LanguageSupport* e)
+	internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* e)
 	{
 		SetMessage((MessageRoot*)e, "The C++ module failed to load during registration for the unload events.\n");
 		RegisterModuleUninitializer(new gs.EventHandler(DomainUnload));
@@ -3319,7 +3319,7 @@ internal partial class Module1
 	/// </summary>
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal unsafe static void Cleanup(b.LanguageSupport* e, gs.Exception innerException)
+	internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* e, gs.Exception innerException)
 	{
 		try
 		{
@@ -3346,7 +3346,7 @@ internal partial class Module1
 	/// </summary>
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal unsafe static void Initialize(b.LanguageSupport* e)
+	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* e)
 	{
 		bool p = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
@@ -3391,13 +3391,13 @@ internal partial class Module1
 	/// The language support object holds one GCHandle used for the stage message; it is allocated
 	/// here and freed in DestroyLanguageSupport.
 	/// </summary>
-	internal unsafe static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* e)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* ConstructLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
 		InitMessageHandle((MessageRoot*)e);
 		return e;
 	}
 
-	internal unsafe static void DestroyLanguageSupport(b.LanguageSupport* e)
+	internal unsafe static void DestroyLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
 		FreeMessageHandle((MessageRoot*)e);
 	}
@@ -3503,7 +3503,7 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void InitValueHandle(b.hr* e, object value)
+	internal unsafe static void InitValueHandle(CrtImplementationDetails.ObjectRoot* e, object value)
 	{
 		*(int*)e = 0;
 		aqj(e, value);
@@ -3513,7 +3513,7 @@ internal partial class Module1
 	/// A zero slot means no value was ever stored, and null is returned.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal unsafe static gs.ValueType GetValueHandle(b.hr* e)
+	internal unsafe static gs.ValueType GetValueHandle(CrtImplementationDetails.ObjectRoot* e)
 	{
 		uint p = (uint)(*(int*)e);
 		object result;
@@ -3532,7 +3532,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static gs.ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	/// <summary>

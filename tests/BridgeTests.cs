@@ -157,7 +157,7 @@ namespace BellaVia.Tests
         [Fact]
         public void ValueHandleReadsBackTheStoredValue()
         {
-            b.hr handle;
+            CrtImplementationDetails.ObjectRoot handle;
             Module1.InitValueHandle(&handle, 42);
             Assert.Equal((object)42, Module1.GetValueHandle(&handle));
         }

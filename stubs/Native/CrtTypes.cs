@@ -3,7 +3,7 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	/// <summary>LanguageSupport: the stage message handle (MessageRoot) at +0.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
@@ -15,7 +15,7 @@ namespace b
 	/// <summary>gcroot&lt;System::Object^&gt; of the domain handle.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
 	[NativeCppClass]
-	internal struct hr
+	internal struct ObjectRoot
 	{
 	}
 
@@ -35,21 +35,18 @@ namespace b
 	}
 }
 
-namespace a
+/// <summary>_GUID.</summary>
+[StructLayout(LayoutKind.Sequential, Size = 16)]
+[NativeCppClass]
+internal struct _GUID
 {
-	/// <summary>_GUID.</summary>
-	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	[NativeCppClass]
-	internal struct ge
-	{
-	}
+}
 
-	/// <summary>const _GUID.</summary>
-	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	[NativeCppClass]
-	internal struct gf
-	{
-	}
+/// <summary>const _GUID.</summary>
+[StructLayout(LayoutKind.Sequential, Size = 16)]
+[NativeCppClass]
+internal struct _GUID_const
+{
 }
 
 internal enum __enative_startup_state

@@ -131,17 +131,17 @@ internal partial class Module1
 	}
 
 	/// <summary>LanguageSupport::_Initialize: the start-up stages in order.</summary>
-	internal unsafe static void api(b.LanguageSupport* e)
+	internal unsafe static void api(CrtImplementationDetails.LanguageSupport* e)
 	{
 		IsDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
-		InitializedVtables = b.Progress.State.Initialized;
+		InitializedVtables = CrtImplementationDetails.Progress.State.Initialized;
 		if (IsDefaultDomain && NeedsInitialization())
 		{
 			InitializeDefaultAppDomain(e);
 		}
-		InitializedNative = b.Progress.State.Initialized;
-		InitializedPerProcess = b.Progress.State.Initialized;
-		InitializedPerAppDomain = b.Progress.State.Initialized;
+		InitializedNative = CrtImplementationDetails.Progress.State.Initialized;
+		InitializedPerProcess = CrtImplementationDetails.Progress.State.Initialized;
+		InitializedPerAppDomain = CrtImplementationDetails.Progress.State.Initialized;
 		InitializeUninitializer(e);
 		Initialized = 1;
 	}
@@ -168,7 +168,7 @@ internal partial class Module1
 	}
 
 	/// <summary>gcroot&lt;Object^&gt; assignment: a handle is allocated on the first non-null value.</summary>
-	internal unsafe static void aqj(b.hr* e, object value)
+	internal unsafe static void aqj(CrtImplementationDetails.ObjectRoot* e, object value)
 	{
 		if (*(int*)e != 0)
 		{
@@ -184,7 +184,7 @@ internal partial class Module1
 	/// <summary>Domain exit: frees the domain handle.</summary>
 	internal unsafe static void aqb()
 	{
-		fixed (b.hr* e = &DomainHandle)
+		fixed (CrtImplementationDetails.ObjectRoot* e = &DomainHandle)
 		{
 			if (*(int*)e != 0)
 			{
