@@ -13,7 +13,7 @@ internal partial class Module1
 	/// references the sandbox is a copy of the parent that refers to the parent's objects; without,
 	/// the parent is only its parent sandbox, and an empty parent Guid gives a root sandbox.
 	/// </summary>
-	internal unsafe static BellaVia.Storage.ISandbox aez(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
+	internal unsafe static BellaVia.Storage.ISandbox CreateResultSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
 	{
 		nint p = new IntPtr(*(int*)((nint)e + 4));
 		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
@@ -81,7 +81,7 @@ internal partial class Module1
 	/// <summary>
 	/// The native Guid holds the 16 bytes of a GUID: Data1, Data2, Data3, then Data4[8].
 	/// </summary>
-	internal unsafe static gs.Guid alc(BELLAVIA.BFL.GENERIC.Guid* guid)
+	internal unsafe static gs.Guid ToManagedGuid(BELLAVIA.BFL.GENERIC.Guid* guid)
 	{
 		return new gs.Guid(*(int*)guid, *(short*)((nint)guid + 4), *(short*)((nint)guid + 6), *(byte*)((nint)guid + 8), *(byte*)((nint)guid + 9), *(byte*)((nint)guid + 10), *(byte*)((nint)guid + 11), *(byte*)((nint)guid + 12), *(byte*)((nint)guid + 13), *(byte*)((nint)guid + 14), *(byte*)((nint)guid + 15));
 	}
@@ -90,16 +90,16 @@ internal partial class Module1
 	/// A stream exception is recorded as the Bad state of the binary base at offset 4, where the
 	/// native writer finds it; the call then returns its default.
 	/// </summary>
-	internal unsafe static void ans(BellaVia.BlobResult.CManagedOStreamAdapter* e, gs.Exception ex)
+	internal unsafe static void HandleOStreamException(BellaVia.BlobResult.CManagedOStreamAdapter* e, gs.Exception ex)
 	{
 		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
 	}
 
 	/// <summary>
-	/// The input side's counterpart of ans: the native reader finds the Bad state and the call
+	/// The input side's counterpart of HandleOStreamException: the native reader finds the Bad state and the call
 	/// returns its default or the count read so far.
 	/// </summary>
-	internal unsafe static void aof(BellaVia.BlobResult.CManagedIStreamAdapter* e, gs.Exception ex)
+	internal unsafe static void HandleIStreamException(BellaVia.BlobResult.CManagedIStreamAdapter* e, gs.Exception ex)
 	{
 		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
 	}
@@ -205,14 +205,14 @@ internal partial class Module1
 	/// Flushes what is still buffered to the caller's stream, which stays open, frees the stream
 	/// handle and runs the base destructor.
 	/// </summary>
-	internal unsafe static void anj(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	internal unsafe static void DestructOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* e)
 	{
 		OStreamFlush(e);
 		FreeStreamHandle((StreamRoot*)((nint)e + 8));
 		DestroyOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e);
 	}
 
-	internal unsafe static void anv(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	internal unsafe static void DestructIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* e)
 	{
 		FreeStreamHandle((StreamRoot*)((nint)e + 8));
 		DestroyIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e);
@@ -223,7 +223,7 @@ internal partial class Module1
 	/// factory and the project. Each holder disposes what it owns, so the project is disposed here,
 	/// and then frees its handle.
 	/// </summary>
-	internal unsafe static void aet(BellaVia.BlobResult.CProjectAdapter* e)
+	internal unsafe static void DestructProjectAdapter(BellaVia.BlobResult.CProjectAdapter* e)
 	{
 		ResetLog((msclr.AutoLogRoot*)((nint)e + 16), null);
 		FreeLogHandle((LogRoot*)((nint)e + 16));

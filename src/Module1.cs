@@ -532,9 +532,9 @@ internal partial class Module1
 		{
 			if (uint.MaxValue < _Capacity)
 			{
-				aan();
+				ByteVectorTooLong();
 			}
-			byte* p = aaq((std.ByteAllocator*)e, _Capacity);
+			byte* p = AllocateBytes((std.ByteAllocator*)e, _Capacity);
 			*(int*)((nint)e + 4) = (int)p;
 			*(int*)((nint)e + 8) = (int)p;
 			*(int*)((nint)e + 12) = (int)((nint)p + (int)_Capacity);
@@ -706,7 +706,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Same as ByteVectorBuy, but the end pointer moves capacity times 8 bytes. A request above the
-	/// maximum element count goes to aae before any allocation.
+	/// maximum element count goes to MetaDataEntryVectorTooLong before any allocation.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool ResultVectorBuy(std.MetaDataEntryVector* e, uint _Capacity)
@@ -723,9 +723,9 @@ internal partial class Module1
 		{
 			if (536870911u < _Capacity)
 			{
-				aae();
+				MetaDataEntryVectorTooLong();
 			}
-			boost.MetaDataEntrySharedPtr* p = aai((std.MetaDataEntryAllocator*)e, _Capacity);
+			boost.MetaDataEntrySharedPtr* p = AllocateMetaDataEntries((std.MetaDataEntryAllocator*)e, _Capacity);
 			*(int*)((nint)e + 4) = (int)p;
 			*(int*)((nint)e + 8) = (int)p;
 			*(int*)((nint)e + 12) = (int)((int)_Capacity * 8 + (nint)p);
@@ -741,7 +741,7 @@ internal partial class Module1
 		{
 			do
 			{
-				yn(p);
+				DestroyMetaDataEntrySharedPtr(p);
 				p = (boost.MetaDataEntrySharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
@@ -763,7 +763,7 @@ internal partial class Module1
 			{
 				do
 				{
-					yn(s);
+					DestroyMetaDataEntrySharedPtr(s);
 					s = (boost.MetaDataEntrySharedPtr*)((nint)s + 8);
 				}
 				while ((nint)s != (nint)r);
@@ -973,7 +973,7 @@ internal partial class Module1
 		{
 			do
 			{
-				yn(p);
+				DestroyMetaDataEntrySharedPtr(p);
 				p = (boost.MetaDataEntrySharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
@@ -982,7 +982,7 @@ internal partial class Module1
 
 	internal unsafe static void FillResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
 	{
-		act(_First, _Last, _Val);
+		FillMetaDataEntries(_First, _Last, _Val);
 	}
 
 	/// <summary>
@@ -1140,7 +1140,7 @@ internal partial class Module1
 		{
 			do
 			{
-				yn(_First);
+				DestroyMetaDataEntrySharedPtr(_First);
 				_First = (boost.MetaDataEntrySharedPtr*)((nint)_First + 8);
 			}
 			while ((nint)_First != (nint)_Last);
@@ -1162,7 +1162,7 @@ internal partial class Module1
 
 	internal unsafe static void AllocatorDestroyResult(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr)
 	{
-		yn(_Ptr);
+		DestroyMetaDataEntrySharedPtr(_Ptr);
 	}
 
 	/// <summary>
@@ -1182,7 +1182,7 @@ internal partial class Module1
 		BellaVia.BlobResult.CProjectAdapter* p = (BellaVia.BlobResult.CProjectAdapter*)*(int*)((nint)e + 12);
 		if (p != null)
 		{
-			aet(p);
+			DestructProjectAdapter(p);
 			delete((void*)p);
 		}
 	}
@@ -1196,7 +1196,7 @@ internal partial class Module1
 	{
 		if (x != null)
 		{
-			aet(x);
+			DestructProjectAdapter(x);
 			delete((void*)x);
 		}
 	}
@@ -1239,7 +1239,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyResultAt(boost.MetaDataEntrySharedPtr* _Ptr)
 	{
-		yn(_Ptr);
+		DestroyMetaDataEntrySharedPtr(_Ptr);
 	}
 
 	/// <summary>
@@ -1248,7 +1248,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void* DeleteProjectAdapterScalar(BellaVia.BlobResult.CProjectAdapter* e, uint p)
 	{
-		aet(e);
+		DestructProjectAdapter(e);
 		if ((p & 1u) != 0u)
 		{
 			delete((void*)e);
@@ -1258,7 +1258,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteResultScalar(boost.MetaDataEntrySharedPtr* e, uint p)
 	{
-		yn(e);
+		DestroyMetaDataEntrySharedPtr(e);
 		if ((p & 1u) != 0u)
 		{
 			delete((void*)e);
@@ -1344,11 +1344,11 @@ internal partial class Module1
 		nint p3 = new IntPtr(*(int*)((nint)e + 16));
 		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
 		((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Create new blob result for project ", guid.ToString()));
-		// Creation goes through aez with false here; the variant with references passes true.
+		// Creation goes through CreateResultSandbox with false here; the variant with references passes true.
 		// Otherwise the two methods are the same.
 		if (*(byte*)e == 0)
 		{
-			result = aez(e, parentGuid, metaDataEntries, false);
+			result = CreateResultSandbox(e, parentGuid, metaDataEntries, false);
 			// The sandbox Guid is read from the returned object, so it is assigned by the store,
 			// not by the caller.
 			gs.Guid sandboxGuid = result.SandboxGuid;
@@ -1372,7 +1372,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Same flow as CreateSandbox except that aez is called with true; keep the two in step when
+	/// Same flow as CreateSandbox except that CreateResultSandbox is called with true; keep the two in step when
 	/// changing either.
 	/// </summary>
 	internal unsafe static BellaVia.Storage.ISandbox CreateSandboxWithReferences(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
@@ -1414,7 +1414,7 @@ internal partial class Module1
 		((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Create new blob result with references for project ", guid.ToString()));
 		if (*(byte*)e == 0)
 		{
-			result = aez(e, parentGuid, metaDataEntries, true);
+			result = CreateResultSandbox(e, parentGuid, metaDataEntries, true);
 			gs.Guid sandboxGuid = result.SandboxGuid;
 			nint p4 = new IntPtr(*(int*)((nint)e + 16));
 			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
@@ -1459,8 +1459,8 @@ internal partial class Module1
 		}
 		else
 		{
-			// The native Guid is converted by alc before the store is asked to open the sandbox.
-			gs.Guid sandboxGuid = alc(guid);
+			// The native Guid is converted by ToManagedGuid before the store is asked to open the sandbox.
+			gs.Guid sandboxGuid = ToManagedGuid(guid);
 			nint p3 = new IntPtr(*(int*)((nint)e + 16));
 			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
 			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Open (read only) of blob result ", sandboxGuid.ToString()));
@@ -2141,7 +2141,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Destroys each 8-byte element in [first, last) with aew; an empty range does nothing.
+	/// Destroys each 8-byte element in [first, last) with DestroyCloneSharedPtr; an empty range does nothing.
 	/// </summary>
 	internal unsafe static void CloneVectorDestroyRange(std.CloneVector* e, boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last)
 	{
@@ -2150,7 +2150,7 @@ internal partial class Module1
 		{
 			do
 			{
-				aew(p);
+				DestroyCloneSharedPtr(p);
 				p = (boost.CloneSharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
@@ -2370,7 +2370,7 @@ internal partial class Module1
 		{
 			do
 			{
-				aew(p);
+				DestroyCloneSharedPtr(p);
 				p = (boost.CloneSharedPtr*)((nint)p + 8);
 			}
 			while ((nint)p != (nint)_Last);
@@ -2379,7 +2379,7 @@ internal partial class Module1
 
 	internal unsafe static void FillCloneRange(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, boost.CloneSharedPtr* _Val)
 	{
-		ajs(_First, _Last, _Val);
+		FillClones(_First, _Last, _Val);
 	}
 
 	internal unsafe static void DestroyGuidRange(BELLAVIA.BFL.GENERIC.Guid* _First, BELLAVIA.BFL.GENERIC.Guid* _Last, std.GuidAllocator* _Al)
@@ -2434,7 +2434,7 @@ internal partial class Module1
 		{
 			do
 			{
-				aew(_First);
+				DestroyCloneSharedPtr(_First);
 				_First = (boost.CloneSharedPtr*)((nint)_First + 8);
 			}
 			while ((nint)_First != (nint)_Last);
@@ -2468,7 +2468,7 @@ internal partial class Module1
 
 	internal unsafe static void AllocatorDestroyClone(std.CloneAllocator* e, boost.CloneSharedPtr* _Ptr)
 	{
-		aew(_Ptr);
+		DestroyCloneSharedPtr(_Ptr);
 	}
 
 	internal unsafe static void AllocatorDestroyGuid(std.GuidAllocator* e, BELLAVIA.BFL.GENERIC.Guid* _Ptr)
@@ -2493,7 +2493,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyCloneAt(boost.CloneSharedPtr* _Ptr)
 	{
-		aew(_Ptr);
+		DestroyCloneSharedPtr(_Ptr);
 	}
 
 	internal unsafe static void DestroyGuidAt(BELLAVIA.BFL.GENERIC.Guid* _Ptr)
@@ -2503,7 +2503,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteCloneScalar(boost.CloneSharedPtr* e, uint p)
 	{
-		aew(e);
+		DestroyCloneSharedPtr(e);
 		if ((p & 1u) != 0u)
 		{
 			delete((void*)e);
@@ -2676,7 +2676,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* e)
 	{
-		anv(e);
+		DestructIStreamAdapter(e);
 	}
 
 	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectReaderImpl* InitDummyObjectReader(BellaVia.BlobResult.StaticLinkage.DummyObjectReaderImpl* e)
@@ -2686,7 +2686,7 @@ internal partial class Module1
 
 	internal unsafe static void DestroyOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* e)
 	{
-		anj(e);
+		DestructOStreamAdapter(e);
 	}
 
 	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectWriterImpl* InitDummyObjectWriter(BellaVia.BlobResult.StaticLinkage.DummyObjectWriterImpl* e)
@@ -2771,21 +2771,21 @@ internal partial class Module1
 	internal unsafe static bool OStreamCanSeek(BellaVia.BlobResult.CManagedOStreamAdapter* e)
 	{
 		bool result = false;
-		// Any managed exception from the stream is passed to ans together with the adapter rather
-		// than propagated directly. If ans returns, the default value false is returned.
+		// Any managed exception from the stream is passed to HandleOStreamException together with the adapter rather
+		// than propagated directly. If HandleOStreamException returns, the default value false is returned.
 		try
 		{
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).CanSeek;
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 		return result;
 	}
 
 	/// <summary>
-	/// Returns 0 if the stream throws and ans returns normally.
+	/// Returns 0 if the stream throws and HandleOStreamException returns normally.
 	/// </summary>
 	internal unsafe static long OStreamLength(BellaVia.BlobResult.CManagedOStreamAdapter* e)
 	{
@@ -2796,7 +2796,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 		return result;
 	}
@@ -2810,7 +2810,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 		return result;
 	}
@@ -2823,7 +2823,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 	}
 
@@ -2835,7 +2835,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 	}
 
@@ -2847,7 +2847,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 	}
 
@@ -2876,14 +2876,14 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			ans(e, e2);
+			HandleOStreamException(e, e2);
 		}
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool IStreamCanSeek(BellaVia.BlobResult.CManagedIStreamAdapter* e)
 	{
-		// The input adapter routes stream exceptions to aof, the counterpart of ans on the output
+		// The input adapter routes stream exceptions to HandleIStreamException, the counterpart of HandleOStreamException on the output
 		// side.
 		bool result = false;
 		try
@@ -2892,7 +2892,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			aof(e, e2);
+			HandleIStreamException(e, e2);
 		}
 		return result;
 	}
@@ -2906,7 +2906,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			aof(e, e2);
+			HandleIStreamException(e, e2);
 		}
 		return result;
 	}
@@ -2923,7 +2923,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e2)
 		{
-			aof(e, e2);
+			HandleIStreamException(e, e2);
 		}
 		return result;
 	}
@@ -2942,7 +2942,7 @@ internal partial class Module1
 		}
 		catch (gs.Exception e3)
 		{
-			aof(e, e3);
+			HandleIStreamException(e, e3);
 		}
 	}
 
@@ -2987,8 +2987,8 @@ internal partial class Module1
 			catch (gs.Exception e2)
 			{
 				// On a stream exception, the bytes copied so far are still counted in the result
-				// after aof has run.
-				aof(e, e2);
+				// after HandleIStreamException has run.
+				HandleIStreamException(e, e2);
 			}
 			result = num;
 		}
@@ -3026,7 +3026,7 @@ internal partial class Module1
 			}
 			catch (gs.Exception e3)
 			{
-				aof(e, e3);
+				HandleIStreamException(e, e3);
 			}
 		}
 	}
@@ -3189,14 +3189,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Initialisation is needed when aoq holds and ut is not yet set, or when aor holds, uv is not
+	/// Initialisation is needed when HasPerProcess holds and DefaultDomainInitializedPerProcess is not yet set, or when HasNative holds, DefaultDomainInitializedNative is not
 	/// set and native startup has not begun.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool NeedsInitialization()
 	{
 		int q;
-		if ((aoq() && !ut) || (aor() && !uv && __native_startup_state == __enative_startup_state.__uninitialized))
+		if ((HasPerProcess() && !DefaultDomainInitializedPerProcess) || (HasNative() && !DefaultDomainInitializedNative && __native_startup_state == __enative_startup_state.__uninitialized))
 		{
 			q = 1;
 		}
@@ -3210,7 +3210,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsNativeInitialized()
 	{
-		return uu;
+		return NativeInitialized;
 	}
 
 	internal static void ResetInitialized()
@@ -3249,13 +3249,13 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The stage message is set before aou runs, so a failure there is reported against
+	/// The stage message is set before InitializeDefaultDomain runs, so a failure there is reported against
 	/// default-domain start-up.
 	/// </summary>
 	internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* e)
 	{
 		SetMessage((MessageRoot*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		aou();
+		InitializeDefaultDomain();
 	}
 
 	/// <summary>
@@ -3274,27 +3274,27 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Process exit runs the process-wide callbacks, and the C runtime is shut down only if ve
+	/// Process exit runs the process-wide callbacks, and the C runtime is shut down only if NativeCrtStarted
 	/// shows it was started from here. Native startup state is then marked uninitialised so that a
 	/// later load can start it again.
 	/// </summary>
 	internal unsafe static int ProcessExitCallback(void* cookie)
 	{
 		_exit_callback();
-		ut = false;
-		if (ve)
+		DefaultDomainInitializedPerProcess = false;
+		if (NativeCrtStarted)
 		{
 			_cexit();
 			__native_startup_state = __enative_startup_state.__uninitialized;
-			ve = false;
+			NativeCrtStarted = false;
 		}
-		uv = false;
+		DefaultDomainInitializedNative = false;
 		return 0;
 	}
 
 	/// <summary>
 	/// Runs once per domain. The exchange on Uninitialized prevents a second run, and the domain
-	/// whose decrement of uw reaches zero also runs apl after the per-domain exit callbacks.
+	/// whose decrement of DomainCount reaches zero also runs UninitializeDefaultDomain after the per-domain exit callbacks.
 	/// </summary>
 	[PrePrepareMethod]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -3302,20 +3302,20 @@ internal partial class Module1
 	{
 		if (Initialized != 0 && gs.Threading.Interlocked.Exchange(ref Uninitialized, 1) == 0)
 		{
-			// The count is decremented before the domain callbacks run, but apl runs only
+			// The count is decremented before the domain callbacks run, but UninitializeDefaultDomain runs only
 			// afterwards, so per-domain teardown always comes first.
-			bool p = gs.Threading.Interlocked.Decrement(ref uw) == 0;
+			bool p = gs.Threading.Interlocked.Decrement(ref DomainCount) == 0;
 			_app_exit_callback();
 			if ((byte)((p ? 1 : 0)) != 0)
 			{
-				apl();
+				UninitializeDefaultDomain();
 			}
 		}
 	}
 
 	/// <summary>
-	/// Undoes a partial Initialize: decrements uw, runs the domain exit callbacks and, when this
-	/// was the last domain, apl. An exception here is wrapped together with the original error.
+	/// Undoes a partial Initialize: decrements DomainCount, runs the domain exit callbacks and, when this
+	/// was the last domain, UninitializeDefaultDomain. An exception here is wrapped together with the original error.
 	/// </summary>
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
@@ -3323,11 +3323,11 @@ internal partial class Module1
 	{
 		try
 		{
-			bool r = gs.Threading.Interlocked.Decrement(ref uw) == 0;
+			bool r = gs.Threading.Interlocked.Decrement(ref DomainCount) == 0;
 			CleanupAppDomain();
 			if (r)
 			{
-				apl();
+				UninitializeDefaultDomain();
 			}
 		}
 		catch (gs.Exception e2)
@@ -3353,7 +3353,7 @@ internal partial class Module1
 		try
 		{
 			SetMessage((MessageRoot*)e, "The C++ module failed to load.\n");
-			// The increment of uw sits in a finally of a constrained region, so it cannot be cut
+			// The increment of DomainCount sits in a finally of a constrained region, so it cannot be cut
 			// off by a thread abort. Flag p records that it happened, and Cleanup only undoes it
 			// in that case, which keeps the count balanced.
 			RuntimeHelpers.PrepareConstrainedRegions();
@@ -3362,10 +3362,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				gs.Threading.Interlocked.Increment(ref uw);
+				gs.Threading.Interlocked.Increment(ref DomainCount);
 				p = true;
 			}
-			api(e);
+			InitializeLanguageSupport(e);
 		}
 		catch (gs.Exception e2)
 		{
@@ -3437,11 +3437,11 @@ internal partial class Module1
 
 	internal unsafe static void RegisterAppDomainExit()
 	{
-		_atexit_m_appdomain((delegate*<void>)(&aqb));
+		_atexit_m_appdomain((delegate*<void>)(&FreeDomainHandle));
 	}
 
 	/// <summary>
-	/// Runs apw only if apx is false at first, and then reports apx again, so the result reflects
+	/// Runs CreateExitListLock only if HasExitListLock is false at first, and then reports HasExitListLock again, so the result reflects
 	/// the state after that attempt.
 	/// </summary>
 	[DebuggerStepThrough]
@@ -3449,11 +3449,11 @@ internal partial class Module1
 	internal static bool IsAtExitReady()
 	{
 		bool result;
-		if (!apx())
+		if (!HasExitListLock())
 		{
-			apw();
+			CreateExitListLock();
 		}
-		result = apx();
+		result = HasExitListLock();
 		return result;
 	}
 
@@ -3470,9 +3470,9 @@ internal partial class Module1
 		if (IsAtExitReady() == flag)
 		{
 			gs.IntPtr p = Marshal.AllocHGlobal(128);
-			vl = (delegate*<void>*)_encode_pointer(p.ToPointer());
-			vm = vl;
-			vk = 32u;
+			__onexitbegin_m = (delegate*<void>*)_encode_pointer(p.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
@@ -3506,7 +3506,7 @@ internal partial class Module1
 	internal unsafe static void InitValueHandle(CrtImplementationDetails.ObjectRoot* e, object value)
 	{
 		*(int*)e = 0;
-		aqj(e, value);
+		AssignObjectRoot(e, value);
 	}
 
 	/// <summary>

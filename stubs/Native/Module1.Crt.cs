@@ -7,21 +7,21 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-	internal static bool ut;
+	internal static bool DefaultDomainInitializedPerProcess;
 
-	internal static bool uu;
+	internal static bool NativeInitialized;
 
-	internal static bool uv;
+	internal static bool DefaultDomainInitializedNative;
 
-	internal static int uw;
+	internal static int DomainCount;
 
-	internal static bool ve;
+	internal static bool NativeCrtStarted;
 
-	internal static uint vk;
+	internal static uint __exit_list_size;
 
-	internal unsafe static delegate*<void>* vl;
+	internal unsafe static delegate*<void>* __onexitbegin_m;
 
-	internal unsafe static delegate*<void>* vm;
+	internal unsafe static delegate*<void>* __onexitend_m;
 
 	internal static uint __native_dllmain_reason = uint.MaxValue;
 
@@ -32,31 +32,31 @@ internal partial class Module1
 	internal static int __lock_handle;
 
 	/// <summary>std::vector&lt;shared_ptr&gt;::_Xlen.</summary>
-	internal static void aae()
+	internal static void MetaDataEntryVectorTooLong()
 	{
 		throw new InvalidOperationException("vector<T> too long");
 	}
 
 	/// <summary>std::vector&lt;unsigned char&gt;::_Xlen.</summary>
-	internal static void aan()
+	internal static void ByteVectorTooLong()
 	{
 		throw new InvalidOperationException("vector<T> too long");
 	}
 
 	/// <summary>std::allocator&lt;shared_ptr&gt;::allocate: 8 bytes an element, from operator new.</summary>
-	internal unsafe static boost.MetaDataEntrySharedPtr* aai(std.MetaDataEntryAllocator* e, uint _Count)
+	internal unsafe static boost.MetaDataEntrySharedPtr* AllocateMetaDataEntries(std.MetaDataEntryAllocator* e, uint _Count)
 	{
 		return (boost.MetaDataEntrySharedPtr*)@new(_Count * 8u);
 	}
 
 	/// <summary>std::allocator&lt;unsigned char&gt;::allocate.</summary>
-	internal unsafe static byte* aaq(std.ByteAllocator* e, uint _Count)
+	internal unsafe static byte* AllocateBytes(std.ByteAllocator* e, uint _Count)
 	{
 		return (byte*)@new(_Count);
 	}
 
 	/// <summary>std::fill over shared_ptr elements: each takes a reference on _Val's count block.</summary>
-	internal unsafe static void act(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
+	internal unsafe static void FillMetaDataEntries(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
 	{
 		for (; _First != _Last; _First = (boost.MetaDataEntrySharedPtr*)((nint)_First + 8))
 		{
@@ -64,7 +64,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void ajs(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, boost.CloneSharedPtr* _Val)
+	internal unsafe static void FillClones(boost.CloneSharedPtr* _First, boost.CloneSharedPtr* _Last, boost.CloneSharedPtr* _Val)
 	{
 		for (; _First != _Last; _First = (boost.CloneSharedPtr*)((nint)_First + 8))
 		{
@@ -73,12 +73,12 @@ internal partial class Module1
 	}
 
 	/// <summary>~shared_ptr: releases the count block at +4.</summary>
-	internal unsafe static void yn(boost.MetaDataEntrySharedPtr* e)
+	internal unsafe static void DestroyMetaDataEntrySharedPtr(boost.MetaDataEntrySharedPtr* e)
 	{
 		SharedCountRelease((boost.detail.sp_counted_base*)*(int*)((nint)e + 4));
 	}
 
-	internal unsafe static void aew(boost.CloneSharedPtr* e)
+	internal unsafe static void DestroyCloneSharedPtr(boost.CloneSharedPtr* e)
 	{
 		SharedCountRelease((boost.detail.sp_counted_base*)*(int*)((nint)e + 4));
 	}
@@ -113,25 +113,25 @@ internal partial class Module1
 	}
 
 	/// <summary>DefaultDomain::HasPerProcess: this module has no per-process initializers.</summary>
-	internal static bool aoq()
+	internal static bool HasPerProcess()
 	{
 		return false;
 	}
 
 	/// <summary>DefaultDomain::HasNative: this module has no native initializers.</summary>
-	internal static bool aor()
+	internal static bool HasNative()
 	{
 		return false;
 	}
 
 	/// <summary>DefaultDomain::Initialize: runs the default-domain callback here.</summary>
-	internal unsafe static void aou()
+	internal unsafe static void InitializeDefaultDomain()
 	{
 		DefaultDomainCallback(null);
 	}
 
 	/// <summary>LanguageSupport::_Initialize: the start-up stages in order.</summary>
-	internal unsafe static void api(CrtImplementationDetails.LanguageSupport* e)
+	internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* e)
 	{
 		IsDefaultDomain = AppDomain.CurrentDomain.IsDefaultAppDomain();
 		InitializedVtables = CrtImplementationDetails.Progress.State.Initialized;
@@ -147,13 +147,13 @@ internal partial class Module1
 	}
 
 	/// <summary>DefaultDomain::Uninitialize: the process exit callback of the default domain.</summary>
-	internal unsafe static void apl()
+	internal unsafe static void UninitializeDefaultDomain()
 	{
 		ProcessExitCallback(null);
 	}
 
 	/// <summary>Creates the lock of the exit lists.</summary>
-	internal static void apw()
+	internal static void CreateExitListLock()
 	{
 		if (__lock_handle == 0)
 		{
@@ -162,13 +162,13 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool apx()
+	internal static bool HasExitListLock()
 	{
 		return __lock_handle != 0;
 	}
 
 	/// <summary>gcroot&lt;Object^&gt; assignment: a handle is allocated on the first non-null value.</summary>
-	internal unsafe static void aqj(CrtImplementationDetails.ObjectRoot* e, object value)
+	internal unsafe static void AssignObjectRoot(CrtImplementationDetails.ObjectRoot* e, object value)
 	{
 		if (*(int*)e != 0)
 		{
@@ -182,7 +182,7 @@ internal partial class Module1
 	}
 
 	/// <summary>Domain exit: frees the domain handle.</summary>
-	internal unsafe static void aqb()
+	internal unsafe static void FreeDomainHandle()
 	{
 		fixed (CrtImplementationDetails.ObjectRoot* e = &DomainHandle)
 		{
@@ -208,11 +208,11 @@ internal partial class Module1
 	/// <summary>Runs the process exit list, last registered first, and frees it.</summary>
 	internal unsafe static void _exit_callback()
 	{
-		if (vl != null)
+		if (__onexitbegin_m != null)
 		{
-			RunExitList((delegate*<void>*)_decode_pointer(vl), (delegate*<void>*)_decode_pointer(vm));
-			vl = null;
-			vm = null;
+			RunExitList((delegate*<void>*)_decode_pointer(__onexitbegin_m), (delegate*<void>*)_decode_pointer(__onexitend_m));
+			__onexitbegin_m = null;
+			__onexitend_m = null;
 		}
 	}
 
