@@ -20,7 +20,7 @@ namespace BellaVia.Example {
       Module1.InitDataSourceFactoryHandle((msclr.AutoDataSourceFactoryRoot*)((byte*)adapter + 12), new DataSourceFactory());
       Module1.InitLogRoot((msclr.AutoLogRoot*)((byte*)adapter + 16), Common.Logging.LogManager.GetLogger("BridgeExample"));
       std.MetaDataEntryVector* entries = stackalloc std.MetaDataEntryVector[1];
-      Module1.InitResultVector(entries);
+      Module1.InitMetaDataEntryVector(entries);
 
       Guid parent = Guid.Empty, result;
       using (ISandbox sandbox = Module1.CreateSandbox(adapter, &parent, entries)) {

@@ -22,7 +22,7 @@ internal partial class Module1
 		gs.Collections.Generic.Dictionary<long, string> stringEntries = new gs.Collections.Generic.Dictionary<long, string>();
 		gs.Collections.Generic.Dictionary<long, double> doubleEntries = new gs.Collections.Generic.Dictionary<long, double>();
 		gs.Collections.Generic.Dictionary<long, byte[]> blobEntries = new gs.Collections.Generic.Dictionary<long, byte[]>();
-		uint num = ResultVectorSize(metaDataEntries);
+		uint num = MetaDataEntryVectorSize(metaDataEntries);
 		for (uint num2 = 0u; num2 < num; num2++)
 		{
 			// Elements are 8-byte shared pointers from first on; the entry pointer is their first word.

@@ -455,7 +455,7 @@ internal partial class Module1
 		return t;
 	}
 
-	internal unsafe static std.MetaDataEntryVector* InitResultVector(std.MetaDataEntryVector* e)
+	internal unsafe static std.MetaDataEntryVector* InitMetaDataEntryVector(std.MetaDataEntryVector* e)
 	{
 		*(int*)((nint)e + 4) = 0;
 		*(int*)((nint)e + 8) = 0;
@@ -463,9 +463,9 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static void DestroyResultVector(std.MetaDataEntryVector* e)
+	internal unsafe static void DestroyMetaDataEntryVector(std.MetaDataEntryVector* e)
 	{
-		ResultVectorTidy(e);
+		MetaDataEntryVectorTidy(e);
 	}
 
 	/// <summary>
@@ -636,7 +636,7 @@ internal partial class Module1
 	/// Elements here are 8 bytes wide, so byte spans are shifted right by 3. A 48-byte span holds 6
 	/// elements.
 	/// </summary>
-	internal unsafe static uint ResultVectorCapacity(std.MetaDataEntryVector* e)
+	internal unsafe static uint MetaDataEntryVectorCapacity(std.MetaDataEntryVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -655,7 +655,7 @@ internal partial class Module1
 	/// Iterators are two words: the owning container, then the element pointer. The owner is
 	/// cleared first and filled in only after the check that first is not past last.
 	/// </summary>
-	internal unsafe static std.MetaDataEntryVectorIterator* ResultVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
+	internal unsafe static std.MetaDataEntryVectorIterator* MetaDataEntryVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
 	{
 		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -668,7 +668,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.MetaDataEntryVectorIterator* ResultVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
+	internal unsafe static std.MetaDataEntryVectorIterator* MetaDataEntryVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorIterator* p)
 	{
 		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -681,7 +681,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static uint ResultVectorSize(std.MetaDataEntryVector* e)
+	internal unsafe static uint MetaDataEntryVectorSize(std.MetaDataEntryVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		int r;
@@ -699,7 +699,7 @@ internal partial class Module1
 	/// <summary>
 	/// 536870911 is 0xFFFFFFFF / 8, the largest count of 8-byte elements a 32-bit size can address.
 	/// </summary>
-	internal unsafe static uint ResultVectorMaxSize(std.MetaDataEntryVector* e)
+	internal unsafe static uint MetaDataEntryVectorMaxSize(std.MetaDataEntryVector* e)
 	{
 		return 536870911u;
 	}
@@ -709,7 +709,7 @@ internal partial class Module1
 	/// maximum element count goes to MetaDataEntryVectorTooLong before any allocation.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ResultVectorBuy(std.MetaDataEntryVector* e, uint _Capacity)
+	internal unsafe static bool MetaDataEntryVectorBuy(std.MetaDataEntryVector* e, uint _Capacity)
 	{
 		*(int*)((nint)e + 4) = 0;
 		*(int*)((nint)e + 8) = 0;
@@ -734,7 +734,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void ResultVectorDestroyRange(std.MetaDataEntryVector* e, boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last)
+	internal unsafe static void MetaDataEntryVectorDestroyRange(std.MetaDataEntryVector* e, boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last)
 	{
 		boost.MetaDataEntrySharedPtr* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -752,7 +752,7 @@ internal partial class Module1
 	/// Destroys every live element from first up to last, not up to end, then frees the block and
 	/// zeroes the pointers. Calling it on an empty vector only zeroes.
 	/// </summary>
-	internal unsafe static void ResultVectorTidy(std.MetaDataEntryVector* e)
+	internal unsafe static void MetaDataEntryVectorTidy(std.MetaDataEntryVector* e)
 	{
 		uint p = (uint)(*(int*)((nint)e + 4));
 		if (p != 0u)
@@ -775,23 +775,23 @@ internal partial class Module1
 		*(int*)((nint)e + 12) = 0;
 	}
 
-	internal unsafe static std.MetaDataEntryReboundAllocator* InitResultTempBuffer(std.MetaDataEntryReboundAllocator* e, std.MetaDataEntryAllocator* _Al)
+	internal unsafe static std.MetaDataEntryReboundAllocator* InitMetaDataEntryReboundAllocator(std.MetaDataEntryReboundAllocator* e, std.MetaDataEntryAllocator* _Al)
 	{
 		return e;
 	}
 
-	internal unsafe static std.MetaDataEntryAllocator* ResultAllocator(std.MetaDataEntryAllocator* e)
+	internal unsafe static std.MetaDataEntryAllocator* MetaDataEntryAllocator(std.MetaDataEntryAllocator* e)
 	{
 		return e;
 	}
 
 	[SpecialName]
-	internal unsafe static std.MetaDataEntryAllocator* ResultAllocator(std.MetaDataEntryAllocator* e, std.MetaDataEntryAllocator* p)
+	internal unsafe static std.MetaDataEntryAllocator* MetaDataEntryAllocator(std.MetaDataEntryAllocator* e, std.MetaDataEntryAllocator* p)
 	{
 		return e;
 	}
 
-	internal unsafe static void ResultAllocatorDeallocate(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr, uint __unnamed001)
+	internal unsafe static void MetaDataEntryAllocatorDeallocate(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr, uint __unnamed001)
 	{
 		delete((void*)_Ptr);
 	}
@@ -843,7 +843,7 @@ internal partial class Module1
 		*(int*)((nint)e + 12) = 0;
 	}
 
-	internal unsafe static std.ByteReboundAllocator* InitByteAllocatorWrapper(std.ByteReboundAllocator* e, std.ByteAllocator* _Al)
+	internal unsafe static std.ByteReboundAllocator* InitByteReboundAllocator(std.ByteReboundAllocator* e, std.ByteAllocator* _Al)
 	{
 		return e;
 	}
@@ -854,7 +854,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static uint ResultAllocatorMaxSize(std.MetaDataEntryAllocator* e)
+	internal unsafe static uint MetaDataEntryAllocatorMaxSize(std.MetaDataEntryAllocator* e)
 	{
 		return 536870911u;
 	}
@@ -863,7 +863,7 @@ internal partial class Module1
 	/// The pointer must lie between the container's first and last inclusive, so an end iterator is
 	/// valid. A null container or an out-of-range pointer goes to _invalid_parameter_noinfo.
 	/// </summary>
-	internal unsafe static std.MetaDataEntryVectorIterator* InitResultIterator(std.MetaDataEntryVectorIterator* e, boost.MetaDataEntrySharedPtr* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.MetaDataEntryVectorIterator* InitMetaDataEntryIterator(std.MetaDataEntryVectorIterator* e, boost.MetaDataEntrySharedPtr* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -879,7 +879,7 @@ internal partial class Module1
 	/// Both iterators must belong to the same non-null container before their distance is taken.
 	/// The result counts 8-byte elements, so a gap of 24 bytes gives 3.
 	/// </summary>
-	internal unsafe static int ResultIteratorDifference(std.MetaDataEntryVectorIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
+	internal unsafe static int MetaDataEntryIteratorDifference(std.MetaDataEntryVectorIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -890,7 +890,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ResultIteratorNotEqual(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
+	internal unsafe static bool MetaDataEntryIteratorNotEqual(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -905,7 +905,7 @@ internal partial class Module1
 		return uint.MaxValue;
 	}
 
-	internal unsafe static std.MetaDataEntryVectorConstIterator* InitResultConstIterator(std.MetaDataEntryVectorConstIterator* e, boost.MetaDataEntrySharedPtr* _Ptr, std._Container_base* _Pvector)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* InitMetaDataEntryConstIterator(std.MetaDataEntryVectorConstIterator* e, boost.MetaDataEntrySharedPtr* _Ptr, std._Container_base* _Pvector)
 	{
 		*(int*)e = 0;
 		if (_Pvector == null || (uint)(*(int*)((nint)_Pvector + 4)) > (uint)(nint)_Ptr || !((uint)(nint)_Ptr <= (uint)(*(int*)((nint)_Pvector + 8))))
@@ -917,7 +917,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static int ResultConstIteratorDifference(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
+	internal unsafe static int MetaDataEntryConstIteratorDifference(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -928,7 +928,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static bool ResultConstIteratorEqual(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
+	internal unsafe static bool MetaDataEntryConstIteratorEqual(std.MetaDataEntryVectorConstIterator* e, std.MetaDataEntryVectorConstIterator* _Right)
 	{
 		uint p = (uint)(*(int*)e);
 		if (p == 0u || (int)p != *(int*)_Right)
@@ -966,7 +966,7 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void DestroyResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, std.MetaDataEntryAllocator* _Al)
+	internal unsafe static void DestroyMetaDataEntryRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, std.MetaDataEntryAllocator* _Al)
 	{
 		boost.MetaDataEntrySharedPtr* p = _First;
 		if ((nint)_First != (nint)_Last)
@@ -980,7 +980,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void FillResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
+	internal unsafe static void FillMetaDataEntryRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, boost.MetaDataEntrySharedPtr* _Val)
 	{
 		FillMetaDataEntries(_First, _Last, _Val);
 	}
@@ -1118,23 +1118,23 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* UncheckedResultIterator(boost.MetaDataEntrySharedPtr** _It)
+	internal unsafe static boost.MetaDataEntrySharedPtr* UncheckedMetaDataEntryIterator(boost.MetaDataEntrySharedPtr** _It)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)_It;
 	}
 
-	internal unsafe static std.random_access_iterator_tag* ResultIteratorTag(std.random_access_iterator_tag* e, boost.MetaDataEntrySharedPtr** p, boost.MetaDataEntrySharedPtr** r)
+	internal unsafe static std.random_access_iterator_tag* MetaDataEntryIteratorTag(std.random_access_iterator_tag* e, boost.MetaDataEntrySharedPtr** p, boost.MetaDataEntrySharedPtr** r)
 	{
 		return e;
 	}
 
-	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultPointerCategory(boost.MetaDataEntrySharedPtr** e, boost.MetaDataEntrySharedPtr** p)
+	internal unsafe static std._Nonscalar_ptr_iterator_tag MetaDataEntryPointerCategory(boost.MetaDataEntrySharedPtr** e, boost.MetaDataEntrySharedPtr** p)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
 	}
 
-	internal unsafe static void DestroyResultRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, std.MetaDataEntryAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
+	internal unsafe static void DestroyMetaDataEntryRange(boost.MetaDataEntrySharedPtr* _First, boost.MetaDataEntrySharedPtr* _Last, std.MetaDataEntryAllocator* _Al, std._Nonscalar_ptr_iterator_tag __unnamed003)
 	{
 		if ((nint)_First != (nint)_Last)
 		{
@@ -1147,7 +1147,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static std._Undefined_move_tag ResultMoveCategory(boost.MetaDataEntrySharedPtr** e)
+	internal unsafe static std._Undefined_move_tag MetaDataEntryMoveCategory(boost.MetaDataEntrySharedPtr** e)
 	{
 		std._Undefined_move_tag result = default(std._Undefined_move_tag);
 		return result;
@@ -1160,7 +1160,7 @@ internal partial class Module1
 		*(int*)_Right = (int)e;
 	}
 
-	internal unsafe static void AllocatorDestroyResult(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr)
+	internal unsafe static void AllocatorDestroyMetaDataEntry(std.MetaDataEntryAllocator* e, boost.MetaDataEntrySharedPtr* _Ptr)
 	{
 		DestroyMetaDataEntrySharedPtr(_Ptr);
 	}
@@ -1201,7 +1201,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It)
+	internal unsafe static boost.MetaDataEntrySharedPtr* MetaDataEntryIteratorPointer(std.MetaDataEntryVectorIterator* _It)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
@@ -1232,12 +1232,12 @@ internal partial class Module1
 		return (byte*)result;
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* UncheckedResultIterator(boost.MetaDataEntrySharedPtr** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.MetaDataEntrySharedPtr* UncheckedMetaDataEntryIterator(boost.MetaDataEntrySharedPtr** _It, std._Unchanged_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)_It;
 	}
 
-	internal unsafe static void DestroyResultAt(boost.MetaDataEntrySharedPtr* _Ptr)
+	internal unsafe static void DestroyMetaDataEntryAt(boost.MetaDataEntrySharedPtr* _Ptr)
 	{
 		DestroyMetaDataEntrySharedPtr(_Ptr);
 	}
@@ -1256,7 +1256,7 @@ internal partial class Module1
 		return (void*)e;
 	}
 
-	internal unsafe static void* DeleteResultScalar(boost.MetaDataEntrySharedPtr* e, uint p)
+	internal unsafe static void* DeleteMetaDataEntryScalar(boost.MetaDataEntrySharedPtr* e, uint p)
 	{
 		DestroyMetaDataEntrySharedPtr(e);
 		if ((p & 1u) != 0u)
@@ -1271,7 +1271,7 @@ internal partial class Module1
 		return null;
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* ResultIteratorPointer(std.MetaDataEntryVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.MetaDataEntrySharedPtr* MetaDataEntryIteratorPointer(std.MetaDataEntryVectorIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
@@ -1281,7 +1281,7 @@ internal partial class Module1
 		return (byte*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* ResultIteratorValue(std.MetaDataEntryVectorIterator* e)
+	internal unsafe static boost.MetaDataEntrySharedPtr* MetaDataEntryIteratorValue(std.MetaDataEntryVectorIterator* e)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 	}
@@ -1804,7 +1804,7 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static std.MetaDataEntryVectorConstIterator* ResultVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* MetaDataEntryVectorBegin(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
 	{
 		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 		*(int*)p = 0;
@@ -1817,7 +1817,7 @@ internal partial class Module1
 		return p;
 	}
 
-	internal unsafe static std.MetaDataEntryVectorConstIterator* ResultVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
+	internal unsafe static std.MetaDataEntryVectorConstIterator* MetaDataEntryVectorEnd(std.MetaDataEntryVector* e, std.MetaDataEntryVectorConstIterator* p)
 	{
 		boost.MetaDataEntrySharedPtr* r = (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 8);
 		*(int*)p = 0;
@@ -2629,12 +2629,12 @@ internal partial class Module1
 		return e;
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It)
+	internal unsafe static boost.MetaDataEntrySharedPtr* MetaDataEntryConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static std._Nonscalar_ptr_iterator_tag ResultConstIteratorCategory(std.MetaDataEntryVectorConstIterator* e, boost.MetaDataEntrySharedPtr** p)
+	internal unsafe static std._Nonscalar_ptr_iterator_tag MetaDataEntryConstIteratorCategory(std.MetaDataEntryVectorConstIterator* e, boost.MetaDataEntrySharedPtr** p)
 	{
 		std._Nonscalar_ptr_iterator_tag result = default(std._Nonscalar_ptr_iterator_tag);
 		return result;
@@ -2645,7 +2645,7 @@ internal partial class Module1
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* ResultConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
+	internal unsafe static boost.MetaDataEntrySharedPtr* MetaDataEntryConstIteratorPointer(std.MetaDataEntryVectorConstIterator* _It, std._Different_checked_iterator_base_type_tag __unnamed001)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)_It + 4);
 	}
@@ -2655,7 +2655,7 @@ internal partial class Module1
 		return (BELLAVIA.BFL.GENERIC.Guid*)*(int*)((nint)_It + 4);
 	}
 
-	internal unsafe static boost.MetaDataEntrySharedPtr* ResultConstIteratorValue(std.MetaDataEntryVectorConstIterator* e)
+	internal unsafe static boost.MetaDataEntrySharedPtr* MetaDataEntryConstIteratorValue(std.MetaDataEntryVectorConstIterator* e)
 	{
 		return (boost.MetaDataEntrySharedPtr*)*(int*)((nint)e + 4);
 	}

@@ -17,7 +17,7 @@ namespace BellaVia.Tests
     {
         readonly string m_Dir = Path.Combine(Path.GetTempPath(), "bv-" + Guid.NewGuid().ToString("N"));
         readonly SProject m_Project;
-        readonly IntPtr m_NoEntries = (IntPtr)Module1.InitResultVector((std.MetaDataEntryVector*)Module1.@new(16u));
+        readonly IntPtr m_NoEntries = (IntPtr)Module1.InitMetaDataEntryVector((std.MetaDataEntryVector*)Module1.@new(16u));
 
         public BridgeTests()
         {
