@@ -13,54 +13,54 @@ internal partial class Module1
 	/// references the sandbox is a copy of the parent that refers to the parent's objects; without,
 	/// the parent is only its parent sandbox, and an empty parent Guid gives a root sandbox.
 	/// </summary>
-	internal unsafe static BellaVia.Storage.ISandbox CreateResultSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
+	internal unsafe static BellaVia.Storage.ISandbox CreateResultSandbox(BellaVia.BlobResult.CProjectAdapter* adapter, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
 	{
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
-		BellaVia.Storage.ISProject project = (BellaVia.Storage.ISProject)gCHandle.Target;
+		nint projectHandleValue = new IntPtr(*(int*)((nint)adapter + 4));
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)projectHandleValue;
+		BellaVia.Storage.ISProject project = (BellaVia.Storage.ISProject)projectHandle.Target;
 		gs.Collections.Generic.Dictionary<long, int> intEntries = new gs.Collections.Generic.Dictionary<long, int>();
 		gs.Collections.Generic.Dictionary<long, string> stringEntries = new gs.Collections.Generic.Dictionary<long, string>();
 		gs.Collections.Generic.Dictionary<long, double> doubleEntries = new gs.Collections.Generic.Dictionary<long, double>();
 		gs.Collections.Generic.Dictionary<long, byte[]> blobEntries = new gs.Collections.Generic.Dictionary<long, byte[]>();
-		uint num = MetaDataEntryVectorSize(metaDataEntries);
-		for (uint num2 = 0u; num2 < num; num2++)
+		uint entryCount = MetaDataEntryVectorSize(metaDataEntries);
+		for (uint i = 0u; i < entryCount; i++)
 		{
 			// Elements are 8-byte shared pointers from first on; the entry pointer is their first word.
-			BELLAVIA.BLOBRESULT.IMetaDataEntry* ptr = GetMetaDataEntry((boost.MetaDataEntrySharedPtr*)(*(int*)((nint)metaDataEntries + 4) + (int)num2 * 8));
-			int num3 = *(int*)ptr;
-			string text = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(num3 + 4)))(ptr));
-			long key = project.RegisterMetadataStrings(text, text);
-			switch (((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, BELLAVIA.BLOBRESULT.EMetaDataType>)(*(int*)(num3 + 8)))(ptr))
+			BELLAVIA.BLOBRESULT.IMetaDataEntry* entry = GetMetaDataEntry((boost.MetaDataEntrySharedPtr*)(*(int*)((nint)metaDataEntries + 4) + (int)i * 8));
+			int vtable = *(int*)entry;
+			string name = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(vtable + 4)))(entry));
+			long key = project.RegisterMetadataStrings(name, name);
+			switch (((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, BELLAVIA.BLOBRESULT.EMetaDataType>)(*(int*)(vtable + 8)))(entry))
 			{
 			case BELLAVIA.BLOBRESULT.EMetaDataType.META_INT:
-				intEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, int>)(*(int*)(num3 + 12)))(ptr);
+				intEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, int>)(*(int*)(vtable + 12)))(entry);
 				break;
 			case BELLAVIA.BLOBRESULT.EMetaDataType.META_DOUBLE:
-				doubleEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, double>)(*(int*)(num3 + 16)))(ptr);
+				doubleEntries[key] = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, double>)(*(int*)(vtable + 16)))(entry);
 				break;
 			case BELLAVIA.BLOBRESULT.EMetaDataType.META_STRING:
-				stringEntries[key] = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(num3 + 20)))(ptr));
+				stringEntries[key] = ToManagedString(((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.basic_string*>)(*(int*)(vtable + 20)))(entry));
 				break;
 			case BELLAVIA.BLOBRESULT.EMetaDataType.META_BLOB:
 			{
-				std.ByteVector* e2 = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.ByteVector*>)(*(int*)(num3 + 24)))(ptr);
-				byte[] array = new byte[ByteVectorSize(e2)];
-				if (array.Length != 0)
+				std.ByteVector* blobVector = ((delegate* unmanaged[Thiscall]<BELLAVIA.BLOBRESULT.IMetaDataEntry*, std.ByteVector*>)(*(int*)(vtable + 24)))(entry);
+				byte[] blob = new byte[ByteVectorSize(blobVector)];
+				if (blob.Length != 0)
 				{
-					Marshal.Copy(new IntPtr(*(int*)((nint)e2 + 4)), array, 0, array.Length);
+					Marshal.Copy(new IntPtr(*(int*)((nint)blobVector + 4)), blob, 0, blob.Length);
 				}
-				blobEntries[key] = array;
+				blobEntries[key] = blob;
 				break;
 			}
 			}
 		}
-		nint p2 = new IntPtr(*(int*)((nint)e + 8));
-		gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
-		BellaVia.Data.IMetadata metadata = ((BellaVia.Data.IMetadataFactory)gCHandle2.Target).Create(intEntries, stringEntries, doubleEntries, blobEntries);
-		nint p3 = new IntPtr(*(int*)((nint)e + 12));
-		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
-		gs.Reflection.AssemblyName name = typeof(Module1).Assembly.GetName();
-		BellaVia.Storage.IDataSource dataSource = ((BellaVia.Storage.IDataSourceFactory)gCHandle3.Target).Create(name.Name, name.Version.ToString(), gs.Environment.UserName, "", "", "");
+		nint metadataFactoryHandleValue = new IntPtr(*(int*)((nint)adapter + 8));
+		gs.Runtime.InteropServices.GCHandle metadataFactoryHandle = (gs.Runtime.InteropServices.GCHandle)metadataFactoryHandleValue;
+		BellaVia.Data.IMetadata metadata = ((BellaVia.Data.IMetadataFactory)metadataFactoryHandle.Target).Create(intEntries, stringEntries, doubleEntries, blobEntries);
+		nint dataSourceFactoryHandleValue = new IntPtr(*(int*)((nint)adapter + 12));
+		gs.Runtime.InteropServices.GCHandle dataSourceFactoryHandle = (gs.Runtime.InteropServices.GCHandle)dataSourceFactoryHandleValue;
+		gs.Reflection.AssemblyName assemblyName = typeof(Module1).Assembly.GetName();
+		BellaVia.Storage.IDataSource dataSource = ((BellaVia.Storage.IDataSourceFactory)dataSourceFactoryHandle.Target).Create(assemblyName.Name, assemblyName.Version.ToString(), gs.Environment.UserName, "", "", "");
 		BellaVia.Storage.ISandbox result;
 		if (withReferences)
 		{
@@ -68,12 +68,12 @@ internal partial class Module1
 		}
 		else
 		{
-			gs.Collections.Generic.List<gs.Guid> list = new gs.Collections.Generic.List<gs.Guid>();
+			gs.Collections.Generic.List<gs.Guid> parents = new gs.Collections.Generic.List<gs.Guid>();
 			if (*parentGuid != gs.Guid.Empty)
 			{
-				list.Add(*parentGuid);
+				parents.Add(*parentGuid);
 			}
-			result = project.CreateSandbox(metadata, list, dataSource);
+			result = project.CreateSandbox(metadata, parents, dataSource);
 		}
 		return result;
 	}
@@ -90,57 +90,57 @@ internal partial class Module1
 	/// A stream exception is recorded as the Bad state of the binary base at offset 4, where the
 	/// native writer finds it; the call then returns its default.
 	/// </summary>
-	internal unsafe static void HandleOStreamException(BellaVia.BlobResult.CManagedOStreamAdapter* e, gs.Exception ex)
+	internal unsafe static void HandleOStreamException(BellaVia.BlobResult.CManagedOStreamAdapter* adapter, gs.Exception ex)
 	{
-		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
+		*(int*)((nint)adapter + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
 	}
 
 	/// <summary>
 	/// The input side's counterpart of HandleOStreamException: the native reader finds the Bad state and the call
 	/// returns its default or the count read so far.
 	/// </summary>
-	internal unsafe static void HandleIStreamException(BellaVia.BlobResult.CManagedIStreamAdapter* e, gs.Exception ex)
+	internal unsafe static void HandleIStreamException(BellaVia.BlobResult.CManagedIStreamAdapter* adapter, gs.Exception ex)
 	{
-		*(int*)((nint)e + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
+		*(int*)((nint)adapter + 4) = (int)BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Bad;
 	}
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void OStreamVoidEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e);
+	internal unsafe delegate void OStreamVoidEntry(BellaVia.BlobResult.CManagedOStreamAdapter* adapter);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe delegate bool OStreamBoolEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e);
+	internal unsafe delegate bool OStreamBoolEntry(BellaVia.BlobResult.CManagedOStreamAdapter* adapter);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate long OStreamLongEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e);
+	internal unsafe delegate long OStreamLongEntry(BellaVia.BlobResult.CManagedOStreamAdapter* adapter);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void OStreamSetLengthEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e, long* length);
+	internal unsafe delegate void OStreamSetLengthEntry(BellaVia.BlobResult.CManagedOStreamAdapter* adapter, long* length);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void OStreamSeekEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e, long* position, gs.IO.SeekOrigin origin);
+	internal unsafe delegate void OStreamSeekEntry(BellaVia.BlobResult.CManagedOStreamAdapter* adapter, long* position, gs.IO.SeekOrigin origin);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void OStreamWriteEntry(BellaVia.BlobResult.CManagedOStreamAdapter* e, byte* src, uint length);
+	internal unsafe delegate void OStreamWriteEntry(BellaVia.BlobResult.CManagedOStreamAdapter* adapter, byte* src, uint length);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void IStreamVoidEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e);
+	internal unsafe delegate void IStreamVoidEntry(BellaVia.BlobResult.CManagedIStreamAdapter* adapter);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe delegate bool IStreamBoolEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e);
+	internal unsafe delegate bool IStreamBoolEntry(BellaVia.BlobResult.CManagedIStreamAdapter* adapter);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate long IStreamLongEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e);
+	internal unsafe delegate long IStreamLongEntry(BellaVia.BlobResult.CManagedIStreamAdapter* adapter);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void IStreamSeekEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e, long* position, gs.IO.SeekOrigin origin);
+	internal unsafe delegate void IStreamSeekEntry(BellaVia.BlobResult.CManagedIStreamAdapter* adapter, long* position, gs.IO.SeekOrigin origin);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate uint IStreamReadEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e, byte* dst, uint length);
+	internal unsafe delegate uint IStreamReadEntry(BellaVia.BlobResult.CManagedIStreamAdapter* adapter, byte* dst, uint length);
 
 	[UnmanagedFunctionPointer(CallingConvention.ThisCall)]
-	internal unsafe delegate void IStreamSkipEntry(BellaVia.BlobResult.CManagedIStreamAdapter* e, uint length);
+	internal unsafe delegate void IStreamSkipEntry(BellaVia.BlobResult.CManagedIStreamAdapter* adapter, uint length);
 
 	/// <summary>
 	/// The output adapter's vtable: its destructor and stream functions in OBinaryBase's slot order.
@@ -180,42 +180,42 @@ internal partial class Module1
 	/// <summary>
 	/// Wraps the stream in a BufferedStream held at offset 8 over a fresh output binary base.
 	/// </summary>
-	internal unsafe static BellaVia.BlobResult.CManagedOStreamAdapter* ConstructOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* e, gs.IO.Stream s)
+	internal unsafe static BellaVia.BlobResult.CManagedOStreamAdapter* ConstructOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* adapter, gs.IO.Stream stream)
 	{
-		ConstructOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
-		*(int*)e = BellaVia.BlobResult.CManagedOStreamAdapter.vftable;
-		InitStreamHandle((StreamRoot*)((nint)e + 8), new gs.IO.BufferedStream(s));
-		return e;
+		ConstructOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)adapter, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
+		*(int*)adapter = BellaVia.BlobResult.CManagedOStreamAdapter.vftable;
+		InitStreamHandle((StreamRoot*)((nint)adapter + 8), new gs.IO.BufferedStream(stream));
+		return adapter;
 	}
 
 	/// <summary>
 	/// Like ConstructOStreamAdapter over an input binary base; the first byte is read at once into
 	/// the look-ahead at offset 12.
 	/// </summary>
-	internal unsafe static BellaVia.BlobResult.CManagedIStreamAdapter* ConstructIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* e, gs.IO.Stream s)
+	internal unsafe static BellaVia.BlobResult.CManagedIStreamAdapter* ConstructIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* adapter, gs.IO.Stream stream)
 	{
-		ConstructIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
-		*(int*)e = BellaVia.BlobResult.CManagedIStreamAdapter.vftable;
-		InitStreamHandle((StreamRoot*)((nint)e + 8), new gs.IO.BufferedStream(s));
-		*(int*)((nint)e + 12) = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
-		return e;
+		ConstructIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)adapter, BELLAVIA.BFL.GENERIC.BinaryBase.StateType.Good, 0);
+		*(int*)adapter = BellaVia.BlobResult.CManagedIStreamAdapter.vftable;
+		InitStreamHandle((StreamRoot*)((nint)adapter + 8), new gs.IO.BufferedStream(stream));
+		*(int*)((nint)adapter + 12) = StreamTarget((StreamRoot*)((nint)adapter + 8)).ReadByte();
+		return adapter;
 	}
 
 	/// <summary>
 	/// Flushes what is still buffered to the caller's stream, which stays open, frees the stream
 	/// handle and runs the base destructor.
 	/// </summary>
-	internal unsafe static void DestructOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* e)
+	internal unsafe static void DestructOStreamAdapter(BellaVia.BlobResult.CManagedOStreamAdapter* adapter)
 	{
-		OStreamFlush(e);
-		FreeStreamHandle((StreamRoot*)((nint)e + 8));
-		DestroyOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)e);
+		OStreamFlush(adapter);
+		FreeStreamHandle((StreamRoot*)((nint)adapter + 8));
+		DestroyOBinaryBase((BELLAVIA.BFL.GENERIC.OBinaryBase*)adapter);
 	}
 
-	internal unsafe static void DestructIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* e)
+	internal unsafe static void DestructIStreamAdapter(BellaVia.BlobResult.CManagedIStreamAdapter* adapter)
 	{
-		FreeStreamHandle((StreamRoot*)((nint)e + 8));
-		DestroyIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)e);
+		FreeStreamHandle((StreamRoot*)((nint)adapter + 8));
+		DestroyIBinaryBase((BELLAVIA.BFL.GENERIC.IBinaryBase*)adapter);
 	}
 
 	/// <summary>
@@ -223,15 +223,15 @@ internal partial class Module1
 	/// factory and the project. Each holder disposes what it owns, so the project is disposed here,
 	/// and then frees its handle.
 	/// </summary>
-	internal unsafe static void DestructProjectAdapter(BellaVia.BlobResult.CProjectAdapter* e)
+	internal unsafe static void DestructProjectAdapter(BellaVia.BlobResult.CProjectAdapter* adapter)
 	{
-		ResetLog((msclr.AutoLogRoot*)((nint)e + 16), null);
-		FreeLogHandle((LogRoot*)((nint)e + 16));
-		ResetDataSourceFactory((msclr.AutoDataSourceFactoryRoot*)((nint)e + 12), null);
-		FreeDataSourceFactoryRoot((DataSourceFactoryRoot*)((nint)e + 12));
-		ResetMetadataFactory((msclr.AutoMetadataFactoryRoot*)((nint)e + 8), null);
-		FreeMetadataFactoryRoot((MetadataFactoryRoot*)((nint)e + 8));
-		ResetProject((msclr.AutoProjectRoot*)((nint)e + 4), null);
-		FreeProjectRoot((ProjectRoot*)((nint)e + 4));
+		ResetLog((msclr.AutoLogRoot*)((nint)adapter + 16), null);
+		FreeLogHandle((LogRoot*)((nint)adapter + 16));
+		ResetDataSourceFactory((msclr.AutoDataSourceFactoryRoot*)((nint)adapter + 12), null);
+		FreeDataSourceFactoryRoot((DataSourceFactoryRoot*)((nint)adapter + 12));
+		ResetMetadataFactory((msclr.AutoMetadataFactoryRoot*)((nint)adapter + 8), null);
+		FreeMetadataFactoryRoot((MetadataFactoryRoot*)((nint)adapter + 8));
+		ResetProject((msclr.AutoProjectRoot*)((nint)adapter + 4), null);
+		FreeProjectRoot((ProjectRoot*)((nint)adapter + 4));
 	}
 }
