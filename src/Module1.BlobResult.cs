@@ -15,8 +15,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static BellaVia.Storage.ISandbox CreateResultSandbox(BellaVia.BlobResult.CProjectAdapter* adapter, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries, [MarshalAs(UnmanagedType.U1)] bool withReferences)
 	{
-		nint projectHandleValue = new IntPtr(*(int*)((nint)adapter + 4));
-		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)projectHandleValue;
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)adapter + 4));
 		BellaVia.Storage.ISProject project = (BellaVia.Storage.ISProject)projectHandle.Target;
 		gs.Collections.Generic.Dictionary<long, int> intEntries = new gs.Collections.Generic.Dictionary<long, int>();
 		gs.Collections.Generic.Dictionary<long, string> stringEntries = new gs.Collections.Generic.Dictionary<long, string>();
@@ -54,11 +53,9 @@ internal partial class Module1
 			}
 			}
 		}
-		nint metadataFactoryHandleValue = new IntPtr(*(int*)((nint)adapter + 8));
-		gs.Runtime.InteropServices.GCHandle metadataFactoryHandle = (gs.Runtime.InteropServices.GCHandle)metadataFactoryHandleValue;
+		gs.Runtime.InteropServices.GCHandle metadataFactoryHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)adapter + 8));
 		BellaVia.Data.IMetadata metadata = ((BellaVia.Data.IMetadataFactory)metadataFactoryHandle.Target).Create(intEntries, stringEntries, doubleEntries, blobEntries);
-		nint dataSourceFactoryHandleValue = new IntPtr(*(int*)((nint)adapter + 12));
-		gs.Runtime.InteropServices.GCHandle dataSourceFactoryHandle = (gs.Runtime.InteropServices.GCHandle)dataSourceFactoryHandleValue;
+		gs.Runtime.InteropServices.GCHandle dataSourceFactoryHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)adapter + 12));
 		gs.Reflection.AssemblyName assemblyName = typeof(Module1).Assembly.GetName();
 		BellaVia.Storage.IDataSource dataSource = ((BellaVia.Storage.IDataSourceFactory)dataSourceFactoryHandle.Target).Create(assemblyName.Name, assemblyName.Version.ToString(), gs.Environment.UserName, "", "", "");
 		BellaVia.Storage.ISandbox result;

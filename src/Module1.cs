@@ -351,8 +351,7 @@ internal partial class Module1
 
 	internal unsafe static BellaVia.Storage.ObjectResourceType GetResourceType(BellaVia.BlobResult.ResTypeHandler* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ObjectResourceType)r.Target;
 	}
 
@@ -362,8 +361,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void FreeResourceTypeHandle(BellaVia.BlobResult.ResTypeHandler* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
@@ -392,15 +390,14 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static msclr.AutoLogRoot* InitLogRoot(msclr.AutoLogRoot* e, global::Common.Logging.ILog _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
 	internal unsafe static global::Common.Logging.ILog GetLog(msclr.AutoLogRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (global::Common.Logging.ILog)r.Target;
 	}
 
@@ -411,29 +408,26 @@ internal partial class Module1
 
 	internal unsafe static msclr.AutoSandboxRoot* InitSandboxRoot(msclr.AutoSandboxRoot* e, BellaVia.Storage.ISandbox _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ISandbox GetSandbox(msclr.AutoSandboxRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ISandbox)r.Target;
 	}
 
 	internal unsafe static BellaVia.Storage.ISandbox SandboxTarget(msclr.AutoSandboxRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ISandbox)r.Target;
 	}
 
 	internal unsafe static string SandboxRootAsBool(msclr.AutoSandboxRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -475,7 +469,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static ResourceTypeRoot* InitResourceTypeHandle(ResourceTypeRoot* e)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)null);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(null);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -483,8 +477,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeResourceTypeRoot(ResourceTypeRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
@@ -492,16 +485,14 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static ResourceTypeRoot* SetResourceType(ResourceTypeRoot* e, BellaVia.Storage.ObjectResourceType t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ObjectResourceType ResourceTypeTarget(ResourceTypeRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ObjectResourceType)r.Target;
 	}
 
@@ -555,8 +546,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasLog(msclr.AutoLogRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -571,7 +561,7 @@ internal partial class Module1
 
 	internal unsafe static LogRoot* InitLogHandle(LogRoot* e, global::Common.Logging.ILog t)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -579,24 +569,21 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeLogHandle(LogRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
 
 	internal unsafe static global::Common.Logging.ILog LogHandleTarget(LogRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (global::Common.Logging.ILog)r.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasSandbox(msclr.AutoSandboxRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -611,7 +598,7 @@ internal partial class Module1
 
 	internal unsafe static SandboxRoot* InitSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox t)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -619,16 +606,14 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeSandboxHandle(SandboxRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
 
 	internal unsafe static BellaVia.Storage.ISandbox SandboxHandleTarget(SandboxRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ISandbox)r.Target;
 	}
 
@@ -1308,8 +1293,7 @@ internal partial class Module1
 	internal unsafe static BellaVia.Storage.ISandbox CreateSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
 	{
 		BellaVia.Storage.ISandbox result = null;
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 		int num;
 		if (gCHandle.Target == null)
 		{
@@ -1333,17 +1317,15 @@ internal partial class Module1
 		gs.Guid guid;
 		if (text != null)
 		{
-			nint p2 = new IntPtr(*(int*)((nint)e + 4));
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 			guid = ((BellaVia.Storage.ISProject)gCHandle2.Target).ProjectGuid;
 		}
 		else
 		{
 			guid = default(gs.Guid);
 		}
-		nint p3 = new IntPtr(*(int*)((nint)e + 16));
-		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
-		((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Create new blob result for project ", guid.ToString()));
+		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+		((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Create new blob result for project ", guid.ToString()));
 		// Creation goes through CreateResultSandbox with false here; the variant with references passes true.
 		// Otherwise the two methods are the same.
 		if (*(byte*)e == 0)
@@ -1352,15 +1334,13 @@ internal partial class Module1
 			// The sandbox Guid is read from the returned object, so it is assigned by the store,
 			// not by the caller.
 			gs.Guid sandboxGuid = result.SandboxGuid;
-			nint p4 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
-			((global::Common.Logging.ILog)gCHandle4.Target).Debug((object)string.Concat("New blob result object created with guid ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle4.Target).Debug(string.Concat("New blob result object created with guid ", sandboxGuid.ToString()));
 		}
 		else
 		{
-			nint p6 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)p6;
-			((global::Common.Logging.ILog)gCHandle5.Target).Info((object)"No new blob result create, location is read-only");
+			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle5.Target).Info("No new blob result create, location is read-only");
 			if (*(byte*)e != 0)
 			{
 				// A read-only adapter is reported with ERR_STORAGE_NO_CHANGES_TO_COMMIT, the same
@@ -1378,8 +1358,7 @@ internal partial class Module1
 	internal unsafe static BellaVia.Storage.ISandbox CreateSandboxWithReferences(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
 	{
 		BellaVia.Storage.ISandbox result = null;
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 		int num;
 		if (gCHandle.Target == null)
 		{
@@ -1401,30 +1380,26 @@ internal partial class Module1
 		gs.Guid guid;
 		if (text != null)
 		{
-			nint p2 = new IntPtr(*(int*)((nint)e + 4));
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 			guid = ((BellaVia.Storage.ISProject)gCHandle2.Target).ProjectGuid;
 		}
 		else
 		{
 			guid = default(gs.Guid);
 		}
-		nint p3 = new IntPtr(*(int*)((nint)e + 16));
-		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
-		((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Create new blob result with references for project ", guid.ToString()));
+		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+		((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Create new blob result with references for project ", guid.ToString()));
 		if (*(byte*)e == 0)
 		{
 			result = CreateResultSandbox(e, parentGuid, metaDataEntries, true);
 			gs.Guid sandboxGuid = result.SandboxGuid;
-			nint p4 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
-			((global::Common.Logging.ILog)gCHandle4.Target).Debug((object)string.Concat("New blob result object with references created with guid ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle4.Target).Debug(string.Concat("New blob result object with references created with guid ", sandboxGuid.ToString()));
 		}
 		else
 		{
-			nint p6 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)p6;
-			((global::Common.Logging.ILog)gCHandle5.Target).Info((object)"No new blob result create, location is read-only");
+			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle5.Target).Info("No new blob result create, location is read-only");
 			if (*(byte*)e != 0)
 			{
 				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
@@ -1440,8 +1415,7 @@ internal partial class Module1
 	internal unsafe static BellaVia.Storage.ISandbox OpenSandboxReadOnly(BellaVia.BlobResult.CProjectAdapter* e, BELLAVIA.BFL.GENERIC.Guid* guid)
 	{
 		BellaVia.Storage.ISandbox result = null;
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 		int num;
 		if (gCHandle.Target == null)
 		{
@@ -1453,19 +1427,16 @@ internal partial class Module1
 		}
 		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
 		{
-			nint p2 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
-			((global::Common.Logging.ILog)gCHandle2.Target).Info((object)"Cannot open result, project is invalid");
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle2.Target).Info("Cannot open result, project is invalid");
 		}
 		else
 		{
 			// The native Guid is converted by ToManagedGuid before the store is asked to open the sandbox.
 			gs.Guid sandboxGuid = ToManagedGuid(guid);
-			nint p3 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
-			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Open (read only) of blob result ", sandboxGuid.ToString()));
-			nint p4 = new IntPtr(*(int*)((nint)e + 4));
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Open (read only) of blob result ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 			result = ((BellaVia.Storage.ISProject)gCHandle4.Target).OpenSandbox(sandboxGuid, BellaVia.Storage.SandboxModeValue.ReadOnly);
 			// A sandbox with no checkpoint is rejected as a corrupted root-folder header. The
 			// opened sandbox is disposed first.
@@ -1474,9 +1445,8 @@ internal partial class Module1
 				result.Dispose();
 				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_ROOTFOLDER_HEADER_CORRUPTED, "result not checkpointed");
 			}
-			nint p6 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)p6;
-			((global::Common.Logging.ILog)gCHandle6.Target).Debug((object)string.Concat("Opened (read only) blob result ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle6.Target).Debug(string.Concat("Opened (read only) blob result ", sandboxGuid.ToString()));
 		}
 		return result;
 	}
@@ -1487,8 +1457,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void DeleteSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid)
 	{
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 		int num;
 		if (gCHandle.Target == null)
 		{
@@ -1500,32 +1469,27 @@ internal partial class Module1
 		}
 		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
 		{
-			nint p2 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
-			((global::Common.Logging.ILog)gCHandle2.Target).Info((object)"Cannot delete sandbox, project is invalid");
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle2.Target).Info("Cannot delete sandbox, project is invalid");
 		}
 		else
 		{
 			gs.Guid guid = *sandboxGuid;
-			nint p3 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
-			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Delete complete blob result with guid ", guid.ToString()));
+			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Delete complete blob result with guid ", guid.ToString()));
 			// The read-only flag is checked only after the project check, so a read-only adapter
 			// with no project logs and returns without throwing.
 			if (*(byte*)e == 0)
 			{
-				nint p7 = new IntPtr(*(int*)((nint)e + 4));
-				gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)p7;
+				gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 				((BellaVia.Storage.ISProject)gCHandle5.Target).DeleteSandbox(*sandboxGuid);
-				nint p4 = new IntPtr(*(int*)((nint)e + 16));
-				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
-				((global::Common.Logging.ILog)gCHandle4.Target).Debug((object)string.Concat("Deleted complete blob result with guid ", guid.ToString()));
+				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)gCHandle4.Target).Debug(string.Concat("Deleted complete blob result with guid ", guid.ToString()));
 			}
 			else
 			{
-				nint p8 = new IntPtr(*(int*)((nint)e + 16));
-				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)p8;
-				((global::Common.Logging.ILog)gCHandle6.Target).Info((object)"Blob result not deleted, location is read-only");
+				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)gCHandle6.Target).Info("Blob result not deleted, location is read-only");
 				if (*(byte*)e != 0)
 				{
 					throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
@@ -1540,8 +1504,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void DeleteSandboxWithCheckpoint(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid, std.basic_string* sUser, std.basic_string* sReason)
 	{
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 		int num;
 		if (gCHandle.Target == null)
 		{
@@ -1553,34 +1516,29 @@ internal partial class Module1
 		}
 		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
 		{
-			nint p2 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
-			((global::Common.Logging.ILog)gCHandle2.Target).Info((object)"Cannot delete checkpointed sandbox, project is invalid");
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle2.Target).Info("Cannot delete checkpointed sandbox, project is invalid");
 		}
 		else
 		{
 			gs.Guid guid = *sandboxGuid;
-			nint p3 = new IntPtr(*(int*)((nint)e + 16));
-			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
-			((global::Common.Logging.ILog)gCHandle3.Target).Info((object)string.Concat("Delete checkpointed blob result with guid ", guid.ToString()));
+			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Delete checkpointed blob result with guid ", guid.ToString()));
 			if (*(byte*)e == 0)
 			{
 				BellaVia.Storage.IDeleteSandboxInfo deleteSandboxInfo = ((BellaVia.Storage.IDeleteSandboxInfoFactory)new BellaVia.Storage.DeleteSandboxInfoFactory()).Create();
 				// Empty native strings become "" rather than null; see ToManagedString.
 				deleteSandboxInfo.User = ToManagedString(sUser);
 				deleteSandboxInfo.Reason = ToManagedString(sReason);
-				nint p4 = new IntPtr(*(int*)((nint)e + 4));
-				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p4;
+				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 				((BellaVia.Storage.ISProject)gCHandle4.Target).DeleteSandboxWithCheckpoint(*sandboxGuid, deleteSandboxInfo);
-				nint p5 = new IntPtr(*(int*)((nint)e + 16));
-				gs.Runtime.InteropServices.GCHandle gCHandle7 = (gs.Runtime.InteropServices.GCHandle)p5;
-				((global::Common.Logging.ILog)gCHandle7.Target).Debug((object)string.Concat("Deleted checkpointed blob result with guid ", guid.ToString()));
+				gs.Runtime.InteropServices.GCHandle gCHandle7 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)gCHandle7.Target).Debug(string.Concat("Deleted checkpointed blob result with guid ", guid.ToString()));
 			}
 			else
 			{
-				nint p7 = new IntPtr(*(int*)((nint)e + 16));
-				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)p7;
-				((global::Common.Logging.ILog)gCHandle6.Target).Info((object)"Checkpointed blob result not deleted, location is read-only");
+				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)gCHandle6.Target).Info("Checkpointed blob result not deleted, location is read-only");
 				if (*(byte*)e != 0)
 				{
 					throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
@@ -1591,8 +1549,7 @@ internal partial class Module1
 
 	internal unsafe static gs.Collections.Generic.Dictionary<long, global::System.Collections.Generic.KeyValuePair<string, string>> GetAllMetadataStrings(BellaVia.BlobResult.CProjectAdapter* e)
 	{
-		nint p = new IntPtr(*(int*)((nint)e + 4));
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
 		return ((BellaVia.Storage.ISProject)gCHandle.Target).GetAllMetadataStrings();
 	}
 
@@ -1610,22 +1567,20 @@ internal partial class Module1
 
 	internal unsafe static msclr.AutoProjectRoot* InitProjectHandle(msclr.AutoProjectRoot* e, BellaVia.Storage.ISProject _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ISProject GetProject(msclr.AutoProjectRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ISProject)r.Target;
 	}
 
 	internal unsafe static string ProjectHandleAsBool(msclr.AutoProjectRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -1650,8 +1605,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool ProjectHandleIsNull(msclr.AutoProjectRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -1670,12 +1624,10 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ResetProject(msclr.AutoProjectRoot* e, BellaVia.Storage.ISProject _new_ptr)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		if (gCHandle.Target != (object)_new_ptr)
 		{
-			nint p2 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 			int num;
 			if (gCHandle2.Target == null)
 			{
@@ -1687,42 +1639,37 @@ internal partial class Module1
 			}
 			if ((byte)num != 0)
 			{
-				nint p3 = new IntPtr(*(int*)e);
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 				gs.IDisposable disposable = (gs.IDisposable)gCHandle3.Target;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			nint p5 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
-			gCHandle4.Target = (object)_new_ptr;
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			gCHandle4.Target = _new_ptr;
 		}
 	}
 
 	internal unsafe static msclr.AutoMetadataFactoryRoot* InitMetadataFactoryHandle(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Data.IMetadataFactory GetMetadataFactory(msclr.AutoMetadataFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Data.IMetadataFactory)r.Target;
 	}
 
 	internal unsafe static void ResetMetadataFactory(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _new_ptr)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		if (gCHandle.Target != (object)_new_ptr)
 		{
-			nint p2 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 			int num;
 			if (gCHandle2.Target == null)
 			{
@@ -1734,42 +1681,37 @@ internal partial class Module1
 			}
 			if ((byte)num != 0)
 			{
-				nint p3 = new IntPtr(*(int*)e);
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			nint p5 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
-			gCHandle4.Target = (object)_new_ptr;
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			gCHandle4.Target = _new_ptr;
 		}
 	}
 
 	internal unsafe static msclr.AutoDataSourceFactoryRoot* InitDataSourceFactoryHandle(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)_ptr);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.IDataSourceFactory GetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.IDataSourceFactory)r.Target;
 	}
 
 	internal unsafe static void ResetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _new_ptr)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		if (gCHandle.Target != (object)_new_ptr)
 		{
-			nint p2 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 			int num;
 			if (gCHandle2.Target == null)
 			{
@@ -1781,17 +1723,15 @@ internal partial class Module1
 			}
 			if ((byte)num != 0)
 			{
-				nint p3 = new IntPtr(*(int*)e);
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			nint p5 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
-			gCHandle4.Target = (object)_new_ptr;
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			gCHandle4.Target = _new_ptr;
 		}
 	}
 
@@ -1853,8 +1793,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasProject(msclr.AutoProjectRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -1869,7 +1808,7 @@ internal partial class Module1
 
 	internal unsafe static ProjectRoot* InitProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject t)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -1877,8 +1816,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeProjectRoot(ProjectRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
@@ -1886,24 +1824,21 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static ProjectRoot* SetProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ISProject ProjectRootTarget(ProjectRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.ISProject)r.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasMetadataFactory(msclr.AutoMetadataFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -1918,7 +1853,7 @@ internal partial class Module1
 
 	internal unsafe static MetadataFactoryRoot* InitMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory t)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -1926,8 +1861,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeMetadataFactoryRoot(MetadataFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
@@ -1935,24 +1869,21 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static MetadataFactoryRoot* SetMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Data.IMetadataFactory MetadataFactoryRootTarget(MetadataFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Data.IMetadataFactory)r.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		int s;
 		if (r.Target == null)
 		{
@@ -1967,7 +1898,7 @@ internal partial class Module1
 
 	internal unsafe static DataSourceFactoryRoot* InitDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory t)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -1975,8 +1906,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeDataSourceFactoryRoot(DataSourceFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
@@ -1984,16 +1914,14 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static DataSourceFactoryRoot* SetDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.IDataSourceFactory DataSourceFactoryRootTarget(DataSourceFactoryRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (BellaVia.Storage.IDataSourceFactory)r.Target;
 	}
 
@@ -2109,12 +2037,10 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ResetLog(msclr.AutoLogRoot* e, global::Common.Logging.ILog _new_ptr)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		if (gCHandle.Target != (object)_new_ptr)
 		{
-			nint p2 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 			int num;
 			if (gCHandle2.Target == null)
 			{
@@ -2126,17 +2052,15 @@ internal partial class Module1
 			}
 			if ((byte)num != 0)
 			{
-				nint p3 = new IntPtr(*(int*)e);
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			nint p5 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
-			gCHandle4.Target = (object)_new_ptr;
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			gCHandle4.Target = _new_ptr;
 		}
 	}
 
@@ -2246,9 +2170,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static LogRoot* SetLogHandle(LogRoot* e, global::Common.Logging.ILog t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
@@ -2563,12 +2486,10 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ResetSandbox(msclr.AutoSandboxRoot* e, BellaVia.Storage.ISandbox _new_ptr)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		if (gCHandle.Target != (object)_new_ptr)
 		{
-			nint p2 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)p2;
+			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 			int num;
 			if (gCHandle2.Target == null)
 			{
@@ -2580,17 +2501,15 @@ internal partial class Module1
 			}
 			if ((byte)num != 0)
 			{
-				nint p3 = new IntPtr(*(int*)e);
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)p3;
+				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 				gs.IDisposable disposable = (gs.IDisposable)gCHandle3.Target;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			nint p5 = new IntPtr(*(int*)e);
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)p5;
-			gCHandle4.Target = (object)_new_ptr;
+			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			gCHandle4.Target = _new_ptr;
 		}
 	}
 
@@ -2623,9 +2542,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static SandboxRoot* SetSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
@@ -3042,7 +2960,7 @@ internal partial class Module1
 
 	internal unsafe static StreamRoot* InitStreamHandle(StreamRoot* e, gs.IO.BufferedStream t)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)t);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -3050,23 +2968,20 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeStreamHandle(StreamRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
 
 	internal unsafe static gs.IO.BufferedStream GetStream(StreamRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (gs.IO.BufferedStream)r.Target;
 	}
 
 	internal unsafe static gs.IO.BufferedStream StreamTarget(StreamRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (gs.IO.BufferedStream)r.Target;
 	}
 
@@ -3405,7 +3320,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static MessageRoot* InitMessageHandle(MessageRoot* e)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc((object)null);
+		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(null);
 		*(int*)e = (int)p.ToPointer();
 		return e;
 	}
@@ -3413,8 +3328,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void FreeMessageHandle(MessageRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		r.Free();
 		*(int*)e = 0;
 	}
@@ -3422,16 +3336,14 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static MessageRoot* SetMessage(MessageRoot* e, string t)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
-		r.Target = (object)t;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		r.Target = t;
 		return e;
 	}
 
 	internal unsafe static string GetMessage(MessageRoot* e)
 	{
-		nint p = new IntPtr(*(int*)e);
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)p;
+		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
 		return (string)r.Target;
 	}
 
