@@ -361,8 +361,8 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void FreeResourceTypeHandle(BellaVia.BlobResult.ResTypeHandler* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
@@ -390,15 +390,15 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static msclr.AutoLogRoot* InitLogRoot(msclr.AutoLogRoot* e, global::Common.Logging.ILog _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	internal unsafe static global::Common.Logging.ILog GetLog(msclr.AutoLogRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (global::Common.Logging.ILog)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (global::Common.Logging.ILog)handle.Target;
 	}
 
 	internal unsafe static BellaVia.BlobResult.CProjectAdapter* GetProjectAdapter(boost.ProjectAdapterSharedPtr* e)
@@ -408,45 +408,45 @@ internal partial class Module1
 
 	internal unsafe static msclr.AutoSandboxRoot* InitSandboxRoot(msclr.AutoSandboxRoot* e, BellaVia.Storage.ISandbox _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ISandbox GetSandbox(msclr.AutoSandboxRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.ISandbox)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.ISandbox)handle.Target;
 	}
 
 	internal unsafe static BellaVia.Storage.ISandbox SandboxTarget(msclr.AutoSandboxRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.ISandbox)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.ISandbox)handle.Target;
 	}
 
 	internal unsafe static string SandboxRootAsBool(msclr.AutoSandboxRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		string t;
-		if ((byte)s != 0)
+		string safeBool;
+		if ((byte)hasTarget != 0)
 		{
-			t = msclr._detail_class._safe_true;
+			safeBool = msclr._detail_class._safe_true;
 		}
 		else
 		{
-			t = msclr._detail_class._safe_false;
+			safeBool = msclr._detail_class._safe_false;
 		}
-		return t;
+		return safeBool;
 	}
 
 	internal unsafe static std.MetaDataEntryVector* InitMetaDataEntryVector(std.MetaDataEntryVector* e)
@@ -469,31 +469,31 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static ResourceTypeRoot* InitResourceTypeHandle(ResourceTypeRoot* e)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(null);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(null);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeResourceTypeRoot(ResourceTypeRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ResourceTypeRoot* SetResourceType(ResourceTypeRoot* e, BellaVia.Storage.ObjectResourceType t)
+	internal unsafe static ResourceTypeRoot* SetResourceType(ResourceTypeRoot* e, BellaVia.Storage.ObjectResourceType target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ObjectResourceType ResourceTypeTarget(ResourceTypeRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.ObjectResourceType)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.ObjectResourceType)handle.Target;
 	}
 
 	internal unsafe static boost.BlobResultSharedPtr* InitSharedPtr(boost.BlobResultSharedPtr* e)
@@ -546,75 +546,75 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasLog(msclr.AutoLogRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		return (byte)s != 0;
+		return (byte)hasTarget != 0;
 	}
 
-	internal unsafe static LogRoot* InitLogHandle(LogRoot* e, global::Common.Logging.ILog t)
+	internal unsafe static LogRoot* InitLogHandle(LogRoot* e, global::Common.Logging.ILog target)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(target);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeLogHandle(LogRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	internal unsafe static global::Common.Logging.ILog LogHandleTarget(LogRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (global::Common.Logging.ILog)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (global::Common.Logging.ILog)handle.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasSandbox(msclr.AutoSandboxRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		return (byte)s != 0;
+		return (byte)hasTarget != 0;
 	}
 
-	internal unsafe static SandboxRoot* InitSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox t)
+	internal unsafe static SandboxRoot* InitSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox target)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(target);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeSandboxHandle(SandboxRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	internal unsafe static BellaVia.Storage.ISandbox SandboxHandleTarget(SandboxRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.ISandbox)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.ISandbox)handle.Target;
 	}
 
 	/// <summary>
@@ -1567,55 +1567,55 @@ internal partial class Module1
 
 	internal unsafe static msclr.AutoProjectRoot* InitProjectHandle(msclr.AutoProjectRoot* e, BellaVia.Storage.ISProject _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ISProject GetProject(msclr.AutoProjectRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.ISProject)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.ISProject)handle.Target;
 	}
 
 	internal unsafe static string ProjectHandleAsBool(msclr.AutoProjectRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		string t;
-		if ((byte)s != 0)
+		string safeBool;
+		if ((byte)hasTarget != 0)
 		{
-			t = msclr._detail_class._safe_true;
+			safeBool = msclr._detail_class._safe_true;
 		}
 		else
 		{
-			t = msclr._detail_class._safe_false;
+			safeBool = msclr._detail_class._safe_false;
 		}
-		return t;
+		return safeBool;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool ProjectHandleIsNull(msclr.AutoProjectRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		return (byte)((byte)((s == 0) ? 1 : 0)) != 0;
+		return (byte)((byte)((hasTarget == 0) ? 1 : 0)) != 0;
 	}
 
 	/// <summary>
@@ -1653,15 +1653,15 @@ internal partial class Module1
 
 	internal unsafe static msclr.AutoMetadataFactoryRoot* InitMetadataFactoryHandle(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Data.IMetadataFactory GetMetadataFactory(msclr.AutoMetadataFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Data.IMetadataFactory)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Data.IMetadataFactory)handle.Target;
 	}
 
 	internal unsafe static void ResetMetadataFactory(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _new_ptr)
@@ -1695,15 +1695,15 @@ internal partial class Module1
 
 	internal unsafe static msclr.AutoDataSourceFactoryRoot* InitDataSourceFactoryHandle(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _ptr)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(_ptr);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.IDataSourceFactory GetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.IDataSourceFactory)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.IDataSourceFactory)handle.Target;
 	}
 
 	internal unsafe static void ResetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _new_ptr)
@@ -1793,136 +1793,136 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasProject(msclr.AutoProjectRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		return (byte)s != 0;
+		return (byte)hasTarget != 0;
 	}
 
-	internal unsafe static ProjectRoot* InitProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject t)
+	internal unsafe static ProjectRoot* InitProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject target)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(target);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeProjectRoot(ProjectRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static ProjectRoot* SetProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject t)
+	internal unsafe static ProjectRoot* SetProjectRoot(ProjectRoot* e, BellaVia.Storage.ISProject target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.ISProject ProjectRootTarget(ProjectRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.ISProject)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.ISProject)handle.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasMetadataFactory(msclr.AutoMetadataFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		return (byte)s != 0;
+		return (byte)hasTarget != 0;
 	}
 
-	internal unsafe static MetadataFactoryRoot* InitMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory t)
+	internal unsafe static MetadataFactoryRoot* InitMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory target)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(target);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeMetadataFactoryRoot(MetadataFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static MetadataFactoryRoot* SetMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory t)
+	internal unsafe static MetadataFactoryRoot* SetMetadataFactoryRoot(MetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Data.IMetadataFactory MetadataFactoryRootTarget(MetadataFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Data.IMetadataFactory)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Data.IMetadataFactory)handle.Target;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool HasDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		int s;
-		if (r.Target == null)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		int hasTarget;
+		if (handle.Target == null)
 		{
-			s = 0;
+			hasTarget = 0;
 		}
 		else
 		{
-			s = 1;
+			hasTarget = 1;
 		}
-		return (byte)s != 0;
+		return (byte)hasTarget != 0;
 	}
 
-	internal unsafe static DataSourceFactoryRoot* InitDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory t)
+	internal unsafe static DataSourceFactoryRoot* InitDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory target)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(target);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeDataSourceFactoryRoot(DataSourceFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static DataSourceFactoryRoot* SetDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory t)
+	internal unsafe static DataSourceFactoryRoot* SetDataSourceFactoryRoot(DataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
 	internal unsafe static BellaVia.Storage.IDataSourceFactory DataSourceFactoryRootTarget(DataSourceFactoryRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (BellaVia.Storage.IDataSourceFactory)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (BellaVia.Storage.IDataSourceFactory)handle.Target;
 	}
 
 	internal unsafe static msclr.AutoLogRoot* AssignLogHandle(msclr.AutoLogRoot* e, global::Common.Logging.ILog _right)
@@ -2168,10 +2168,10 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static LogRoot* SetLogHandle(LogRoot* e, global::Common.Logging.ILog t)
+	internal unsafe static LogRoot* SetLogHandle(LogRoot* e, global::Common.Logging.ILog target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
@@ -2540,10 +2540,10 @@ internal partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static SandboxRoot* SetSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox t)
+	internal unsafe static SandboxRoot* SetSandboxHandle(SandboxRoot* e, BellaVia.Storage.ISandbox target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
@@ -2695,9 +2695,9 @@ internal partial class Module1
 		{
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).CanSeek;
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 		return result;
 	}
@@ -2712,9 +2712,9 @@ internal partial class Module1
 		{
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).Length;
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 		return result;
 	}
@@ -2726,9 +2726,9 @@ internal partial class Module1
 		{
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).Position;
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 		return result;
 	}
@@ -2739,9 +2739,9 @@ internal partial class Module1
 		{
 			StreamTarget((StreamRoot*)((nint)e + 8)).SetLength(*length);
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 	}
 
@@ -2751,9 +2751,9 @@ internal partial class Module1
 		{
 			StreamTarget((StreamRoot*)((nint)e + 8)).Flush();
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 	}
 
@@ -2763,9 +2763,9 @@ internal partial class Module1
 		{
 			StreamTarget((StreamRoot*)((nint)e + 8)).Seek(*position, origin);
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 	}
 
@@ -2792,9 +2792,9 @@ internal partial class Module1
 				num += 1u;
 			}
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleOStreamException(e, e2);
+			HandleOStreamException(e, ex);
 		}
 	}
 
@@ -2808,9 +2808,9 @@ internal partial class Module1
 		{
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).CanSeek;
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleIStreamException(e, e2);
+			HandleIStreamException(e, ex);
 		}
 		return result;
 	}
@@ -2822,9 +2822,9 @@ internal partial class Module1
 		{
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).Length;
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleIStreamException(e, e2);
+			HandleIStreamException(e, ex);
 		}
 		return result;
 	}
@@ -2839,9 +2839,9 @@ internal partial class Module1
 			// reported as 9. At the end the stream position is the logical one.
 			result = StreamTarget((StreamRoot*)((nint)e + 8)).Position - (IStreamAtEnd(e) ? 0L : 1L);
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			HandleIStreamException(e, e2);
+			HandleIStreamException(e, ex);
 		}
 		return result;
 	}
@@ -2858,9 +2858,9 @@ internal partial class Module1
 			StreamTarget(e2).Seek(*position, origin);
 			*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
 		}
-		catch (gs.Exception e3)
+		catch (gs.Exception ex)
 		{
-			HandleIStreamException(e, e3);
+			HandleIStreamException(e, ex);
 		}
 	}
 
@@ -2902,11 +2902,11 @@ internal partial class Module1
 				}
 				*(int*)((nint)e + 12) = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
 			}
-			catch (gs.Exception e2)
+			catch (gs.Exception ex)
 			{
 				// On a stream exception, the bytes copied so far are still counted in the result
 				// after HandleIStreamException has run.
-				HandleIStreamException(e, e2);
+				HandleIStreamException(e, ex);
 			}
 			result = num;
 		}
@@ -2942,9 +2942,9 @@ internal partial class Module1
 				}
 				*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
 			}
-			catch (gs.Exception e3)
+			catch (gs.Exception ex)
 			{
-				HandleIStreamException(e, e3);
+				HandleIStreamException(e, ex);
 			}
 		}
 	}
@@ -2958,31 +2958,31 @@ internal partial class Module1
 		return (byte)((-1 == *(int*)((nint)e + 12)) ? 1 : 0) != 0;
 	}
 
-	internal unsafe static StreamRoot* InitStreamHandle(StreamRoot* e, gs.IO.BufferedStream t)
+	internal unsafe static StreamRoot* InitStreamHandle(StreamRoot* e, gs.IO.BufferedStream target)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(t);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(target);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeStreamHandle(StreamRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	internal unsafe static gs.IO.BufferedStream GetStream(StreamRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (gs.IO.BufferedStream)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (gs.IO.BufferedStream)handle.Target;
 	}
 
 	internal unsafe static gs.IO.BufferedStream StreamTarget(StreamRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (gs.IO.BufferedStream)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (gs.IO.BufferedStream)handle.Target;
 	}
 
 	/// <summary>
@@ -3245,9 +3245,9 @@ internal partial class Module1
 				UninitializeDefaultDomain();
 			}
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
-			ThrowNestedModuleLoadException(innerException, e2);
+			ThrowNestedModuleLoadException(innerException, ex);
 		}
 		catch
 		{
@@ -3282,15 +3282,15 @@ internal partial class Module1
 			}
 			InitializeLanguageSupport(e);
 		}
-		catch (gs.Exception e2)
+		catch (gs.Exception ex)
 		{
 			if (p)
 			{
-				Cleanup(e, e2);
+				Cleanup(e, ex);
 			}
 			// Every failure is rethrown as a module load exception that carries the last stage
 			// message and the original exception.
-			ThrowModuleLoadException(GetMessage((MessageRoot*)e), e2);
+			ThrowModuleLoadException(GetMessage((MessageRoot*)e), ex);
 		}
 		catch
 		{
@@ -3320,31 +3320,31 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static MessageRoot* InitMessageHandle(MessageRoot* e)
 	{
-		gs.IntPtr p = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(null);
-		*(int*)e = (int)p.ToPointer();
+		gs.IntPtr handle = (nint)gs.Runtime.InteropServices.GCHandle.Alloc(null);
+		*(int*)e = (int)handle.ToPointer();
 		return e;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static void FreeMessageHandle(MessageRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Free();
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Free();
 		*(int*)e = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static MessageRoot* SetMessage(MessageRoot* e, string t)
+	internal unsafe static MessageRoot* SetMessage(MessageRoot* e, string target)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		r.Target = t;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		handle.Target = target;
 		return e;
 	}
 
 	internal unsafe static string GetMessage(MessageRoot* e)
 	{
-		gs.Runtime.InteropServices.GCHandle r = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		return (string)r.Target;
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		return (string)handle.Target;
 	}
 
 	internal unsafe static void RegisterAppDomainExit()
