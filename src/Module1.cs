@@ -1208,11 +1208,11 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static byte* CopyBytes(byte* _First, byte* _Last, byte* _Dest, std.ByteAllocator* __unnamed003, std._Scalar_ptr_iterator_tag __unnamed004, std._Range_checked_iterator_tag __unnamed005)
 	{
-		uint num = (uint)(int)((nint)_Last - (nint)_First);
-		nint result = (int)num + (nint)_Dest;
-		if (num > 0u)
+		uint count = (uint)(int)((nint)_Last - (nint)_First);
+		nint result = (int)count + (nint)_Dest;
+		if (count > 0u)
 		{
-			memmove_s((void*)_Dest, num, (void*)_First, num);
+			memmove_s((void*)_Dest, count, (void*)_First, count);
 		}
 		return (byte*)result;
 	}
@@ -1293,39 +1293,39 @@ internal partial class Module1
 	internal unsafe static BellaVia.Storage.ISandbox CreateSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
 	{
 		BellaVia.Storage.ISandbox result = null;
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-		int num;
-		if (gCHandle.Target == null)
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+		int hasProject;
+		if (projectHandle.Target == null)
 		{
-			num = 0;
+			hasProject = 0;
 		}
 		else
 		{
-			num = 1;
+			hasProject = 1;
 		}
-		string text;
+		string projectSafeBool;
 		// The project Guid is only used for logging. Without a project, the empty Guid is logged
 		// instead.
-		if ((byte)num != 0)
+		if ((byte)hasProject != 0)
 		{
-			text = msclr._detail_class._safe_true;
+			projectSafeBool = msclr._detail_class._safe_true;
 		}
 		else
 		{
-			text = msclr._detail_class._safe_false;
+			projectSafeBool = msclr._detail_class._safe_false;
 		}
-		gs.Guid guid;
-		if (text != null)
+		gs.Guid projectGuid;
+		if (projectSafeBool != null)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-			guid = ((BellaVia.Storage.ISProject)gCHandle2.Target).ProjectGuid;
+			gs.Runtime.InteropServices.GCHandle projectGuidHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+			projectGuid = ((BellaVia.Storage.ISProject)projectGuidHandle.Target).ProjectGuid;
 		}
 		else
 		{
-			guid = default(gs.Guid);
+			projectGuid = default(gs.Guid);
 		}
-		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-		((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Create new blob result for project ", guid.ToString()));
+		gs.Runtime.InteropServices.GCHandle logHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+		((global::Common.Logging.ILog)logHandle.Target).Info(string.Concat("Create new blob result for project ", projectGuid.ToString()));
 		// Creation goes through CreateResultSandbox with false here; the variant with references passes true.
 		// Otherwise the two methods are the same.
 		if (*(byte*)e == 0)
@@ -1334,17 +1334,17 @@ internal partial class Module1
 			// The sandbox Guid is read from the returned object, so it is assigned by the store,
 			// not by the caller.
 			gs.Guid sandboxGuid = result.SandboxGuid;
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle4.Target).Debug(string.Concat("New blob result object created with guid ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle createdLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)createdLogHandle.Target).Debug(string.Concat("New blob result object created with projectGuid ", sandboxGuid.ToString()));
 		}
 		else
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle5.Target).Info("No new blob result create, location is read-only");
+			gs.Runtime.InteropServices.GCHandle readOnlyLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)readOnlyLogHandle.Target).Info("No new blob result create, location is read-only");
 			if (*(byte*)e != 0)
 			{
 				// A read-only adapter is reported with ERR_STORAGE_NO_CHANGES_TO_COMMIT, the same
-				// code and text every write path here uses.
+				// code and projectSafeBool every write path here uses.
 				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
 			}
 		}
@@ -1358,48 +1358,48 @@ internal partial class Module1
 	internal unsafe static BellaVia.Storage.ISandbox CreateSandboxWithReferences(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* parentGuid, std.MetaDataEntryVector* metaDataEntries)
 	{
 		BellaVia.Storage.ISandbox result = null;
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-		int num;
-		if (gCHandle.Target == null)
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+		int hasProject;
+		if (projectHandle.Target == null)
 		{
-			num = 0;
+			hasProject = 0;
 		}
 		else
 		{
-			num = 1;
+			hasProject = 1;
 		}
-		string text;
-		if ((byte)num != 0)
+		string projectSafeBool;
+		if ((byte)hasProject != 0)
 		{
-			text = msclr._detail_class._safe_true;
+			projectSafeBool = msclr._detail_class._safe_true;
 		}
 		else
 		{
-			text = msclr._detail_class._safe_false;
+			projectSafeBool = msclr._detail_class._safe_false;
 		}
-		gs.Guid guid;
-		if (text != null)
+		gs.Guid projectGuid;
+		if (projectSafeBool != null)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-			guid = ((BellaVia.Storage.ISProject)gCHandle2.Target).ProjectGuid;
+			gs.Runtime.InteropServices.GCHandle projectGuidHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+			projectGuid = ((BellaVia.Storage.ISProject)projectGuidHandle.Target).ProjectGuid;
 		}
 		else
 		{
-			guid = default(gs.Guid);
+			projectGuid = default(gs.Guid);
 		}
-		gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-		((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Create new blob result with references for project ", guid.ToString()));
+		gs.Runtime.InteropServices.GCHandle logHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+		((global::Common.Logging.ILog)logHandle.Target).Info(string.Concat("Create new blob result with references for project ", projectGuid.ToString()));
 		if (*(byte*)e == 0)
 		{
 			result = CreateResultSandbox(e, parentGuid, metaDataEntries, true);
 			gs.Guid sandboxGuid = result.SandboxGuid;
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle4.Target).Debug(string.Concat("New blob result object with references created with guid ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle createdLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)createdLogHandle.Target).Debug(string.Concat("New blob result object with references created with projectGuid ", sandboxGuid.ToString()));
 		}
 		else
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle5.Target).Info("No new blob result create, location is read-only");
+			gs.Runtime.InteropServices.GCHandle readOnlyLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)readOnlyLogHandle.Target).Info("No new blob result create, location is read-only");
 			if (*(byte*)e != 0)
 			{
 				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
@@ -1415,29 +1415,29 @@ internal partial class Module1
 	internal unsafe static BellaVia.Storage.ISandbox OpenSandboxReadOnly(BellaVia.BlobResult.CProjectAdapter* e, BELLAVIA.BFL.GENERIC.Guid* guid)
 	{
 		BellaVia.Storage.ISandbox result = null;
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-		int num;
-		if (gCHandle.Target == null)
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+		int hasProject;
+		if (projectHandle.Target == null)
 		{
-			num = 0;
+			hasProject = 0;
 		}
 		else
 		{
-			num = 1;
+			hasProject = 1;
 		}
-		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
+		if ((byte)((byte)((hasProject == 0) ? 1 : 0)) != 0)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle2.Target).Info("Cannot open result, project is invalid");
+			gs.Runtime.InteropServices.GCHandle invalidLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)invalidLogHandle.Target).Info("Cannot open result, project is invalid");
 		}
 		else
 		{
 			// The native Guid is converted by ToManagedGuid before the store is asked to open the sandbox.
 			gs.Guid sandboxGuid = ToManagedGuid(guid);
-			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Open (read only) of blob result ", sandboxGuid.ToString()));
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-			result = ((BellaVia.Storage.ISProject)gCHandle4.Target).OpenSandbox(sandboxGuid, BellaVia.Storage.SandboxModeValue.ReadOnly);
+			gs.Runtime.InteropServices.GCHandle logHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)logHandle.Target).Info(string.Concat("Open (read only) of blob result ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle openProjectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+			result = ((BellaVia.Storage.ISProject)openProjectHandle.Target).OpenSandbox(sandboxGuid, BellaVia.Storage.SandboxModeValue.ReadOnly);
 			// A sandbox with no checkpoint is rejected as a corrupted root-folder header. The
 			// opened sandbox is disposed first.
 			if (!result.HasCheckpoint)
@@ -1445,8 +1445,8 @@ internal partial class Module1
 				result.Dispose();
 				throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_ROOTFOLDER_HEADER_CORRUPTED, "result not checkpointed");
 			}
-			gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle6.Target).Debug(string.Concat("Opened (read only) blob result ", sandboxGuid.ToString()));
+			gs.Runtime.InteropServices.GCHandle openedLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)openedLogHandle.Target).Debug(string.Concat("Opened (read only) blob result ", sandboxGuid.ToString()));
 		}
 		return result;
 	}
@@ -1457,39 +1457,39 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void DeleteSandbox(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-		int num;
-		if (gCHandle.Target == null)
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+		int hasProject;
+		if (projectHandle.Target == null)
 		{
-			num = 0;
+			hasProject = 0;
 		}
 		else
 		{
-			num = 1;
+			hasProject = 1;
 		}
-		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
+		if ((byte)((byte)((hasProject == 0) ? 1 : 0)) != 0)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle2.Target).Info("Cannot delete sandbox, project is invalid");
+			gs.Runtime.InteropServices.GCHandle invalidLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)invalidLogHandle.Target).Info("Cannot delete sandbox, project is invalid");
 		}
 		else
 		{
 			gs.Guid guid = *sandboxGuid;
-			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Delete complete blob result with guid ", guid.ToString()));
+			gs.Runtime.InteropServices.GCHandle logHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)logHandle.Target).Info(string.Concat("Delete complete blob result with guid ", guid.ToString()));
 			// The read-only flag is checked only after the project check, so a read-only adapter
 			// with no project logs and returns without throwing.
 			if (*(byte*)e == 0)
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle5 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-				((BellaVia.Storage.ISProject)gCHandle5.Target).DeleteSandbox(*sandboxGuid);
-				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-				((global::Common.Logging.ILog)gCHandle4.Target).Debug(string.Concat("Deleted complete blob result with guid ", guid.ToString()));
+				gs.Runtime.InteropServices.GCHandle deleteProjectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+				((BellaVia.Storage.ISProject)deleteProjectHandle.Target).DeleteSandbox(*sandboxGuid);
+				gs.Runtime.InteropServices.GCHandle deletedLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)deletedLogHandle.Target).Debug(string.Concat("Deleted complete blob result with guid ", guid.ToString()));
 			}
 			else
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-				((global::Common.Logging.ILog)gCHandle6.Target).Info("Blob result not deleted, location is read-only");
+				gs.Runtime.InteropServices.GCHandle readOnlyLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)readOnlyLogHandle.Target).Info("Blob result not deleted, location is read-only");
 				if (*(byte*)e != 0)
 				{
 					throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
@@ -1504,41 +1504,41 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void DeleteSandboxWithCheckpoint(BellaVia.BlobResult.CProjectAdapter* e, gs.Guid* sandboxGuid, std.basic_string* sUser, std.basic_string* sReason)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-		int num;
-		if (gCHandle.Target == null)
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+		int hasProject;
+		if (projectHandle.Target == null)
 		{
-			num = 0;
+			hasProject = 0;
 		}
 		else
 		{
-			num = 1;
+			hasProject = 1;
 		}
-		if ((byte)((byte)((num == 0) ? 1 : 0)) != 0)
+		if ((byte)((byte)((hasProject == 0) ? 1 : 0)) != 0)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle2.Target).Info("Cannot delete checkpointed sandbox, project is invalid");
+			gs.Runtime.InteropServices.GCHandle invalidLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)invalidLogHandle.Target).Info("Cannot delete checkpointed sandbox, project is invalid");
 		}
 		else
 		{
 			gs.Guid guid = *sandboxGuid;
-			gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-			((global::Common.Logging.ILog)gCHandle3.Target).Info(string.Concat("Delete checkpointed blob result with guid ", guid.ToString()));
+			gs.Runtime.InteropServices.GCHandle logHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+			((global::Common.Logging.ILog)logHandle.Target).Info(string.Concat("Delete checkpointed blob result with guid ", guid.ToString()));
 			if (*(byte*)e == 0)
 			{
 				BellaVia.Storage.IDeleteSandboxInfo deleteSandboxInfo = ((BellaVia.Storage.IDeleteSandboxInfoFactory)new BellaVia.Storage.DeleteSandboxInfoFactory()).Create();
 				// Empty native strings become "" rather than null; see ToManagedString.
 				deleteSandboxInfo.User = ToManagedString(sUser);
 				deleteSandboxInfo.Reason = ToManagedString(sReason);
-				gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-				((BellaVia.Storage.ISProject)gCHandle4.Target).DeleteSandboxWithCheckpoint(*sandboxGuid, deleteSandboxInfo);
-				gs.Runtime.InteropServices.GCHandle gCHandle7 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-				((global::Common.Logging.ILog)gCHandle7.Target).Debug(string.Concat("Deleted checkpointed blob result with guid ", guid.ToString()));
+				gs.Runtime.InteropServices.GCHandle deleteProjectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+				((BellaVia.Storage.ISProject)deleteProjectHandle.Target).DeleteSandboxWithCheckpoint(*sandboxGuid, deleteSandboxInfo);
+				gs.Runtime.InteropServices.GCHandle deletedLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)deletedLogHandle.Target).Debug(string.Concat("Deleted checkpointed blob result with guid ", guid.ToString()));
 			}
 			else
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle6 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
-				((global::Common.Logging.ILog)gCHandle6.Target).Info("Checkpointed blob result not deleted, location is read-only");
+				gs.Runtime.InteropServices.GCHandle readOnlyLogHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 16));
+				((global::Common.Logging.ILog)readOnlyLogHandle.Target).Info("Checkpointed blob result not deleted, location is read-only");
 				if (*(byte*)e != 0)
 				{
 					throw new BellaVia.BlobResult.CBlobResultExceptionManaged(BELLAVIA.BLOBRESULT.EBlobResultError.ERR_STORAGE_NO_CHANGES_TO_COMMIT, "result is read only or cannot be created");
@@ -1549,8 +1549,8 @@ internal partial class Module1
 
 	internal unsafe static gs.Collections.Generic.Dictionary<long, global::System.Collections.Generic.KeyValuePair<string, string>> GetAllMetadataStrings(BellaVia.BlobResult.CProjectAdapter* e)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
-		return ((BellaVia.Storage.ISProject)gCHandle.Target).GetAllMetadataStrings();
+		gs.Runtime.InteropServices.GCHandle projectHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)((nint)e + 4));
+		return ((BellaVia.Storage.ISProject)projectHandle.Target).GetAllMetadataStrings();
 	}
 
 	/// <summary>
@@ -1624,30 +1624,30 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ResetProject(msclr.AutoProjectRoot* e, BellaVia.Storage.ISProject _new_ptr)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		if (gCHandle.Target != (object)_new_ptr)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		if (handle.Target != (object)_new_ptr)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			int num;
-			if (gCHandle2.Target == null)
+			gs.Runtime.InteropServices.GCHandle heldHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			int hasTarget;
+			if (heldHandle.Target == null)
 			{
-				num = 0;
+				hasTarget = 0;
 			}
 			else
 			{
-				num = 1;
+				hasTarget = 1;
 			}
-			if ((byte)num != 0)
+			if ((byte)hasTarget != 0)
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-				gs.IDisposable disposable = (gs.IDisposable)gCHandle3.Target;
+				gs.Runtime.InteropServices.GCHandle disposeHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+				gs.IDisposable disposable = (gs.IDisposable)disposeHandle.Target;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			gCHandle4.Target = _new_ptr;
+			gs.Runtime.InteropServices.GCHandle retargetHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			retargetHandle.Target = _new_ptr;
 		}
 	}
 
@@ -1666,30 +1666,30 @@ internal partial class Module1
 
 	internal unsafe static void ResetMetadataFactory(msclr.AutoMetadataFactoryRoot* e, BellaVia.Data.IMetadataFactory _new_ptr)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		if (gCHandle.Target != (object)_new_ptr)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		if (handle.Target != (object)_new_ptr)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			int num;
-			if (gCHandle2.Target == null)
+			gs.Runtime.InteropServices.GCHandle heldHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			int hasTarget;
+			if (heldHandle.Target == null)
 			{
-				num = 0;
+				hasTarget = 0;
 			}
 			else
 			{
-				num = 1;
+				hasTarget = 1;
 			}
-			if ((byte)num != 0)
+			if ((byte)hasTarget != 0)
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
+				gs.Runtime.InteropServices.GCHandle disposeHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+				gs.IDisposable disposable = disposeHandle.Target as gs.IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			gCHandle4.Target = _new_ptr;
+			gs.Runtime.InteropServices.GCHandle retargetHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			retargetHandle.Target = _new_ptr;
 		}
 	}
 
@@ -1708,30 +1708,30 @@ internal partial class Module1
 
 	internal unsafe static void ResetDataSourceFactory(msclr.AutoDataSourceFactoryRoot* e, BellaVia.Storage.IDataSourceFactory _new_ptr)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		if (gCHandle.Target != (object)_new_ptr)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		if (handle.Target != (object)_new_ptr)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			int num;
-			if (gCHandle2.Target == null)
+			gs.Runtime.InteropServices.GCHandle heldHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			int hasTarget;
+			if (heldHandle.Target == null)
 			{
-				num = 0;
+				hasTarget = 0;
 			}
 			else
 			{
-				num = 1;
+				hasTarget = 1;
 			}
-			if ((byte)num != 0)
+			if ((byte)hasTarget != 0)
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
+				gs.Runtime.InteropServices.GCHandle disposeHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+				gs.IDisposable disposable = disposeHandle.Target as gs.IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			gCHandle4.Target = _new_ptr;
+			gs.Runtime.InteropServices.GCHandle retargetHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			retargetHandle.Target = _new_ptr;
 		}
 	}
 
@@ -2037,30 +2037,30 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ResetLog(msclr.AutoLogRoot* e, global::Common.Logging.ILog _new_ptr)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		if (gCHandle.Target != (object)_new_ptr)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		if (handle.Target != (object)_new_ptr)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			int num;
-			if (gCHandle2.Target == null)
+			gs.Runtime.InteropServices.GCHandle heldHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			int hasTarget;
+			if (heldHandle.Target == null)
 			{
-				num = 0;
+				hasTarget = 0;
 			}
 			else
 			{
-				num = 1;
+				hasTarget = 1;
 			}
-			if ((byte)num != 0)
+			if ((byte)hasTarget != 0)
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-				gs.IDisposable disposable = gCHandle3.Target as gs.IDisposable;
+				gs.Runtime.InteropServices.GCHandle disposeHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+				gs.IDisposable disposable = disposeHandle.Target as gs.IDisposable;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			gCHandle4.Target = _new_ptr;
+			gs.Runtime.InteropServices.GCHandle retargetHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			retargetHandle.Target = _new_ptr;
 		}
 	}
 
@@ -2486,30 +2486,30 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ResetSandbox(msclr.AutoSandboxRoot* e, BellaVia.Storage.ISandbox _new_ptr)
 	{
-		gs.Runtime.InteropServices.GCHandle gCHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-		if (gCHandle.Target != (object)_new_ptr)
+		gs.Runtime.InteropServices.GCHandle handle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+		if (handle.Target != (object)_new_ptr)
 		{
-			gs.Runtime.InteropServices.GCHandle gCHandle2 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			int num;
-			if (gCHandle2.Target == null)
+			gs.Runtime.InteropServices.GCHandle heldHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			int hasTarget;
+			if (heldHandle.Target == null)
 			{
-				num = 0;
+				hasTarget = 0;
 			}
 			else
 			{
-				num = 1;
+				hasTarget = 1;
 			}
-			if ((byte)num != 0)
+			if ((byte)hasTarget != 0)
 			{
-				gs.Runtime.InteropServices.GCHandle gCHandle3 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-				gs.IDisposable disposable = (gs.IDisposable)gCHandle3.Target;
+				gs.Runtime.InteropServices.GCHandle disposeHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+				gs.IDisposable disposable = (gs.IDisposable)disposeHandle.Target;
 				if (disposable != null)
 				{
 					disposable.Dispose();
 				}
 			}
-			gs.Runtime.InteropServices.GCHandle gCHandle4 = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
-			gCHandle4.Target = _new_ptr;
+			gs.Runtime.InteropServices.GCHandle retargetHandle = (gs.Runtime.InteropServices.GCHandle)new IntPtr(*(int*)e);
+			retargetHandle.Target = _new_ptr;
 		}
 	}
 
@@ -2623,32 +2623,32 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static byte* GetHeapBinaryData(BELLAVIA.BFL.GENERIC.OHeapBinary* e)
 	{
-		std.ByteVector* ptr = (std.ByteVector*)((nint)e + 8);
-		uint num = (uint)(*(int*)((nint)ptr + 4));
-		int result;
-		if (num == 0u || *(int*)((nint)ptr + 8) - (int)num == 0)
+		std.ByteVector* bytes = (std.ByteVector*)((nint)e + 8);
+		uint first = (uint)(*(int*)((nint)bytes + 4));
+		int isEmpty;
+		if (first == 0u || *(int*)((nint)bytes + 8) - (int)first == 0)
 		{
-			result = 1;
+			isEmpty = 1;
 		}
 		else
 		{
-			result = 0;
+			isEmpty = 0;
 		}
-		byte* result2;
-		if ((byte)result != 0)
+		byte* data;
+		if ((byte)isEmpty != 0)
 		{
-			result2 = null;
+			data = null;
 		}
 		else
 		{
-			uint num2 = (uint)(*(int*)((nint)ptr + 4));
-			if (num2 == 0u || !(0u < (uint)(*(int*)((nint)ptr + 8) - (int)num2)))
+			uint checkedFirst = (uint)(*(int*)((nint)bytes + 4));
+			if (checkedFirst == 0u || !(0u < (uint)(*(int*)((nint)bytes + 8) - (int)checkedFirst)))
 			{
 				_invalid_parameter_noinfo();
 			}
-			result2 = (byte*)*(int*)((nint)ptr + 4);
+			data = (byte*)*(int*)((nint)bytes + 4);
 		}
-		return result2;
+		return data;
 	}
 
 	internal unsafe static BellaVia.BlobResult.StaticLinkage.DummyObjectWriterHeapBinary* InitDummyObjectWriterHeapBinary(BellaVia.BlobResult.StaticLinkage.DummyObjectWriterHeapBinary* e)
@@ -2659,17 +2659,17 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool ByteVectorEmpty(std.ByteVector* e)
 	{
-		int num;
-		uint r = (uint)(*(int*)((nint)e + 4));
-		if (r == 0u || *(int*)((nint)e + 8) - (int)r == 0)
+		int isEmpty;
+		uint first = (uint)(*(int*)((nint)e + 4));
+		if (first == 0u || *(int*)((nint)e + 8) - (int)first == 0)
 		{
-			num = 1;
+			isEmpty = 1;
 		}
 		else
 		{
-			num = 0;
+			isEmpty = 0;
 		}
-		return (byte)num != 0;
+		return (byte)isEmpty != 0;
 	}
 
 	/// <summary>
@@ -2677,8 +2677,8 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static byte* ByteVectorAt(std.ByteVector* e, uint _Pos)
 	{
-		uint num = (uint)(*(int*)((nint)e + 4));
-		if (num == 0u || !(_Pos < (uint)(*(int*)((nint)e + 8) - (int)num)))
+		uint first = (uint)(*(int*)((nint)e + 4));
+		if (first == 0u || !(_Pos < (uint)(*(int*)((nint)e + 8) - (int)first)))
 		{
 			_invalid_parameter_noinfo();
 		}
@@ -2780,16 +2780,16 @@ internal partial class Module1
 			// The stream handle sits at offset 8 in both adapter types. Every stream member here
 			// reads it from there.
 			gs.IO.Stream stream = GetStream((StreamRoot*)((nint)e + 8));
-			uint num = 0u;
+			uint written = 0u;
 			while (true)
 			{
-				if (num == length)
+				if (written == length)
 				{
 					break;
 				}
 				stream.WriteByte(*src);
 				src++;
-				num += 1u;
+				written += 1u;
 			}
 		}
 		catch (gs.Exception ex)
@@ -2854,9 +2854,9 @@ internal partial class Module1
 	{
 		try
 		{
-			StreamRoot* e2 = (StreamRoot*)((nint)e + 8);
-			StreamTarget(e2).Seek(*position, origin);
-			*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
+			StreamRoot* streamRoot = (StreamRoot*)((nint)e + 8);
+			StreamTarget(streamRoot).Seek(*position, origin);
+			*(int*)((nint)e + 12) = StreamTarget(streamRoot).ReadByte();
 		}
 		catch (gs.Exception ex)
 		{
@@ -2872,33 +2872,33 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static uint IStreamRead(BellaVia.BlobResult.CManagedIStreamAdapter* e, byte* dst, uint length)
 	{
-		uint num = 0u;
+		uint count = 0u;
 		// When the look-ahead is already -1, or the length is 0, nothing is copied and 0 is
 		// returned. Callers should treat 0 as end of data.
-		bool flag = -1 == *(int*)((nint)e + 12) || length == 0u;
+		bool nothingToRead = -1 == *(int*)((nint)e + 12) || length == 0u;
 		uint result;
-		if (flag)
+		if (nothingToRead)
 		{
 			result = 0u;
 		}
 		else
 		{
 			// The count starts at 1 because the pending byte is written to dst before the loop.
-			num = 1u;
+			count = 1u;
 			try
 			{
 				*(sbyte*)dst = (sbyte)(*(int*)((nint)e + 12));
-				while (num < length)
+				while (count < length)
 				{
 					// A -1 from ReadByte stops the copy early. The partial count is still
 					// returned, and the refill below then stores -1 as the look-ahead.
-					int num2 = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
-					if (-1 == num2)
+					int nextByte = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
+					if (-1 == nextByte)
 					{
 						break;
 					}
-					*(sbyte*)((int)num + (nint)dst) = (sbyte)num2;
-					num += 1u;
+					*(sbyte*)((int)count + (nint)dst) = (sbyte)nextByte;
+					count += 1u;
 				}
 				*(int*)((nint)e + 12) = StreamTarget((StreamRoot*)((nint)e + 8)).ReadByte();
 			}
@@ -2908,7 +2908,7 @@ internal partial class Module1
 				// after HandleIStreamException has run.
 				HandleIStreamException(e, ex);
 			}
-			result = num;
+			result = count;
 		}
 		return result;
 	}
@@ -2925,22 +2925,22 @@ internal partial class Module1
 		{
 			try
 			{
-				StreamRoot* e2 = (StreamRoot*)((nint)e + 8);
+				StreamRoot* streamRoot = (StreamRoot*)((nint)e + 8);
 				// Seekable streams jump forward with a relative seek. Other streams are read and
 				// the bytes discarded, stopping early if they run out.
-				if (StreamTarget(e2).CanSeek)
+				if (StreamTarget(streamRoot).CanSeek)
 				{
-					StreamTarget(e2).Seek((long)(length - 1u), SeekOrigin.Current);
+					StreamTarget(streamRoot).Seek((long)(length - 1u), SeekOrigin.Current);
 				}
 				else
 				{
-					uint num = 1u;
-					while (num < length && -1 != StreamTarget(e2).ReadByte())
+					uint skipped = 1u;
+					while (skipped < length && -1 != StreamTarget(streamRoot).ReadByte())
 					{
-						num += 1u;
+						skipped += 1u;
 					}
 				}
-				*(int*)((nint)e + 12) = StreamTarget(e2).ReadByte();
+				*(int*)((nint)e + 12) = StreamTarget(streamRoot).ReadByte();
 			}
 			catch (gs.Exception ex)
 			{
@@ -2991,16 +2991,16 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInDllMain()
 	{
-		int p;
+		int inDllMain;
 		if (__native_dllmain_reason == uint.MaxValue)
 		{
-			p = 0;
+			inDllMain = 0;
 		}
 		else
 		{
-			p = 1;
+			inDllMain = 1;
 		}
-		return (byte)p != 0;
+		return (byte)inDllMain != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -3018,16 +3018,16 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsInVcclrit()
 	{
-		int p;
+		int inVcclrit;
 		if (__native_vcclrit_reason == uint.MaxValue)
 		{
-			p = 0;
+			inVcclrit = 0;
 		}
 		else
 		{
-			p = 1;
+			inVcclrit = 1;
 		}
-		return (byte)p != 0;
+		return (byte)inVcclrit != 0;
 	}
 
 	/// <summary>
@@ -3038,56 +3038,56 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsSafeForManagedCode()
 	{
-		int p;
+		int inDllMain;
 		if (__native_dllmain_reason == uint.MaxValue)
 		{
-			p = 0;
+			inDllMain = 0;
 		}
 		else
 		{
-			p = 1;
+			inDllMain = 1;
 		}
 		bool result;
-		if ((byte)p == 0)
+		if ((byte)inDllMain == 0)
 		{
 			result = true;
 		}
 		else
 		{
-			int r;
+			int inVcclrit;
 			if (__native_vcclrit_reason == uint.MaxValue)
 			{
-				r = 0;
+				inVcclrit = 0;
 			}
 			else
 			{
-				r = 1;
+				inVcclrit = 1;
 			}
-			if ((byte)r != 0)
+			if ((byte)inVcclrit != 0)
 			{
 				result = true;
 			}
 			else
 			{
-				int q;
+				int isSafe;
 				if (__native_dllmain_reason != 1u)
 				{
-					int r2;
+					int notDetach;
 					if (__native_dllmain_reason != 0u)
 					{
-						r2 = 1;
+						notDetach = 1;
 					}
 					else
 					{
-						r2 = 0;
+						notDetach = 0;
 					}
-					q = r2;
+					isSafe = notDetach;
 				}
 				else
 				{
-					q = 0;
+					isSafe = 0;
 				}
-				result = (byte)q != 0;
+				result = (byte)isSafe != 0;
 			}
 		}
 		return result;
@@ -3110,16 +3110,16 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool NeedsInitialization()
 	{
-		int q;
+		int needed;
 		if ((HasPerProcess() && !DefaultDomainInitializedPerProcess) || (HasNative() && !DefaultDomainInitializedNative && __native_startup_state == __enative_startup_state.__uninitialized))
 		{
-			q = 1;
+			needed = 1;
 		}
 		else
 		{
-			q = 0;
+			needed = 0;
 		}
-		return (byte)q != 0;
+		return (byte)needed != 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -3219,9 +3219,9 @@ internal partial class Module1
 		{
 			// The count is decremented before the domain callbacks run, but UninitializeDefaultDomain runs only
 			// afterwards, so per-domain teardown always comes first.
-			bool p = gs.Threading.Interlocked.Decrement(ref DomainCount) == 0;
+			bool lastDomain = gs.Threading.Interlocked.Decrement(ref DomainCount) == 0;
 			_app_exit_callback();
-			if ((byte)((p ? 1 : 0)) != 0)
+			if ((byte)((lastDomain ? 1 : 0)) != 0)
 			{
 				UninitializeDefaultDomain();
 			}
@@ -3238,9 +3238,9 @@ internal partial class Module1
 	{
 		try
 		{
-			bool r = gs.Threading.Interlocked.Decrement(ref DomainCount) == 0;
+			bool lastDomain = gs.Threading.Interlocked.Decrement(ref DomainCount) == 0;
 			CleanupAppDomain();
-			if (r)
+			if (lastDomain)
 			{
 				UninitializeDefaultDomain();
 			}
@@ -3263,13 +3263,13 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* e)
 	{
-		bool p = false;
+		bool counted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
 			SetMessage((MessageRoot*)e, "The C++ module failed to load.\n");
 			// The increment of DomainCount sits in a finally of a constrained region, so it cannot be cut
-			// off by a thread abort. Flag p records that it happened, and Cleanup only undoes it
+			// off by a thread abort. Flag counted records that it happened, and Cleanup only undoes it
 			// in that case, which keeps the count balanced.
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
@@ -3278,13 +3278,13 @@ internal partial class Module1
 			finally
 			{
 				gs.Threading.Interlocked.Increment(ref DomainCount);
-				p = true;
+				counted = true;
 			}
 			InitializeLanguageSupport(e);
 		}
 		catch (gs.Exception ex)
 		{
-			if (p)
+			if (counted)
 			{
 				Cleanup(e, ex);
 			}
@@ -3294,7 +3294,7 @@ internal partial class Module1
 		}
 		catch
 		{
-			if (p)
+			if (counted)
 			{
 				Cleanup(e, null);
 			}
@@ -3377,9 +3377,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (IsAtExitReady() == flag)
+		if (IsAtExitReady())
 		{
 			gs.IntPtr p = Marshal.AllocHGlobal(128);
 			__onexitbegin_m = (delegate*<void>*)_encode_pointer(p.ToPointer());
@@ -3397,9 +3396,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
 		int result;
-		if (IsAtExitReady() == flag)
+		if (IsAtExitReady())
 		{
 			gs.IntPtr p = Marshal.AllocHGlobal(128);
 			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(p.ToPointer());
@@ -3427,12 +3425,12 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static gs.ValueType GetValueHandle(CrtImplementationDetails.ObjectRoot* e)
 	{
-		uint p = (uint)(*(int*)e);
+		uint handle = (uint)(*(int*)e);
 		object result;
-		if (p != 0u)
+		if (handle != 0u)
 		{
-			nint p2 = new IntPtr(p);
-			result = (gs.ValueType)gs.Runtime.InteropServices.GCHandle.FromIntPtr(p2).Target;
+			nint handlePointer = new IntPtr(handle);
+			result = (gs.ValueType)gs.Runtime.InteropServices.GCHandle.FromIntPtr(handlePointer).Target;
 		}
 		else
 		{
@@ -3454,9 +3452,9 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
 	{
-		gs.ModuleHandle r = GetThisModuleHandle();
-		gs.RuntimeMethodHandle p = r.ResolveMethodHandle((int)methodToken);
-		gs.IntPtr e = p.GetFunctionPointer();
-		return (delegate*<void*>)e.ToPointer();
+		gs.ModuleHandle module = GetThisModuleHandle();
+		gs.RuntimeMethodHandle method = module.ResolveMethodHandle((int)methodToken);
+		gs.IntPtr pointer = method.GetFunctionPointer();
+		return (delegate*<void*>)pointer.ToPointer();
 	}
 }
